@@ -9,7 +9,7 @@ namespace RENRILIO.RalsaFen.PlugInUtility
         /// <summary>
         /// Every node name is a full path, and this separator splits it into layers.
         /// </summary>
-        public static char deliminator = Path.DirectorySeparatorChar;
+        public static char deliminator = '\\';
 
         /// <summary>
         /// A root is Connecting with a null parent. isRoot depends on that null parent, and root

@@ -101,6 +101,35 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
             return tmpIntPtr;
         }
 
+        /// <summary>
+        /// Decodes a string whose characters are the bytes of UTF-8 text (as marshaled from a
+        /// native ANSI field). A string that is no such byte sequence is returned unchanged.
+        /// </summary>
+        public static string Utf8StringToUnicodeString(string utf8String)
+        {
+            if (utf8String == null)
+            {
+                return null;
+            }
+            byte[] bytes = new byte[utf8String.Length];
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                if (utf8String[i] > 0xFF)
+                {
+                    return utf8String;
+                }
+                bytes[i] = (byte)utf8String[i];
+            }
+            try
+            {
+                return new UTF8Encoding(false, true).GetString(bytes);
+            }
+            catch (ArgumentException)
+            {
+                return utf8String;
+            }
+        }
+
         public string UnicodeString
         {
             set
