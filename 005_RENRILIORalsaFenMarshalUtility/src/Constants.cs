@@ -17,6 +17,17 @@ namespace RENRILIO.RalsaFen.MarshalUtility
             selectable_by_inheritance_marked = 4,
             unselectable = 5,
             nomarking = 6,
+
+            // Names the plug-in API uses for the same states.
+            unmark = unmarked, Unmarked = unmarked,
+            mark = marked, Marked = marked, fullyMarked = marked, mark_positive = marked,
+            partially_marked = partialMarked, partial_mark = partialMarked,
+            partiallySelected = partialMarked, TransitionToMarked = partialMarked,
+            inherited_unmark = selectable_by_inheritance, unmarked_by_inheritance = selectable_by_inheritance,
+            inherited_mark = selectable_by_inheritance_marked, marked_by_inheritance = selectable_by_inheritance_marked,
+            mark_loaded_positive = selectable_by_inheritance_marked,
+            unselectableAndMarked = unselectable, UnmarkableForceUnmarked = unselectable,
+            not_applicable = nomarking,
         };
 
         /// <summary>

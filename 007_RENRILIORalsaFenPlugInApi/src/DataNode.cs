@@ -4,9 +4,8 @@ using System.Text;
 using System.Threading;
 using System.Diagnostics;
 using RENRILIO.RalsaFen.PlugInUtility;
-using RENRILIO.RalsaFen.PlugInUtility.Agent;
 using RENRILIO.RalsaFen.MarshalUtility;
-using RENRILIO.RalsaFen.MarshalUtility.Constants;
+using static RENRILIO.RalsaFen.MarshalUtility.Constants;
 using Microsoft.Win32;
 
 namespace RENRILIO.RalsaFen.PlugInApi

@@ -1,8 +1,7 @@
 using System;
 using System.Text;
 using RENRILIO.RalsaFen.PlugInUtility;
-using RENRILIO.RalsaFen.PlugInUtility.Agent;
-using RENRILIO.RalsaFen.MarshalUtility.Constants;
+using static RENRILIO.RalsaFen.MarshalUtility.Constants;
 using System.Windows.Forms;
 using RENRILIO.RalsaFen.PlugInApi;
 

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using RENRILIO.RalsaFen.PlugInUtility;
 using RENRILIO.RalsaFen.MarshalUtility;
-using RENRILIO.RalsaFen.PlugInUtility.Constants;
-using nsWorkerConstants;
 
 namespace RENRILIO.RalsaFen.PlugInApi
 {

@@ -1,4 +1,4 @@
-using RENRILIO.RalsaFen.MarshalUtility.Constants;
+using static RENRILIO.RalsaFen.MarshalUtility.Constants;
 
 namespace RENRILIO.RalsaFen.PlugInApi
 {

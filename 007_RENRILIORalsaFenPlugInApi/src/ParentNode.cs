@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using RENRILIO.RalsaFen.MarshalUtility;
 using RENRILIO.RalsaFen.PlugInApi;
-using RENRILIO.RalsaFen.MarshalUtility.Constants;
+using static RENRILIO.RalsaFen.MarshalUtility.Constants;
 
 namespace RENRILIO.RalsaFen.PlugInApi
 {

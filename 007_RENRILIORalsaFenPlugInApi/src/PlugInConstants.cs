@@ -77,7 +77,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
             regular,
             markableByInheritance,
             unmarkable,
-            nomarking /* this type is used for virtual instances, which do not allow marking */
+            nomarking, /* this type is used for virtual instances, which do not allow marking */
+            forcemarking
         }
 
         public enum ConfigurationCategory

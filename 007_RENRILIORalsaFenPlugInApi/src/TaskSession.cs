@@ -499,7 +499,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
             IntPtr canonicalName = IntPtr.Zero;
             string result        = string.Empty;
 
-            IntPtr error = MarshaledFunctions.getcanonical_client_name(RalsaFenServer, clientname, ref canonicalName);
+            IntPtr error = MarshaledFunctions.getcanonical_client_name(RalsaFenServer, clientname, out canonicalName);
 
             // If the lookup fails, the name is returned as given. On success, the unmanaged buffer
             // is freed here after it is copied.
@@ -638,12 +638,11 @@ namespace RENRILIO.RalsaFen.PlugInApi
         {
             BackGroundThread bgThread = BgThread;
 
-            // Returns at once if the worker is alive but not yet parked in a wait; unlike
-            // RunBackgroundJobWaitForReturn this variant does not wait for the worker to become
-            // idle, so the job is dropped when the worker is busy.
+            // Waits while the worker is alive but not yet parked in a wait, so a busy worker
+            // finishes its job before this one is handed over.
             while (backThread.isAlive &&
                     ((bgThread.threadState & System.Threading.ThreadState.WaitSleepJoin) == 0))
-                return;
+                Thread.Sleep(5);
 
             if (!backThread.isAlive)
                 return;
@@ -777,12 +776,12 @@ namespace RENRILIO.RalsaFen.PlugInApi
                     if (children != null)
                     {
                         foreach (DataNode item in children)
-                            Find(item, lastResult, nodeNameValue.ToString());
+                            Find(item, ref lastResult, nodeNameValue.ToString());
                     }
                 }
                 else
                 {
-                    Find(startNode, lastResult, nodeNameValue.ToString());
+                    Find(startNode, ref lastResult, nodeNameValue.ToString());
                 }
 
                 CheckSearchMaxResult();
@@ -880,14 +879,14 @@ namespace RENRILIO.RalsaFen.PlugInApi
                         {
                             foreach (DataNode item in children)
                             {
-                                DumpIndexToFile(item, lastResult,nodeNameValue.ToString(),
+                                DumpIndexToFile(item, ref lastResult,nodeNameValue.ToString(),
                                     fileStream, 0);
                             }
                         }
                     }
                     else
                     {
-                        DumpIndexToFile(startNode, lastResult,nodeNameValue.ToString(),
+                        DumpIndexToFile(startNode, ref lastResult,nodeNameValue.ToString(),
                             fileStream, 0);
                     }
                 }
@@ -913,7 +912,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
         }
         
         // By default, this function searches on IndexBrowserSession
-        protected void Find(DataNode startNode, DataNode lastResult, String searchCriteria)
+        protected void Find(DataNode startNode, ref DataNode lastResult, String searchCriteria)
         {
             bool stillLooking = false;    // error condition encountered
 
@@ -1045,9 +1044,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
                     foreach (DataNode item in children)
                     {
                         textOutCallbackSearchPane(item.DisplayName);
-                        // lastResult is passed by value, so a match found deeper in the tree never
-                        // reaches the caller. The caller's lastResult stays as it was.
-                        Find(item, lastResult, searchCriteria);
+                        Find(item, ref lastResult, searchCriteria);
                     }
                 }
             }
@@ -1168,7 +1165,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
         // for -f dump file, it's very similar to the previous one
         // by default, this function searches on IndexBrowserSession
         protected virtual void DumpIndexToFile(DataNode startNode,
-                                               DataNode lastResult,
+                                               ref DataNode lastResult,
                                                String   searchCriteria,
                                                StreamWriter fileStream,
                                                int      indent)
@@ -1201,7 +1198,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                 foreach (DataNode item in children)
                 {
-                    DumpIndexToFile(item, lastResult, searchCriteria, fileStream, indent);
+                    DumpIndexToFile(item, ref lastResult, searchCriteria, fileStream, indent);
                 }
             }
             else

@@ -1,7 +1,7 @@
 using RENRILIO.RalsaFen.PlugInUtility;
 using RENRILIO.RalsaFen.MarshalUtility;
 using System;
-using RENRILIO.RalsaFen.MarshalUtility.Constants;
+using static RENRILIO.RalsaFen.MarshalUtility.Constants;
 
 
 namespace RENRILIO.RalsaFen.PlugInApi
