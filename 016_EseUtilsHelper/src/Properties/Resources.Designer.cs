@@ -92,7 +92,7 @@ namespace EseUtilsHelper.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Software\Microsoft\ExchangeServer\v14\Setup.
+        ///   Looks up a localized string similar to HKEY_LOCAL_MACHINE\Software\Microsoft\ExchangeServer\v14\Setup.
         /// </summary>
         public static string Exchange_REGISTRY_KEY_2010 {
             get {
@@ -101,7 +101,7 @@ namespace EseUtilsHelper.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Software\Microsoft\ExchangeServer\v15\Setup.
+        ///   Looks up a localized string similar to HKEY_LOCAL_MACHINE\Software\Microsoft\ExchangeServer\v15\Setup.
         /// </summary>
         public static string Exchange_REGISTRY_KEY_201X {
             get {
@@ -146,7 +146,7 @@ namespace EseUtilsHelper.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to &quot;Log Required&quot;.
+        ///   Looks up a localized string similar to Log Required.
         /// </summary>
         public static string LogRequired {
             get {
