@@ -30,8 +30,8 @@ namespace BreadCrumbGenerator
             string curExeDirectory = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             // Drops the last folder, so the marker is sought beside the exe's parent folder. For
             // example, C:\A\B\tool.exe is checked against C:\A\tmp\<marker>.
-            curExeDirectory = curExeDirectory.Substring(0, curExeDirectory.LastIndexOf("\\"));
-            string value = curExeDirectory + @"\tmp\7FFEFD30_C062_4803_BFE7_8A52A9BC4442";
+            curExeDirectory = curExeDirectory.Substring(0, curExeDirectory.LastIndexOf(Path.DirectorySeparatorChar));
+            string value = Path.Combine(curExeDirectory, "tmp", "7FFEFD30_C062_4803_BFE7_8A52A9BC4442");
             // Only the marker file's presence matters; its contents are never read.
             if (File.Exists(value))
             {
