@@ -137,7 +137,7 @@ namespace RENRILIO.RalsaFen.VFSMountServicePlugIn
                 {
                     Marshal.ReleaseComObject(vfsComObj);
                 }
-                catch (COMException comEx)
+                catch (Exception comEx)
                 {
                     LogUtil.Error("Release COM Object Failed:" + comEx.Message);
                     bStatus = false;
@@ -257,7 +257,7 @@ namespace RENRILIO.RalsaFen.VFSMountServicePlugIn
                     object o_ssids = ssids;
                     object o_passphrases = passphrases;
                     object o_options = options;
-                    LogUtil.Debug("VFS server_connect with params - server=" + server + ", client=" + client + ", ssids=" + string.Join(",", ssids) + "options=" + string.Join(",", options));
+                    LogUtil.Debug("VFS server_connect with params - server=" + server + ", client=" + client + ", ssids=" + string.Join(",", ssids) + "options=" + string.Join(",", options ?? new string[0]));
                     // Order matters: connect to the server, then create storage, then mount. Each
                     // step depends on the one before it, and any failure aborts the rest.
                     vfsComObj.server_connect(server, client, ref o_ssids, ref o_passphrases, ref o_options);

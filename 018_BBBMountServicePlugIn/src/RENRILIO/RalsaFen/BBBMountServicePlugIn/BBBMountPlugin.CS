@@ -73,6 +73,7 @@ namespace RENRILIO.RalsaFen.BBBMountServicePlugIn
                             {
                                 LogUtil.Debug("BBBMountPlugin.MountPath - bbbglr_mount (error, mount failed)");
 
+                                LastError = Marshal.PtrToStringUni(msgPtr);
                                 NativeBBBMethod.FreeMsgPointer(msgPtr); // release temporary memory used for message
                                 var msgX = "BBBMountPlugin: Failed to mount BBB volume for client=" +
                                            info.Client +
@@ -103,7 +104,7 @@ namespace RENRILIO.RalsaFen.BBBMountServicePlugIn
                         }
                         else
                         {
-                            LastError = "No Mount points added";
+                            LastError = "No Mount points added: " + LastError;
                             LogUtil.Debug("BBBMountPlugin.MountPath - No Mount points added");
                         }
                     }
