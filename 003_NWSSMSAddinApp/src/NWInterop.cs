@@ -5,13 +5,12 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 using RENRILIO.RalsaFen.MarshalUtility;
-using RENRILIO.RalsaFen.MarshalUtility.DataTypes;
-using RENRILIO.RalsaFen.MarshalUtility.Constants;
-using NWSSMSAddinApp.Common.Implementations;
+using RENRILIO.RalsaFen.MarshalUtility.HelperClasses;
+using static RENRILIO.RalsaFen.MarshalUtility.DataTypes;
+using static RENRILIO.RalsaFen.MarshalUtility.Constants;
 using System.Runtime.Remoting.Messaging;
 using NWSSMSAddinApp.Common.BusinessLogic;
 using System.Security;
-using NWSSMSAddinApp.Plugins;
 
 namespace NWSSMSAddinApp
 {
@@ -783,7 +782,7 @@ namespace NWSSMSAddinApp
             clientPtr = IntPtr.Zero;
             vallistHead = IntPtr.Zero;
 
-            clientPtr = MarshaledFunctions.idxbrowse_get_client_list (serverName, out vallistHead);
+            clientPtr = MarshaledFunctions.idxbrowse_get_client_list (serverName, ref vallistHead);
             if (IntPtr.Zero == clientPtr) {
                 nextVal = vallistHead;
                 while (IntPtr.Zero != nextVal) {

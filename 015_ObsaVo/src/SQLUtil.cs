@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using Microsoft.Win32;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
+using System.Net;
 
-namespace ObsaVo
+namespace SQLUtilNS
 {
     public class SQLUtil
     {
@@ -491,5 +493,134 @@ namespace ObsaVo
             return serverName;
         }
         #endregion SQL Queries
+
+        #region Instance Names
+
+        /// <summary>
+        /// The local host's fully qualified name, the way clients are named in the backup index.
+        /// </summary>
+        public static string DisplayLocalHostName()
+        {
+            return Dns.GetHostEntry(Dns.GetHostName()).HostName;
+        }
+
+        /// <summary>
+        /// The name to connect to an instance by: the server alone for the default instance
+        /// ("HOST\MSSQLSERVER" gives "HOST"), the whole path for a named one.
+        /// </summary>
+        public static string GetLogonNameFromPath(string instancePath)
+        {
+            return IsSQLDefaultInstance(instancePath) && instancePath.Contains(@"\") ? GetServerNameFromPath(instancePath) : instancePath;
+        }
+
+        /// <summary>
+        /// The logon names of the instances registered on this machine.
+        /// </summary>
+        public static List<string> GetRunningInstanceLogonNames()
+        {
+            return GetAllSQLInstances().Select(GetLogonNameFromPath).Distinct().ToList();
+        }
+
+        /// <summary>
+        /// Doubles single quotes so the text can stand inside a T-SQL string literal.
+        /// </summary>
+        public static string QuoteDatabaseIdentifier(string identifier)
+        {
+            return identifier.Replace("'", "''");
+        }
+
+        #endregion Instance Names
+
+        #region Restore Queries
+
+        public static HashSet<string> FindExistingDatabaseNames(string instanceName)
+        {
+            return new HashSet<string>(GetSQLDatabases(instanceName), StringComparer.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Each database of the instance with the physical files it is made of.
+        /// </summary>
+        public static Dictionary<string, List<string>> GetSQLDatabasesAndFiles(string instanceName)
+        {
+            var result = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+            Query(instanceName, "", "", "SELECT DB_NAME(database_id), physical_name FROM sys.master_files", null, reader =>
+            {
+                List<string> files;
+                if (!result.TryGetValue(reader.GetString(0), out files))
+                    result.Add(reader.GetString(0), files = new List<string>());
+                files.Add(reader.GetString(1));
+            });
+            return result;
+        }
+
+        /// <summary>
+        /// The instance's default data and log folders; with no user name Windows authentication is used.
+        /// </summary>
+        public static SQLDefaultPath GetSQLDefaultPaths(string instanceName, string user, string password)
+        {
+            var paths = new SQLDefaultPath();
+            Query(instanceName, user, password, "SELECT CONVERT(nvarchar(4000), SERVERPROPERTY('InstanceDefaultDataPath')), CONVERT(nvarchar(4000), SERVERPROPERTY('InstanceDefaultLogPath'))", null, reader =>
+            {
+                paths.data = reader.GetString(0);
+                paths.log = reader.GetString(1);
+            });
+            return paths;
+        }
+
+        public static bool IsDbInAAG(string instanceName, string dbName)
+        {
+            int count = 0;
+            Query(instanceName, "", "", "SELECT COUNT(*) FROM sys.databases WHERE name = @db AND replica_id IS NOT NULL", new SqlParameter("@db", dbName), reader => count = reader.GetInt32(0));
+            return count > 0;
+        }
+
+        /// <summary>
+        /// True when the availability group replica chosen for the restore seeds its databases
+        /// automatically; without a chosen replica there is no group to ask about.
+        /// </summary>
+        public static bool IsAAGWithAutoSeeding(string instanceName, string selectedReplica)
+        {
+            if (string.IsNullOrEmpty(selectedReplica))
+                return false;
+            int count = 0;
+            Query(instanceName, "", "", "SELECT COUNT(*) FROM sys.availability_replicas WHERE replica_server_name = @replica AND seeding_mode_desc = 'AUTOMATIC'", new SqlParameter("@replica", selectedReplica), reader => count = reader.GetInt32(0));
+            return count > 0;
+        }
+
+        /// <summary>
+        /// True when the database has no full backup taken after its last restore, so a log backup cannot follow.
+        /// </summary>
+        public static bool QuerySQLForRestoreAfterFullBackup(string instanceName, string dbName, string user, string password)
+        {
+            int missing = 0;
+            Query(instanceName, user, password,
+                "SELECT CASE WHEN EXISTS (SELECT 1 FROM msdb.dbo.restorehistory r WHERE r.destination_database_name = @db AND r.restore_date > ISNULL((SELECT MAX(b.backup_finish_date) FROM msdb.dbo.backupset b WHERE b.database_name = @db AND b.type = 'D'), '19000101')) THEN 1 ELSE 0 END",
+                new SqlParameter("@db", dbName), reader => missing = reader.GetInt32(0));
+            return missing == 1;
+        }
+
+        private static void Query(string instanceName, string user, string password, string sql, SqlParameter parameter, Action<SqlDataReader> onRow)
+        {
+            using (SqlConnection conn = new SqlConnection())
+            {
+                conn.ConnectionString = string.IsNullOrEmpty(user)
+                    ? String.Format("Server={0};Integrated Security=SSPI", instanceName)
+                    : new SqlConnectionStringBuilder { DataSource = instanceName, UserID = user, Password = password }.ConnectionString;
+                conn.Open();
+                using (SqlCommand cmd = new SqlCommand(sql, conn))
+                {
+                    if (parameter != null)
+                        cmd.Parameters.Add(parameter);
+                    using (SqlDataReader reader = cmd.ExecuteReader())
+                    {
+                        while (reader.Read())
+                            onRow(reader);
+                    }
+                }
+            }
+        }
+
+        #endregion Restore Queries
     }
 }

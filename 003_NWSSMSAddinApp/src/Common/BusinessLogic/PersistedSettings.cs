@@ -194,7 +194,7 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
                 if (!string.IsNullOrEmpty(appliance.USER_NAME) && !string.IsNullOrEmpty(password))
                 {
                     appliance.TENANT = "UnspecifiedTenant";
-                    if (!NWInterop.ddbm_store_ecdmappliance_user(LockboxDir, appliance.IP, appliance.PORT, appliance.USER_NAME, appliance.TENANT, password))
+                    if (!NWInterop.ddbm_store_ecdmappliance_user(LockboxDir, appliance.IP, appliance.PORT, appliance.USER_NAME, password, appliance.TENANT))
                     {
                         return false;
                     }
@@ -202,7 +202,7 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
             }
             else
             {
-                if (!NWInterop.ddbm_store_ecdmappliance_user(LockboxDir, appliance.IP, appliance.PORT, appliance.USER_NAME, appliance.TENANT, password))
+                if (!NWInterop.ddbm_store_ecdmappliance_user(LockboxDir, appliance.IP, appliance.PORT, appliance.USER_NAME, password, appliance.TENANT))
                 {
                     return false;
                 }

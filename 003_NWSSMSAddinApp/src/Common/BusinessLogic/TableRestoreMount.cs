@@ -10,11 +10,11 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
     internal class TableRestoreMount
     {
         private static string sMountType = Properties.Resources.Mount_Type;
-        private MountClientCacheHelper m_mountHelper = null;
+        private MountClientHelper m_mountHelper = null;
 
         public TableRestoreMount()
         {
-            m_mountHelper = new MountClientCacheHelper(sMountType);
+            m_mountHelper = new MountClientHelper(sMountType);
         }
 
         /// <summary>

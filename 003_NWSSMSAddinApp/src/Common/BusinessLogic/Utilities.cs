@@ -34,7 +34,7 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
         /// Makes dest match src in content and order while keeping existing instances, so bound
         /// views update items in place rather than being rebuilt.
         /// </summary>
-        internal static void MergeList<T>(IList<T> dest, IList<T> src) where T : BaseObjectModel
+        internal static void MergeList<T>(this IList<T> dest, IList<T> src) where T : BaseObjectModel
         {
             // Items missing from src are removed first, so the indexes used below can never be
             // past the end of dest.
@@ -55,7 +55,7 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
         /// Merges a page of results into dest, replacing only dest items whose order falls between
         /// the min and max of src.
         /// </summary>
-        internal static void MergeRange<T>(IList<T> dest, List<T> src) where T : BaseObjectModel, IComparable<T>
+        internal static void MergeRange<T>(this IList<T> dest, List<T> src) where T : BaseObjectModel, IComparable<T>
         {
             if (src.Count() == 0)
             {

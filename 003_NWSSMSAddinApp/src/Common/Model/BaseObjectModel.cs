@@ -171,5 +171,9 @@ namespace NWSSMSAddinApp.Common.Model
         public CloneableAttribute()
         {
         }
+
+        public CloneableAttribute(bool cloneable)
+        {
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 
 using Res = NWSSMSAddinApp.Properties.Resources;
 using NWSSMSAddinApp.Common.BusinessLogic;
-using MarshalUtility;
 
 namespace NWSSMSAddinApp.Common.Model
 {

@@ -6,6 +6,7 @@ namespace NWSSMSAddinApp.ProtectPoint.BusinessLogic
     using System.Linq;
     using System.Management;
     using SQLUtilNS;
+    using Common.Model;
 
     /// <summary>
     /// Determines which restore targets are available for a specific database.

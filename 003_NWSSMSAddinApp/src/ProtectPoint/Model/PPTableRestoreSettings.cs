@@ -5,10 +5,7 @@ using System.Xml.Serialization;
 using NWSSMSAddinApp.Common;
 using NWSSMSAddinApp.Common.Model;
 
-using ManUtilityLib;
-using PluginUtilityLib;
 using SQLUtilNS;
-using ResourcesNS;
 
 namespace NWSSMSAddinApp.ProtectPoint.Model
 {

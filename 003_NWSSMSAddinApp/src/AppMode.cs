@@ -1,0 +1,9 @@
+namespace NWSSMSAddinApp
+{
+    public enum AppMode
+    {
+        DD,
+        ProtectPoint,
+        VM
+    }
+}

@@ -1,0 +1,10 @@
+namespace NWSSMSAddinApp.Common.Model
+{
+    public enum BackupLevel
+    {
+        Unknown,
+        Full,
+        Differential,
+        Logs
+    }
+}

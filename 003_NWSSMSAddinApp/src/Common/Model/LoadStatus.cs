@@ -1,0 +1,10 @@
+namespace NWSSMSAddinApp.Common.Model
+{
+    public enum LoadStatus
+    {
+        New,
+        Cached,
+        Loading,
+        Loaded
+    }
+}

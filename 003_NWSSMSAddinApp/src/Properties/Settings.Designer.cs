@@ -1,0 +1,18 @@
+namespace NWSSMSAddinApp.Properties {
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("PersistedSettings.xml")]
+        public string PersistedSettingsFileName {
+            get {
+                return ((string)(this["PersistedSettingsFileName"]));
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NWSSMSAddinApp.ProtectPoint
+{
+    public enum PPRestoreType
+    {
+        Regular,
+        Mount,
+        LiveMount
+    }
+}
