@@ -93,9 +93,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
                     rootNode = GetRootNode();
                     if (rootNode != null)
                     {
-                        // Subscribes only on first creation. ResetRoot unsubscribes before it
-                        // rebuilds the exclusion tree, and the next Root call does not subscribe
-                        // again because rootNode stays non-null.
+                        // Subscribes only on first creation; ResetRoot keeps the same root and
+                        // its subscription.
                         rootNode.NodeChange += UpdateSelectionTree;
                         InitilizeExclusionTree();
                     }
@@ -1713,7 +1712,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
             if (currentClient != potentialName) 
             {  
-                clientName = CanonicalClientName(client);
+                clientName = CanonicalClientName(potentialName);
                 changed = true;
             }
             // isLocalHost is recomputed even when the name did not change.
@@ -1771,8 +1770,6 @@ namespace RENRILIO.RalsaFen.PlugInApi
             else
             {
               Root.Reset();
-
-              rootNode.NodeChange -= UpdateSelectionTree;
 
               InitilizeExclusionTree();
             }
