@@ -1,4 +1,3 @@
-using MountServiceClient35.MountService;
 using System;
 
 namespace BelneTro

@@ -336,6 +336,9 @@ namespace BelneTro
 				jobStatusPipe.BeginRead(readBuffer, 0, readBuffer.Length, new AsyncCallback(BeginReadAsyncCallback), null);
 			}
 			catch ( ObjectDisposedException ) {}
+			// On Linux, closing a pipe no agent connected to ends the wait with an IOException or a
+			// SocketException instead.
+			catch ( SystemException ) {}
 		}
 
 		/// <summary>

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 
 using System.Data.SQLite;
-using BelneTro.DataManager;
 
 
 using BelneTro.BackupData;

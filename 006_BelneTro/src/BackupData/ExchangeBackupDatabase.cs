@@ -6,7 +6,6 @@ using Microsoft.Win32;
 using System.IO;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
-using RENRILIOExchangeBackup.CloneClientWrapper;
 using BelneTro.Properties;
 using System.Management.Automation.Remoting;
 

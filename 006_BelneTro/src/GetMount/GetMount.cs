@@ -6,8 +6,6 @@ using BelneTro.BackupData;
 using BelneTro.MountData;
 using BelneTro.Properties;
 using System.Runtime.Serialization;
-using BelneTro.Helper;
-using MountServiceClient35.clients;
 
 namespace BelneTro.GetMount
 {
@@ -82,7 +80,7 @@ namespace BelneTro.GetMount
             {
                 string message = string.Format("Push upgrade enabled maintenance mode. Hence not proceeding with Mount-ExchangeBackup.");
                 // ThrowTerminatingError ends the whole pipeline, not just this record.
-                this.ThrowTerminatingError(new ErrorRecord(this.GetTerminatingException(message), this.errorCategoryPrefix, ErrorCategory.ResourceUnavailable, this));
+                this.ThrowTerminatingError(new ErrorRecord(this.GetTerminatingException(message), errorCategoryPrefix, ErrorCategory.ResourceUnavailable, this));
             }
         }
 

@@ -5,7 +5,6 @@ using System.Xml.XPath;
 using System.Xml.Serialization;
 using BelneTro.BackupData;
 using BelneTro.ImportData;
-using Dpa.Security.Cryptography;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Data.SQLite;

@@ -4,7 +4,6 @@ using System.Management.Automation;
 using System.Xml.XPath;
 using System.Xml.Serialization;
 using BelneTro.BackupData;
-using Dpa.Security.Cryptography;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Data.SQLite;

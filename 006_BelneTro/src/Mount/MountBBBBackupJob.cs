@@ -113,7 +113,7 @@ namespace BelneTro.Mount
 					cmdlet.WriteDebug(String.Format("Performing Mount."));
 					// The timeout is in milliseconds, and mountPaths is filled to match the order
 					// of the backup info list.
-					requestStatus = helper.MountPaths(info, DefaultTimeoutMs, true, out mountPaths);
+					requestStatus = helper.MountPaths(info, DefaultTimeoutMs, true, ref mountPaths);
 					cmdlet.WriteDebug(String.Format("Done with Mount. Status = {0}", requestStatus));
 
 					if (requestStatus) // on success share information back to user

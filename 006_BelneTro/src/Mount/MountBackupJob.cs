@@ -6,11 +6,6 @@ using System.Collections.Generic;
 using System.Management.Automation;
 using MountService.Common;
 
-using Dpa.Security.Cryptography;
-using Dpa.Security.CashDataProtect;
-using Dpa.Management.ServiceProxy;
-using Dpa.DataAccess.Extensions;
-using Dpa.Metering;
 
 using BelneTro.BackupData;
 using BelneTro.MountData;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
-using scoMountClient;
-using scoMountClient.Interfaces;
 using MountService.Common;
 using System.Security;
 using System.Runtime.Serialization;

@@ -1,0 +1,18 @@
+// Stands in for Microsoft.Win32.Registry on .NET 10 under Linux, where the framework's registry
+// is Windows-only: the hives are the folders of Mono's registry, so keys seeded under Mono (or
+// with RegistryKey.SetValue here) read the same from both runtimes. Machine hive:
+// $MONO_REGISTRY_PATH, else /etc/mono/registry; user hive: ~/.mono/registry.
+using System;
+using System.IO;
+
+namespace Microsoft.Win32
+{
+    public static class Registry
+    {
+        public static readonly RegistryKey LocalMachine = new RegistryKey(Path.Combine(
+            Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") ?? "/etc/mono/registry", "LocalMachine"));
+
+        public static readonly RegistryKey CurrentUser = new RegistryKey(Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono", "registry", "CurrentUser"));
+    }
+}
