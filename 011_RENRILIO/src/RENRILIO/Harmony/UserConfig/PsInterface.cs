@@ -8,6 +8,7 @@ using System.Text;
 using UserConfigDll;
 using System.Collections;
 using System.Net.NetworkInformation;
+using BreadCrumbGenerator;
 
 
 namespace RENRILIO.Harmony.UserConfig

@@ -4,6 +4,7 @@ using System.Security;
 using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using RENRILIO.RalsaFen.PlugInUtility;
+using BreadCrumbGenerator;
 
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
@@ -38,6 +39,20 @@ namespace RENRILIO.Harmony.UserConfig
       /// The installed Exchange version.
       /// </summary>
       private Constants.ExchangeVersion m_exchangeVersion = Constants.ExchangeVersion.verNone;
+
+      /// <summary>
+      /// The Exchange versions, numbered like Constants.ExchangeVersion.
+      /// </summary>
+      public enum ExchangeVersions
+      {
+         none,
+         ex2007,
+         ex2010,
+         ex2013,
+         ex2016,
+         ex2019,
+         e15Plus
+      }
 
       /// <summary>
       /// The PowerShell interface.
@@ -529,9 +544,9 @@ namespace RENRILIO.Harmony.UserConfig
 
          try
          {
-            // This opens HKLM on the named server, so the remote registry must be reachable and
-            // the caller needs rights on that machine.
-            rk_ForRemote = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, serverName);
+            // This opens HKLM on the named server (this machine's own directly), so for another
+            // server the remote registry must be reachable and the caller needs rights on it.
+            rk_ForRemote = string.Equals(serverName, Environment.MachineName, StringComparison.OrdinalIgnoreCase) ? RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default) : RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, serverName);
             RegistryKey regKey;
             // The product flag chooses which agent's key is read. Until FindProductInstalled has
             // run, the value is not "App Agent", so the NMM path is used.
@@ -913,7 +928,7 @@ namespace RENRILIO.Harmony.UserConfig
 
          try
          {
-            rk_ForRemote = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, serverName);
+            rk_ForRemote = string.Equals(serverName, Environment.MachineName, StringComparison.OrdinalIgnoreCase) ? RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default) : RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, serverName);
             RegistryKey regKey;
 
             // Both methods must make the same product choice, or the values are saved under one
