@@ -6,7 +6,9 @@
 //     catalog does not hold is an error.
 //   discover_breadcrumbs: writes the client, host and device of every save set, once each, to
 //     breadcrumb_discovery.txt beside the catalog, then sets the discovery status DWORD under
-//     HKLM\SYSTEM\CurrentControlSet\services\AgentBackupDiscovery to 2 (complete).
+//     HKLM\SYSTEM\CurrentControlSet\services\AgentBackupDiscovery to 2 (complete). It takes
+//     5 seconds, as Mono keeps a registry change in memory for 3 seconds before writing it out,
+//     so the caller's "in progress" mark reaches the disk first and does not overwrite this one.
 //   list_discovered: prints that file.
 using Microsoft.Win32;
 using System;
@@ -44,6 +46,7 @@ static partial class Tools
                 File.WriteAllLines(discovered, Catalog.Load()
                     .Select(r => string.Join("\t", new[] { "client", "host", "device" }.Select(k => r.ContainsKey(k) ? r[k] : "")))
                     .Distinct());
+                System.Threading.Thread.Sleep(5000);
                 Registry.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\AgentBackupDiscovery", "BREADCRUMB_DISCOVERY_STATUS", 2, RegistryValueKind.DWord);
                 return 0;
             case "list_discovered":
