@@ -211,7 +211,8 @@ namespace RENRILIO.RalsaFen.PlugInUtility
                     if (tree2.isEndNode)
                     {
                         // tree 2 overrides tree 1
-                        tree1.Remove(tree1);
+                        tree1.RemoveChildren();
+                        tree1.TypeOfNode = NodeType.Exclusive;
                         return;
                     }
                     // 230

@@ -10,7 +10,7 @@ namespace PlugInExample
     /// The recovery program's part toward a plug-in, on the console: message boxes and errors are
     /// printed, machine names come from the resolver.
     /// </summary>
-    class ConsoleHost : IPlugInApplication
+    public class ConsoleHost : IPlugInApplication
     {
         public TaskSession Current;
 

@@ -8,7 +8,7 @@ namespace PlugInExample
     /// <summary>
     /// A recover session over one folder of this machine: its tree is the folder's contents.
     /// </summary>
-    class FolderSession : TaskSession
+    public class FolderSession : TaskSession
     {
         public readonly string Folder;
 
