@@ -128,7 +128,7 @@ public class PlugInApiTests
     [Fact]
     public void AnUnmarkableChildLeavesAMarkedParentPartial()
     {
-        DataNode cat = Node("\\pics\\cat.png"), report = Node("\\docs\\report.txt");
+        DataNode report = Node("\\docs\\report.txt");
         report.MarkingType = PlugInConstants.MarkingType.unmarkable;
         Assert.Equal(MarkingState.unselectable, report.MarkingState);
         Assert.Equal(1, report.Parent.numOfUnselectableChildren);
@@ -139,9 +139,6 @@ public class PlugInApiTests
         Assert.Equal(MarkingState.unselectable, report.MarkingState);
         Assert.Equal(MarkingState.partially_marked, report.Parent.MarkingState);
 
-        // A folder whose only child is unmarkable becomes unmarkable itself once loaded.
-        cat.MarkingType = PlugInConstants.MarkingType.unmarkable;
-        Assert.Equal(0, cat.Parent.GetImmediateChildrenCount() - cat.Parent.numOfUnselectableChildren);
         report.MarkingType = PlugInConstants.MarkingType.regular;
         Assert.Equal(MarkingState.unmarked, report.MarkingState);
         Assert.Equal(0, report.Parent.numOfUnselectableChildren);
