@@ -100,7 +100,7 @@ namespace ComStandIn
         object[] Wait()
         {
             object[] rep = replies.Take();
-            if (rep.Length == 1) throw new COMException((string)rep[0], rep[0] is string && closed ? Com.RPC_E_DISCONNECTED : unchecked((int)0x80004005));
+            if (rep[0] is COMException) throw (COMException)rep[0];
             return rep;
         }
 
@@ -112,7 +112,7 @@ namespace ComStandIn
                 while (true)
                 {
                     char kind = r.ReadChar();
-                    if (kind == Wire.Error) replies.Add(new object[] { r.ReadString() });
+                    if (kind == Wire.Error) replies.Add(new object[] { new COMException(r.ReadString()) });
                     else if (kind == Wire.Reply) replies.Add(new object[] { Wire.Get(r) }.Concat(Wire.GetAll(r)).ToArray());
                     else
                     {
@@ -127,7 +127,7 @@ namespace ComStandIn
             catch (Exception)
             {
                 closed = true;
-                replies.Add(new object[] { "The object invoked has disconnected from its clients." });
+                replies.Add(new object[] { new COMException("The object invoked has disconnected from its clients.", Com.RPC_E_DISCONNECTED) });
             }
         }
     }

@@ -21,6 +21,7 @@ namespace MountService
                 (riid == COMHelper.Server.Helper.IID_IUnknown))
             {
                 Mount mountToRet = new Mount();
+                MountEventNotifier.Register(mountToRet);
                 ppvObject = Marshal.GetComInterfaceForObject(mountToRet, typeof(IMount));
 
                 Logger.LogUtil.Debug("Mount Object and Interface created.");

@@ -105,7 +105,7 @@ namespace MountCl
                     if (bRetValue)
                     {
                         // "hh ... tt" is 12-hour time, so 14:05:00 prints as 02:05:00 PM.
-                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " Mount Succeeded for" + ParseCmdLine.name);
+                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " Mount Succeeded for " + ParseCmdLine.name);
                         Console.WriteLine("Mounted Paths are: ");
                         foreach(string path in ParseCmdLine.pathsArr)
                         {
@@ -119,7 +119,7 @@ namespace MountCl
                             Console.WriteLine("Error: " + m_mountHelper.GetLastErrorMessage());
                         }
 
-                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " Mount Failed for" + ParseCmdLine.name);
+                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " Mount Failed for " + ParseCmdLine.name);
                     }
                 }
             }
@@ -153,11 +153,11 @@ namespace MountCl
 
                     if (bRetValue)
                     {
-                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " DisMount Succeeded for" + ParseCmdLine.name);
+                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " DisMount Succeeded for " + ParseCmdLine.name);
                     }
                     else
                     {
-                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " DisMount Failed for" + ParseCmdLine.name);
+                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " DisMount Failed for " + ParseCmdLine.name);
                         if (!string.IsNullOrEmpty(m_mountHelper.GetLastErrorMessage()))
                         {
                             Console.WriteLine("Error: " + m_mountHelper.GetLastErrorMessage());
@@ -193,11 +193,11 @@ namespace MountCl
 
                     if (bRetValue)
                     {
-                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " DisMountAll Succeeded for" + ParseCmdLine.name);
+                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " DisMountAll Succeeded for " + ParseCmdLine.name);
                     }
                     else
                     {
-                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " DisMountAll Failed for" + ParseCmdLine.name);
+                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " DisMountAll Failed for " + ParseCmdLine.name);
                         if (!string.IsNullOrEmpty(m_mountHelper.GetLastErrorMessage()))
                         {
                             Console.WriteLine("Error: " + m_mountHelper.GetLastErrorMessage());
@@ -233,11 +233,11 @@ namespace MountCl
 
                     if (bRetValue)
                     {
-                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " IsMount Succeeded for" + ParseCmdLine.name);
+                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " IsMount Succeeded for " + ParseCmdLine.name);
                     }
                     else
                     {
-                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " IsMount Failed for" + ParseCmdLine.name);
+                        Console.WriteLine("Status: " + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss tt") + " IsMount Failed for " + ParseCmdLine.name);
                     }
                 }
             }
@@ -317,7 +317,7 @@ namespace MountCl
 
                     if (bRetValue)
                     {
-                        Console.WriteLine("Expire Time is :" + expireTime.ToString("yyyy/MM/dd hh:mm:ss tt"));
+                        Console.WriteLine("Expire Time is :" + expireTime.ToLocalTime().ToString("yyyy/MM/dd hh:mm:ss tt"));
                     }
                     else
                     {
@@ -372,7 +372,7 @@ namespace MountCl
 
                         // Unregistered only after the wait, so events fired during the sleep are
                         // still delivered.
-                        m_mountHelper.UnRegisterEvents();
+                        bRetValue = m_mountHelper.UnRegisterEvents();
                     }
                 }
             }
@@ -489,7 +489,7 @@ namespace MountCl
                 {
                     sb.AppendLine("Mount Point Name:" + info.Name);
                     sb.AppendLine("Client: " + info.Client + " " + "Server:" + info.Server);
-                    sb.AppendLine("Options: " + info.Options);
+                    sb.AppendLine("Options: " + String.Join(",", info.Options ?? new string[0]));
                     sb.AppendLine("Backups");
 
                     // Backup numbering restarts at 1 for each mount point.
