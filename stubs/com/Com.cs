@@ -80,8 +80,10 @@ namespace ComStandIn
                 return k == null ? null : k.GetValue(null) as string;
             }
 #else
-            // Mono's registry on disk: lower-cased key folders, values.xml holding the values.
-            foreach (string root in new[] { "/etc/mono/registry", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono/registry") })
+            // Mono's registry on disk ($MONO_REGISTRY_PATH, else the machine's then the user's store):
+            // lower-cased key folders, values.xml holding the values.
+            string path = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
+            foreach (string root in String.IsNullOrEmpty(path) ? new[] { "/etc/mono/registry", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono/registry") } : new[] { path })
             {
                 string f = Path.Combine(root, "ClassesRoot", key.Replace('\\', '/').ToLowerInvariant(), "values.xml");
                 if (File.Exists(f))
