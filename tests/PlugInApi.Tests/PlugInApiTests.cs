@@ -257,6 +257,20 @@ public class PlugInApiTests
     }
 
     [Fact]
+    public void InstallFoldersComeFromTheRegistryPath()
+    {
+        // Mono's machine hive in a folder of this test (no other test here reads the registry).
+        Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(session.Folder, "registry"));
+        using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Legato\RalsaFen"))
+        {
+            key.SetValue("Path", "/opt/backup/nsr");
+            key.Flush();
+        }
+        Assert.Equal("/opt/backup/nsr/en/", HelperFunctions.NsrLocalePath());
+        Assert.Equal("/opt/backup/nsr/bin/", NwRegistry.GetNsrBinPath());
+    }
+
+    [Fact]
     public void IconsOfFilesAndFoldersGoIntoTheImageList()
     {
         var icons = new IconListManager();

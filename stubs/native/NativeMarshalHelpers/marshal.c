@@ -99,25 +99,21 @@ static char *canonical(const char *host)
 char *FindNsrDir(void)
 {
     static char dir[4096];
-    char file[4096], line[4096];
+    char file[4096], xml[65536];
     const char *root = getenv("MONO_REGISTRY_PATH");
     snprintf(file, sizeof file, "%s/LocalMachine/software/legato/ralsafen/values.xml",
              root ? root : "/etc/mono/registry");
     FILE *f = fopen(file, "r");
     if (!f)
         return NULL;
-    char *found = NULL;
-    while (!found && fgets(line, sizeof line, f)) {
-        char *v = strstr(line, "name=\"Path\"");
-        char *start = v ? strchr(v, '>') : NULL, *end = start ? strstr(start, "</value>") : NULL;
-        if (end) {
-            *end = 0;
-            snprintf(dir, sizeof dir, "%s", start + 1);
-            found = dir;
-        }
-    }
+    xml[fread(xml, 1, sizeof xml - 1, f)] = 0;
     fclose(f);
-    return found;
+    char *v = strstr(xml, "name=\"Path\"");
+    char *start = v ? strchr(v, '>') : NULL, *end = start ? strstr(start, "</value>") : NULL;
+    if (!end)
+        return NULL;
+    snprintf(dir, sizeof dir, "%.*s", (int)(end - start - 1), start + 1);
+    return dir;
 }
 
 int GetUnmanagedUtf8StringLength(const char *s)
