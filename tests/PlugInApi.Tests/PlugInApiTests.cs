@@ -282,4 +282,33 @@ public class PlugInApiTests
         Assert.Equal(3, icons.GetImageList().Images.Count);
         Assert.Throws<FileNotFoundException>(() => icons.AddIcon(report + ".gone"));
     }
+
+    class RecoverSession : PlugInRecoverTaskSessionBase
+    {
+        public RecoverSession(IdxFreeEntriesDelegate free, IdxUninitializeDelegate uninit)
+            : base(new ConsoleHost(), "Recover", new AppModule(), free, uninit) { }
+        public override string RecoverOptionsFormCaption { get { return "Recover"; } }
+        public override void ResetDefaultOptions() { }
+        public override string NoDataText { get { return ""; } }
+        public override List<Type> GetMainMenuHandlers() { return null; }
+        public override List<Type> GetToolBarHandlers() { return null; }
+    }
+
+    [Fact]
+    public void RecoverSessionsReportModeChangesAndUninitializeOnExit()
+    {
+        var calls = new List<string>();
+        var recover = new RecoverSession(() => calls.Add("free"), all => calls.Add("uninitialize " + all));
+        var modes = new List<uint>();
+        recover.RecoverModeChanged += (sender, e) => modes.Add(e.RecoverMode);
+        recover.RecoveryMode = 2;
+        recover.RecoveryMode = 2;
+        recover.RecoveryMode = 0;
+        Assert.Equal(new uint[] { 2, 0 }, modes);
+        Assert.Empty(recover.GetClients());
+
+        recover.Exit();
+        Assert.Equal(new[] { "free", "uninitialize True" }, calls);
+        Assert.False(recover.BgThread.isAlive);
+    }
 }
