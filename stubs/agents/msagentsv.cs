@@ -54,7 +54,7 @@ static partial class Tools
                 if (!Directory.Exists(folder))
                 {
                     Console.Error.WriteLine("msagentsv: database " + target[1] + " not found in " + mailbox);
-                    pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "completion status", "failed");
+                    pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "saveset id", time.ToString(), "completion status", "failed");
                     failed++;
                     continue;
                 }
