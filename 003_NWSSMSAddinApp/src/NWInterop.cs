@@ -181,11 +181,11 @@ namespace NWSSMSAddinApp
         /// </summary>
         public static bool ddbm_store_ddboost_user(string lockbox_dir, string host, string device, string user, string password)
         {
-            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir);
-            byte[] _host = Encoding.UTF8.GetBytes(host);
-            byte[] _device = Encoding.UTF8.GetBytes(device);
-            byte[] _user = Encoding.UTF8.GetBytes(user);
-            byte[] _password = Encoding.UTF8.GetBytes(password);
+            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir + "\0");
+            byte[] _host = Encoding.UTF8.GetBytes(host + "\0");
+            byte[] _device = Encoding.UTF8.GetBytes(device + "\0");
+            byte[] _user = Encoding.UTF8.GetBytes(user + "\0");
+            byte[] _password = Encoding.UTF8.GetBytes(password + "\0");
             IntPtr errInfo = ddbm_store_ddboost_user(IntPtr.Zero, _lockbox_dir, _host, _device, _user, _password);
             return !Utilities.DispError(errInfo);
         }
@@ -199,34 +199,34 @@ namespace NWSSMSAddinApp
         /// <param name="user">DDBoost user name</param>
         public static void ddbm_delete_ddboost_user(string lockbox_dir, string host, string device, string user)
         {
-            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir);
-            byte[] _host = Encoding.UTF8.GetBytes(host);
-            byte[] _device = Encoding.UTF8.GetBytes(device);
-            byte[] _user = Encoding.UTF8.GetBytes(user);
+            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir + "\0");
+            byte[] _host = Encoding.UTF8.GetBytes(host + "\0");
+            byte[] _device = Encoding.UTF8.GetBytes(device + "\0");
+            byte[] _user = Encoding.UTF8.GetBytes(user + "\0");
             IntPtr errInfo = ddbm_delete_ddboost_user(IntPtr.Zero, _lockbox_dir, _host, _device, _user);
             Utilities.DispError(errInfo);
         }
 
         public static bool ddbm_store_vdisk_user(string lockbox_dir, string host, string pool, string user, string password)
         {
-            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir);
-            byte[] _host = Encoding.UTF8.GetBytes(host);
+            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir + "\0");
+            byte[] _host = Encoding.UTF8.GetBytes(host + "\0");
             // pool is the only optional argument: a null pool is passed as a null array instead of
             // throwing. Every other argument must be non-null.
-            byte[] _pool = (null == pool) ? null : Encoding.UTF8.GetBytes(pool);
-            byte[] _user = Encoding.UTF8.GetBytes(user);
-            byte[] _password = Encoding.UTF8.GetBytes(password);
+            byte[] _pool = (null == pool) ? null : Encoding.UTF8.GetBytes(pool + "\0");
+            byte[] _user = Encoding.UTF8.GetBytes(user + "\0");
+            byte[] _password = Encoding.UTF8.GetBytes(password + "\0");
             IntPtr errInfo = ddbm_store_vdisk_user(IntPtr.Zero, _lockbox_dir, _host, _pool, _user, _password);
             return !Utilities.DispError(errInfo);
         }
 
         public static void ddbm_delete_vdisk_user(string lockbox_dir, string host, string pool, string user)
         {
-            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir);
-            byte[] _host = Encoding.UTF8.GetBytes(host);
+            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir + "\0");
+            byte[] _host = Encoding.UTF8.GetBytes(host + "\0");
             // A null pool is passed through as null, matching the store call.
-            byte[] _pool = (null == pool) ? null : Encoding.UTF8.GetBytes(pool);
-            byte[] _user = Encoding.UTF8.GetBytes(user);
+            byte[] _pool = (null == pool) ? null : Encoding.UTF8.GetBytes(pool + "\0");
+            byte[] _user = Encoding.UTF8.GetBytes(user + "\0");
             IntPtr errInfo = ddbm_delete_vdisk_user(IntPtr.Zero, _lockbox_dir, _host, _pool, _user);
             Utilities.DispError(errInfo);
         }
@@ -236,10 +236,10 @@ namespace NWSSMSAddinApp
                                                         string user,
                                                         string password)
         {
-            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir);
-            byte[] _host = Encoding.UTF8.GetBytes(host);
-            byte[] _user = Encoding.UTF8.GetBytes(user);
-            byte[] _password = Encoding.UTF8.GetBytes(password);
+            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir + "\0");
+            byte[] _host = Encoding.UTF8.GetBytes(host + "\0");
+            byte[] _user = Encoding.UTF8.GetBytes(user + "\0");
+            byte[] _password = Encoding.UTF8.GetBytes(password + "\0");
 
             IntPtr errInfo = ddbm_store_recoverpoint_user(IntPtr.Zero,
                                                             _lockbox_dir,
@@ -253,9 +253,9 @@ namespace NWSSMSAddinApp
                                                          string host,
                                                          string user)
         {
-            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir);
-            byte[] _host = Encoding.UTF8.GetBytes(host);
-            byte[] _user = Encoding.UTF8.GetBytes(user);
+            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir + "\0");
+            byte[] _host = Encoding.UTF8.GetBytes(host + "\0");
+            byte[] _user = Encoding.UTF8.GetBytes(user + "\0");
 
             IntPtr errInfo = ddbm_delete_recoverpoint_user(IntPtr.Zero,
                                                             _lockbox_dir,
@@ -270,11 +270,11 @@ namespace NWSSMSAddinApp
         /// </summary>
         public static bool ddbm_store_ecdmappliance_user(string lockbox_dir, string host, long port, string user, string password, string tenant)
         {
-            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir);
-            byte[] _host = Encoding.UTF8.GetBytes(host);
-            byte[] _user = Encoding.UTF8.GetBytes(user);
-            byte[] _password = Encoding.UTF8.GetBytes(password);
-            byte[] _tenant = Encoding.UTF8.GetBytes(tenant);
+            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir + "\0");
+            byte[] _host = Encoding.UTF8.GetBytes(host + "\0");
+            byte[] _user = Encoding.UTF8.GetBytes(user + "\0");
+            byte[] _password = Encoding.UTF8.GetBytes(password + "\0");
+            byte[] _tenant = Encoding.UTF8.GetBytes(tenant + "\0");
 
             IntPtr errInfo = ddbm_store_ecdmappliance_user(IntPtr.Zero,
                                                             _lockbox_dir,
@@ -294,10 +294,10 @@ namespace NWSSMSAddinApp
                                                          string user,
                                                          string tenant)
         {
-            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir);
-            byte[] _host = Encoding.UTF8.GetBytes(host);
-            byte[] _user = Encoding.UTF8.GetBytes(user);
-            byte[] _tenant = Encoding.UTF8.GetBytes(tenant);
+            byte[] _lockbox_dir = Encoding.UTF8.GetBytes(lockbox_dir + "\0");
+            byte[] _host = Encoding.UTF8.GetBytes(host + "\0");
+            byte[] _user = Encoding.UTF8.GetBytes(user + "\0");
+            byte[] _tenant = Encoding.UTF8.GetBytes(tenant + "\0");
 
             IntPtr errInfo = ddbm_delete_ecdmappliance_user(IntPtr.Zero,
                                                             _lockbox_dir,
@@ -1040,11 +1040,27 @@ namespace NWSSMSAddinApp
         public static extern bool idxbrowse_is_root_vss();
 
         [DllImport("libfspluginbrowse.dll", EntryPoint = "idxbrowse_get_mssql_top_dir_entries", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
-        public static extern IntPtr idxbrowse_get_mssql_top_dir_entries(
+        private static extern IntPtr idxbrowse_get_mssql_top_dir_entries(
             [In]string client_name,
-            [In][Out][MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] dirents,
-            [In][Out][MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPWStr)] string[] direntsDec,
+            [In][Out] IntPtr[] dirents,
+            [In][Out] IntPtr[] direntsDec,
             out int size);
+
+        // Mono does not copy strings back out of a string array, so the entries come back as
+        // pointers, copied into the caller's arrays here and freed.
+        public static IntPtr idxbrowse_get_mssql_top_dir_entries(string client_name, string[] dirents, string[] direntsDec, out int size)
+        {
+            IntPtr[] full = new IntPtr[dirents.Length], dec = new IntPtr[direntsDec.Length];
+            IntPtr error = idxbrowse_get_mssql_top_dir_entries(client_name, full, dec, out size);
+            for (int i = 0; i < full.Length; i++)
+            {
+                dirents[i] = Marshal.PtrToStringUni(full[i]);
+                direntsDec[i] = Marshal.PtrToStringUni(dec[i]);
+                Marshal.FreeCoTaskMem(full[i]);
+                Marshal.FreeCoTaskMem(dec[i]);
+            }
+            return error;
+        }
 
         [DllImport("libfspluginbrowse.dll", EntryPoint = "idxbrowse_set_entry_marking", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
         public static extern void idxbrowse_set_entry_marking(IntPtr ep, MarkingState node_mark);

@@ -19,7 +19,9 @@ static partial class Tools
                 o[args[i].Substring(2)] = i + 1 < args.Length && !args[i + 1].StartsWith("--") ? args[++i] : "";
         switch (args.Length > 0 ? args[0] : "")
         {
-            case "list": return AdminList(o);
+            case "list": return o.ContainsKey("exchangeList") ? AdminList(o) : SqlAdminList(o);
+            case "validate_mount": return SqlValidateMount(o, false);
+            case "keep_mount_alive": return SqlValidateMount(o, true);
             case "delete": return AdminDelete(o);
             case "mounts": return AdminMounts(o, false);
             case "dismount": return AdminMounts(o, true);
