@@ -68,6 +68,7 @@ namespace ComStandIn
             readonly BinaryWriter w;
             readonly List<KeyValuePair<EventInfo, Delegate>> handlers = new List<KeyValuePair<EventInfo, Delegate>>();
             public object Target;
+            bool busy, disconnect;
 
             public Connection(TcpClient tcp, ClassObject owner)
             {
@@ -76,9 +77,16 @@ namespace ComStandIn
                 w = new BinaryWriter(tcp.GetStream());
             }
 
+            /// <summary>
+            /// A call in progress still gets its reply; the connection closes after it.
+            /// </summary>
             public void Close()
             {
-                tcp.Close();
+                lock (this)
+                {
+                    if (busy) disconnect = true;
+                    else tcp.Close();
+                }
             }
 
             public void Serve()
@@ -99,6 +107,7 @@ namespace ComStandIn
                     while (true)
                     {
                         char kind = r.ReadChar();
+                        lock (this) busy = true;
                         Type iface = FindInterface(r.ReadString());
                         try
                         {
@@ -110,6 +119,11 @@ namespace ComStandIn
                         catch (Exception e)
                         {
                             Send(Wire.Error, (e is TargetInvocationException ? e.InnerException : e).Message, null);
+                        }
+                        lock (this)
+                        {
+                            busy = false;
+                            if (disconnect) return;
                         }
                     }
                 }
