@@ -66,11 +66,12 @@ namespace BreadCrumbGenerator
                 labelpopUpMessage.TextAlign = ContentAlignment.MiddleCenter;
                 labelpopUpMessage.Size = new Size(Main.ClientSize.Width - 8, Main.ClientSize.Height - 8);
                 Main.Controls.Add(labelpopUpMessage);
-                // There is no message loop here. Refresh paints the form synchronously before the
-                // thread blocks for 5 seconds, and the process then exits without opening the main
-                // window.
+                // There is no message loop here. Refresh paints the form synchronously (DoEvents lets
+                // Mono map and paint it) before the thread blocks for 5 seconds, and the process then
+                // exits without opening the main window.
                 Main.Show();
                 Main.Refresh();
+                Application.DoEvents();
                 System.Threading.Thread.Sleep(5000);
                 Main.Close();
                 return;
