@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Management.Automation;
 using System.Runtime.InteropServices;
 using BelneTro.BackupData;
 using BelneTro.ImportData;
@@ -73,7 +74,7 @@ namespace Exchange.Tests
         }
 
         [Fact]
-        public void BlockBasedMountOfAPipedBackupAsksTheMountService()
+        public void BlockBasedMountWithoutTheMountServiceEndsInTheMountError()
         {
             Backup("bb.lab");
             // No mount service is registered in this test machine's registry, so activation fails.
@@ -194,6 +195,22 @@ namespace Exchange.Tests
         {
             Assert.Equal("The backup failed with exit code 1: ", Host.Fails("Backup-Exchange -BBB -ClientName nz.lab -Identity DB9 @dd"));
             Assert.Empty(Host.Catalog("nz.lab"));
+        }
+
+        [Fact]
+        public void StoppingTheCommandStopsTheAgent()
+        {
+            string agent = Host.FakeAgent("slow");
+            File.AppendAllText(agent, "exec sleep 60\n");
+            PowerShell ps = PowerShell.Create();
+            ps.AddScript("Import-Module '" + Host.Module + "'; " + Host.Dd + "Restore-ExchangeBackup -NormalRestore -BackupID 1 -ExchVersion 2016 -ClientName x @dd -Confirm:$false -ExeFileName " + agent);
+            var started = DateTime.UtcNow;
+            IAsyncResult running = ps.BeginInvoke();
+            System.Threading.Thread.Sleep(2000);
+            ps.Stop();
+            Assert.True(running.AsyncWaitHandle.WaitOne(20000));
+            Assert.Equal(PSInvocationState.Stopped, ps.InvocationStateInfo.State);
+            Assert.True(DateTime.UtcNow - started < TimeSpan.FromSeconds(30));
         }
 
         [Fact]
