@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32;
+using MountService.Common;
 using NWSSMSAddinApp;
 using NWSSMSAddinApp.Common;
 using NWSSMSAddinApp.Common.BusinessLogic;
@@ -356,5 +357,46 @@ public class SqlAddinTests
         var errors = new List<string>();
         Assert.Null(Run(new RestoreCommandExecutor(new Chain(new NWRestoreCommand("ddbmsqlsv", null, new string('x', 40000), null))), errors));
         Assert.Equal(new[] { Res.CmdLineIsTooLong }, errors);
+    }
+
+    static void Mono(string exe, string args)
+    {
+        Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + args) { UseShellExecute = false }).WaitForExit();
+    }
+
+    [Fact]
+    public void TableRestoreMountMountsAndDismountsThroughTheMountService()
+    {
+        string bin = AppDomain.CurrentDomain.BaseDirectory, service = Path.Combine(bin, "MountService.exe");
+        Environment.SetEnvironmentVariable("COM_STANDIN_DIR", Path.Combine(Temp, "com"));
+        Environment.SetEnvironmentVariable("LOG_DIR", Temp);
+        Mono(service, "-register");
+        Mono(Path.Combine(bin, "ComStandIn.exe"), "\"" + service + "\"");
+        Directory.CreateDirectory(Path.Combine(Temp, "data", "2001"));
+        File.WriteAllText(Path.Combine(Temp, "data", "2001", "sales.mdf"), "pages");
+        Process nwfs = Process.Start(Path.Combine(bin, "nwfs"));
+        try
+        {
+            var mount = new TableRestoreMount();
+            string[] paths = new string[1];
+            string error = null;
+            var info = new MountInfo("sqlhost.example", "server1", "tables1", new string[0], "", new[] { "MSSQL$PROD:sales" }, new[] { T1.ToString() },
+                new[] { "full" }, new[] { "2001" }, new string[1]);
+
+            Assert.True(mount.MountVDIComponent(info, 600000, false, ref paths, ref error), error);
+            Assert.Equal("pages", File.ReadAllText(Path.Combine(Assert.Single(paths), "2001", "sales.mdf")));
+            Assert.True(mount.IsMountVDIComponent("tables1"));
+            Assert.True(mount.DismountVDIComponent("tables1", ref error), error);
+            Assert.False(Directory.Exists(Path.Combine(paths[0], "2001")));
+            Assert.False(mount.DismountVDIComponent("tables1", ref error));
+        }
+        finally
+        {
+            var helper = new MountClientHelper("VFS");
+            if (helper.GetComObject())
+                helper.EndAllMountServiceProcesses();
+            nwfs.Kill();
+            nwfs.WaitForExit();
+        }
     }
 }
