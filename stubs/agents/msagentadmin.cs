@@ -1,7 +1,8 @@
 // Stand-in for msagentadmin, the agents' catalog tool. The first argument is the command, then
 // "--name value" options (a name alone is a switch). Each command is a method of its own, so
 // others can be added: list (Exchange backups of --client on --ddhost/--ddpath, --before/--after
-// Unix times, --limit backups, --appid), delete (save times from stdin up to a blank line),
+// Unix times, --limit backups, --appid), delete (save times of backups or save sets from stdin
+// up to a blank line),
 // mounts and dismount (--bybackupid, --bypath, --byssid, comma lists). list and delete print
 // "1 KEY<TAB>value" lines; mounts and dismount print "KEY<TAB>value" records ended by a blank line.
 using System;
@@ -44,11 +45,11 @@ static partial class Tools
     static List<Dictionary<string, string>> ExchangeSaveSets(List<Dictionary<string, string>> records, Dictionary<string, string> o)
     {
         string appid = Opt(o, "appid");
-        return records.Where(r => r.ContainsKey("db") && r.ContainsKey("app")
+        return records.Where(r => r.ContainsKey("gen") && r.ContainsKey("app")
             && string.Equals(r["client"], Opt(o, "client"), StringComparison.OrdinalIgnoreCase)
             && r["host"] == Opt(o, "ddhost") && r["device"] == Opt(o, "ddpath")
             && (appid == null || (IsBbb(appid) ? IsBbb(r["app"]) : r["app"] == appid)))
-            .OrderByDescending(r => long.Parse(r["time"])).ToList();
+            .OrderByDescending(r => long.Parse(r["gen"])).ToList();
     }
 
     // One backup: its top-level save set, then one save set a database.
@@ -56,6 +57,7 @@ static partial class Tools
     {
         var top = new Dictionary<string, string>(sets[0]);
         top["name"] = ExchangePrefix + top["version"];
+        top["time"] = top["gen"];
         foreach (var r in new[] { top }.Concat(sets))
         {
             var lines = new List<string> { "VERSION\t" + r["name"], "VERSION_LEVEL\t" + r["level"], "VERSION_TIME\t" + r["time"],
@@ -64,7 +66,7 @@ static partial class Tools
                 lines.AddRange(new[] { "VERSION_DB_TIME\t" + r["time"], "VERSION_LOG_TIME\t" + r["time"], "VERSION_DATABASE_FILEPATH\t" + r["dbfile"],
                     "VERSION_LOGFILES_FILEPATH\t" + r["dbfile"], "VERSION_ATTRIBUTE\tNSR_EXCHANGE_SOURCE_DB_GUID\t" + r["guid"],
                     "VERSION_ATTRIBUTE\tRP_BOOKMARKS\t" + r["bookmark"] });
-            lines.Add("VERSION_ATTRIBUTE\t*NSR_BACKUP_GENERATIONID\t" + r["time"]);
+            lines.Add("VERSION_ATTRIBUTE\t*NSR_BACKUP_GENERATIONID\t" + r["gen"]);
             if (removed)
                 lines.Add("VERSION_REMOVE_STATE\ttrue");
             lines.ForEach(l => Console.WriteLine("1 " + l));
@@ -75,8 +77,8 @@ static partial class Tools
     {
         long before = Opt(o, "before") == null ? long.MaxValue : long.Parse(Opt(o, "before"));
         long after = Opt(o, "after") == null ? long.MinValue : long.Parse(Opt(o, "after"));
-        var backups = ExchangeSaveSets(Catalog.Load(), o).Where(r => long.Parse(r["time"]) < before && long.Parse(r["time"]) > after)
-            .GroupBy(r => r["time"]).ToList();
+        var backups = ExchangeSaveSets(Catalog.Load(), o).Where(r => long.Parse(r["gen"]) < before && long.Parse(r["gen"]) > after)
+            .GroupBy(r => r["gen"]).ToList();
         if (Opt(o, "limit") != null)
             backups = backups.Take(int.Parse(Opt(o, "limit"))).ToList();
         Console.WriteLine("1 CLIENT\t" + (backups.Count > 0 ? backups[0].First()["client"] : Opt(o, "client")));
@@ -92,7 +94,7 @@ static partial class Tools
         Console.WriteLine("1 CLIENT\t" + Opt(o, "client"));
         while ((line = Console.ReadLine()) != null && line.Trim().Length > 0)
         {
-            var sets = ExchangeSaveSets(records, o).Where(r => r["time"] == line.Trim()).ToList();
+            var sets = ExchangeSaveSets(records, o).Where(r => r["time"] == line.Trim() || r["gen"] == line.Trim()).ToList();
             if (sets.Count == 0)
             {
                 if (!o.ContainsKey("ignoreerrors"))
@@ -112,7 +114,7 @@ static partial class Tools
         string[] ids = list("bybackupid"), paths = list("bypath"), snapshots = list("byssid");
         var records = Catalog.Load();
         var mounted = records.Where(r => r.ContainsKey("mount")
-            && (ids == null || ids.Contains(r["app"] + ":" + r["time"]) || ids.Contains(r["time"]))
+            && (ids == null || new[] { r["time"], r["gen"] }.Any(t => ids.Contains(t) || ids.Contains(r["app"] + ":" + t)))
             && (paths == null || paths.Contains(r["mount"])) && (snapshots == null || snapshots.Contains(r["snapshot"]))).ToList();
         if (dismount && paths == null && snapshots == null)
             throw new Exception("dismount needs --bypath or --byssid");

@@ -1,5 +1,5 @@
 // Stand-in for msagentrc, the Exchange restore agent. Each -I input line names a save set
-// ("-t <app:save time>" or none for the latest, -A options, "APPLICATIONS:\Microsoft Exchange
+// ("-t <app:save time>", its own or its backup's, or none for the latest backup, -A options, "APPLICATIONS:\Microsoft Exchange
 // <version>[\<database>]\"); the client is -c. NSR_RESTORE_TYPE=mount copies each save set's data
 // to <catalog folder>/mounts/<ssid> and reports the mount on the -W status pipe (catalog keys
 // mount, snapshot, snapshotset); any other restore type copies the data back into Exchange's
@@ -26,10 +26,10 @@ static partial class Tools
                 string id = set.Get('t'), path = (set.Names.FirstOrDefault() ?? a.Names.FirstOrDefault() ?? "").TrimEnd('\\');
                 string time = id == null ? null : id.Substring(id.IndexOf(':') + 1);
                 string[] parts = path.StartsWith(ExchangePrefix) ? path.Substring(ExchangePrefix.Length).Split(new[] { '\\' }, 2) : new string[0];
-                var matches = records.Where(r => r.ContainsKey("db") && string.Equals(r["client"], a.Get('c'), StringComparison.OrdinalIgnoreCase)
-                    && (time == null || r["time"] == time) && (parts.Length < 2 || string.Equals(r["db"], parts[1], StringComparison.OrdinalIgnoreCase))).ToList();
+                var matches = records.Where(r => r.ContainsKey("gen") && string.Equals(r["client"], a.Get('c'), StringComparison.OrdinalIgnoreCase)
+                    && (time == null || r["time"] == time || r["gen"] == time) && (parts.Length < 2 || string.Equals(r["db"], parts[1], StringComparison.OrdinalIgnoreCase))).ToList();
                 if (time == null && matches.Count > 0)
-                    matches = matches.Where(r => r["time"] == matches.Max(m => long.Parse(m["time"])).ToString()).ToList();
+                    matches = matches.Where(r => r["gen"] == matches.Max(m => long.Parse(m["gen"])).ToString()).ToList();
                 if (matches.Count == 0)
                 {
                     Console.Error.WriteLine("msagentrc: no backup of " + path + (id == null ? "" : " at " + id) + " for " + a.Get('c'));

@@ -2,10 +2,11 @@
 // line ("APPLICATIONS:\Microsoft Exchange <version>[\<database>]", or lines of the -I file; a
 // name without a database stands for all). A database is the folder Mailbox/<database> under
 // Exchange's install path (registry: SOFTWARE\Microsoft\ExchangeServer\v*\Setup, MsiInstallPath);
-// each becomes a save set in the catalog, all of one run sharing one save time, which is the
-// backup's id. Progress and the outcome go to the -W status pipe (STEP, META_ATTRS, EXIT).
-// Catalog keys added: app (msapp_pp, or msapp_bbb with NSR_BBB_TRANSPORT=Yes), version, db,
-// guid, dbfile, logdir, host, device, user, expiry, bookmark.
+// each becomes a save set in the catalog with a save time of its own; the run's first save time,
+// before theirs, is the backup's id (its generation). Progress and the outcome go to the -W
+// status pipe (STEP, META_ATTRS, EXIT). Catalog keys added: app (msapp_pp, or msapp_bbb with
+// NSR_BBB_TRANSPORT=Yes), gen, version, db, guid, dbfile, logdir, host, device, user, expiry,
+// bookmark.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,22 +40,23 @@ static partial class Tools
         if (targets.Count == 0)
             throw new Exception("no databases to back up");
 
-        long time = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Catalog.Load()
+        long gen = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Catalog.Load()
             .Where(r => r.ContainsKey("app") && r["client"] == client).Select(r => long.Parse(r["time"]) + 1).DefaultIfEmpty(0).Max());
         long days;
-        long expiry = time + (long.TryParse((a.Get('y') ?? "").Trim('+', 'd'), out days) ? days * 86400 : 0);
+        long expiry = gen + (long.TryParse((a.Get('y') ?? "").Trim('+', 'd'), out days) ? days * 86400 : 0);
         int failed = 0;
         var bookmarks = new List<string>();
         using (var pipe = new StatusPipe(a.Get('W')))
         {
             foreach (string[] target in targets)
             {
+                string time = (gen + 1 + targets.IndexOf(target)).ToString();
                 string name = ExchangePrefix + target[0] + "\\" + target[1], folder = Path.Combine(mailbox, target[1]);
                 pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "starting", "saveset name", name);
                 if (!Directory.Exists(folder))
                 {
                     Console.Error.WriteLine("msagentsv: database " + target[1] + " not found in " + mailbox);
-                    pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "saveset id", time.ToString(), "completion status", "failed");
+                    pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "saveset id", time, "completion status", "failed");
                     failed++;
                     continue;
                 }
@@ -64,11 +66,11 @@ static partial class Tools
                 string bookmark = target[1] + "@" + time;
                 bookmarks.Add(bookmark);
                 Catalog.Add(new Dictionary<string, string> {
-                    { "client", client }, { "name", name }, { "time", time.ToString() }, { "level", a.Get('l') == "incr" ? "incr" : "full" },
+                    { "client", client }, { "name", name }, { "time", time }, { "gen", gen.ToString() }, { "level", a.Get('l') == "incr" ? "incr" : "full" },
                     { "app", app }, { "version", target[0] }, { "db", target[1] }, { "guid", guid }, { "dbfile", edb }, { "logdir", folder },
                     { "host", Option(a, "NSR_DFA_SI_DD_HOST") }, { "device", Option(a, "NSR_DFA_SI_DEVICE_PATH") },
                     { "user", Option(a, "NSR_DFA_SI_DD_USER") }, { "expiry", expiry.ToString() }, { "bookmark", bookmark } }, new[] { folder });
-                pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "saveset id", time.ToString(),
+                pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "saveset id", time,
                     "file count", files.Length.ToString(), "data size", files.Sum(f => new FileInfo(f).Length).ToString(),
                     "completion status", "succeeded", "NSR_EXCHANGE_SOURCE_DB_GUID", guid, "files", edb);
                 Console.WriteLine("msagentsv: saved " + name + " (" + files.Length + " files)");
@@ -76,7 +78,7 @@ static partial class Tools
             pipe.Send(new[] { "<TYPE>", "META_ATTRS" }.Concat(bookmarks.SelectMany(b => new[] { "RP_BOOKMARKS", b })).ToArray());
             if (bookmarks.Count > 0)
                 pipe.Send("<TYPE>", "STEP", "type", "SAVEROOTINDEX", "job state", "completed", "saveset name", ExchangePrefix + targets[0][0],
-                    "saveset id", time.ToString(), "completion status", "succeeded");
+                    "saveset id", gen.ToString(), "completion status", "succeeded");
             pipe.Send("<TYPE>", "EXIT", "completion status", failed == 0 ? "succeeded" : "failed", "retention time", expiry.ToString());
         }
         return failed == 0 ? 0 : 1;

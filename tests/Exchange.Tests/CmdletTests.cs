@@ -30,7 +30,7 @@ namespace Exchange.Tests
             ExchangeBackup backup = Backup("bk.lab", "DB1,DB2");
             string[] saved = Host.Catalog("bk.lab");
             Assert.Equal(2, saved.Length);
-            Assert.Equal("msapp_bbb:" + saved[0].Split('\t')[1].Substring(5), backup.BackupID);
+            Assert.All(saved, s => Assert.Contains("\tgen=" + Time(backup) + "\t", s));
             Assert.Equal(new[] { "DB1", "DB2" }, backup.BackupDatabases.Select(d => d.Identity).OrderBy(i => i));
             Assert.True(backup.Successful);
             Assert.Equal(2, backup.Bookmarks.Count);
@@ -56,7 +56,7 @@ namespace Exchange.Tests
             string time = Time(Backup("mt.lab"));
             var mount = (ExchangeMount)Host.Run("Mount-ExchangeBackup -BackupID " + time + " -ClientName mt.lab @dd").Single().BaseObject;
             Assert.Equal("pages of DB1", File.ReadAllText(Path.Combine(mount.MountPath, "DB1", "DB1.edb")));
-            Assert.Equal(new[] { "msapp_bbb:" + time }, mount.BackupID);
+            Assert.Equal(new[] { ((ExchangeBackup)Host.Run("Get-ExchangeBackup -BBB -ClientName mt.lab @dd")[0].BaseObject).BackupDatabases[0].BackupID }, mount.BackupID);
             var listed = (ExchangeMount)Host.Run("Get-ExchangeBackupMount -BackupID msapp_bbb:" + time).Single().BaseObject;
             Assert.Equal(mount.MountPath, listed.MountPath);
             Assert.Equal(mount.SnapshotID, listed.SnapshotID);
