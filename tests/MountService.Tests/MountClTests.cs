@@ -144,8 +144,8 @@ public class MountClTests : IDisposable
     {
         string path = Mount("m1");
         Assert.Contains("EndAllMountService Succeeded", MountCl("-m", "Admin", "-o", "EndMountService"));
-        Assert.False(Directory.Exists(path));
         Assert.True(ServiceEnded());
+        Assert.False(Directory.Exists(path));
     }
 
     [Fact]
