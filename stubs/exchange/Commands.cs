@@ -93,7 +93,8 @@ namespace ExchangeStandIn
             p.StandardInput.Close();
             string err = p.StandardError.ReadToEnd();
             p.WaitForExit();
-            if (p.ExitCode != 0) throw new InvalidOperationException("Active Directory operation failed: " + err.Trim());
+            // 68: the group is already in the directory, and the role group takes it over.
+            if (p.ExitCode != 0 && p.ExitCode != 68) throw new InvalidOperationException("Active Directory operation failed: " + err.Trim());
         }
     }
 }

@@ -101,10 +101,10 @@ namespace System.Management.Automation.Runspaces
                     Registry.SetValue(PolicyKey, "ExecutionPolicy", Convert.ToString(args["ExecutionPolicy"]));
                     return new PSObject[0];
                 case "new-pssession":
-                    var uri = new Uri(Convert.ToString(args["ConnectionUri"]));
-                    string host = uri.Host.Split('.')[0];
+                    // http://<host>.<domain>/PowerShell; the domain may be "(none)" here.
+                    string uri = Convert.ToString(args["ConnectionUri"]), host = uri.Split('/')[2].Split('.')[0];
                     if (Convert.ToString(args["ConfigurationName"]) != "Microsoft.Exchange" || new ExchangeStandIn.Store().Find("server", host) == null)
-                        throw new InvalidOperationException("Connecting to remote server " + uri.Host + " failed: no Exchange server of that name.");
+                        throw new InvalidOperationException("Connecting to remote server " + host + " failed: no Exchange server of that name.");
                     return new[] { new PSObject("Session", new Dictionary<string, object> { ["ComputerName"] = host, ["ConfigurationName"] = "Microsoft.Exchange", ["State"] = "Opened" }) };
                 case "import-pssession":
                     if (!(args["session"] is PSObject)) throw new InvalidOperationException("Cannot bind argument to parameter 'Session'.");

@@ -60,7 +60,7 @@ namespace RENRILIO.Harmony.UserConfig
                m_server = path.Substring(0, path.LastIndexOf('/') + 1);
                m_domainDn = path.Substring(path.LastIndexOf('/') + 1);
             }
-            new DirectorySearcher(Entry(m_domainDn), "(objectClass=*)", null, SearchScope.Base).FindOne();
+            new DirectorySearcher(Entry(m_domainDn), "(objectClass=*)", new string[0], SearchScope.Base).FindOne();
             CurrentDomain = string.Join(".", m_domainDn.Split(',').Select(p => p.Substring(p.IndexOf('=') + 1)));
             m_logger.InfoMsg("Active Directory domain: " + CurrentDomain);
             return true;
@@ -253,7 +253,7 @@ namespace RENRILIO.Harmony.UserConfig
             return false;
          }
          return Try("IsPasswordValid", () => new DirectorySearcher(new DirectoryEntry(m_server + m_domainDn, DnOf(user.Path), password, AuthenticationTypes.None),
-            "(objectClass=*)", null, SearchScope.Base).FindOne());
+            "(objectClass=*)", new string[0], SearchScope.Base).FindOne());
       }
 
       public bool RemoveUserFromLocalAdmins(string userName, string serverName)
@@ -336,7 +336,7 @@ namespace RENRILIO.Harmony.UserConfig
       private DirectoryEntry FindUser(string name)
       {
          SearchResult user = name.Contains("=")
-            ? new DirectorySearcher(Entry(name), "(objectClass=user)", null, SearchScope.Base).FindOne()
+            ? new DirectorySearcher(Entry(name), "(objectClass=user)", new string[0], SearchScope.Base).FindOne()
             : Search("(&(objectClass=user)(|(sAMAccountName=" + name + ")(cn=" + name + ")))");
          return user == null ? null : Entry(DnOf(user.Path));
       }
