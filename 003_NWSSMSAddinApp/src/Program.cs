@@ -1,3 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+using NWSSMSAddinApp.Common.BusinessLogic;
+using NWSSMSAddinApp.Common.UI;
+using NWSSMSAddinApp.DDBMA;
+using NWSSMSAddinApp.ProtectPoint;
+
 namespace NWSSMSAddinApp
 {
     /// <summary>
@@ -10,6 +19,41 @@ namespace NWSSMSAddinApp
         public static string MessageBoxCaption
         {
             get { return Properties.Resources.DDBMA_MessageBoxCaption; }
+        }
+
+        /// <summary>
+        /// Starts the window of the mode named by the first argument (DD, ProtectPoint or VM, as
+        /// the add-in passes it; DD when none is given).
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            if (args.Length > 0)
+                LaunchAppMode = (AppMode)Enum.Parse(typeof(AppMode), args[0], true);
+
+            Application.EnableVisualStyles();
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            Utilities.UIContext = SynchronizationContext.Current;
+
+            BasePluginMainForm form = new BasePluginMainForm { Text = MessageBoxCaption, Tabs = CreateTabs() };
+            Application.Run(form);
+        }
+
+        internal static List<Tab> CreateTabs()
+        {
+            if (LaunchAppMode == AppMode.DD)
+            {
+                return new List<Tab>
+                {
+                    new Tab { name = Properties.Resources.BackupTab, TabControl = new DDBackupFormUserControl() },
+                    new Tab { name = Properties.Resources.DatabaseRestoreTab, TabControl = new DDRestoreFormUserControl() },
+                };
+            }
+            return new List<Tab>
+            {
+                new Tab { name = Properties.Resources.BackupTab, TabControl = new PPBackupFormUserControl() },
+                new Tab { name = Properties.Resources.DatabaseRestoreTab, TabControl = new PPRestoreFormUserControl() },
+            };
         }
     }
 }

@@ -1767,5 +1767,36 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
         }
 
         #endregion
+
+        #region Snapshot (ProtectPoint) browse
+
+        /// <summary>
+        /// Lists the clients with SQL backups on the data domain, the way LoadDDClientResources does.
+        /// </summary>
+        internal Task LoadPPClients(DDRInfo dataDomain, CancellationToken cancelToken)
+        {
+            return LoadDDClientResources(client => InitializeSIBrowserLibraryForThread(dataDomain, client, "."), dataDomain, cancelToken, NSRFXAPP_MSSQL, true);
+        }
+
+        /// <summary>
+        /// Loads the client's backed up instances and stages them again, so that a caller's own
+        /// Begin/EndAddSqlInstances around this call keeps them.
+        /// </summary>
+        internal void GetMSSQLInstances(CancellationToken cancelToken, DDRInfo dataDomain, NWClientResource client, bool isAAG)
+        {
+            LoadNWInstances(dataDomain, client, cancelToken).Wait();
+            foreach (NWSqlInstance instance in client.SqlInstances.ToList())
+                client.AddSqlInstance(instance);
+        }
+
+        /// <summary>
+        /// Loads the streamed versions of the database backed up up to the end of the range.
+        /// </summary>
+        internal Task LoadVDIVersions(CancellationToken cancelToken, DDRInfo dataDomain, NWClientResource client, NWSqlInstance instance, NWSqlDatabase database, DateTime from, DateTime to)
+        {
+            return LoadNWDatabaseVersions(dataDomain, client, instance, database, NwTime.ConvertDateTimeToUnixTime(to.ToUniversalTime()));
+        }
+
+        #endregion
     }
 }

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using NWSSMSAddinApp.Common.BusinessLogic;
 using System.Security.Principal;
-using Microsoft.ApplicationBlocks.Data;
 using System.Management;
 using System.Collections.Concurrent;
 
@@ -197,8 +196,8 @@ namespace NWSSMSAddinApp.Common.UI
 
 			proc = new ProcessWrapper(this, exeName, arguments, stdin);
 
-			proc.Stderr = StdoutDest;
-			proc.Stdout = StderrDest;
+			proc.Stderr = StderrDest;
+			proc.Stdout = StdoutDest;
 			proc.ExitHandler = exitCode => 
 			{
 				// Cleared before the message box is shown so that a Stop call during the modal

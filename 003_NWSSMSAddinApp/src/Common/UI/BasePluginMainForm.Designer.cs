@@ -112,7 +112,7 @@ namespace NWSSMSAddinApp.Common.UI
         {
             IntPtr hMenu = NWInterop.GetSystemMenu(this.Handle, false);
 
-            uint enableFlag = (uint)(bEnabled ? ((uint)NWInterop.MenuFlags.MF_ENABLED) : ((uint)NWInterop.MenuFlags.MF_GRAYED));
+            uint enableFlag = (uint)(bEnabled ? ((uint)NWInterop.MF_ENABLED) : ((uint)NWInterop.MF_GRAYED));
             NWInterop.EnableMenuItem(hMenu, (uint)NWInterop.SC_CLOSE, enableFlag);
         }
 
@@ -419,6 +419,7 @@ namespace NWSSMSAddinApp.Common.UI
             this.Name = "BasePluginMainForm";
             this.Text = "BasePluginMainForm";
             this.Load += new System.EventHandler(this.PluginFormDDDirect_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.PluginFormDDDirect_FormClosing);
             this.statusStripDetails.ResumeLayout(false);
             this.statusStripDetails.PerformLayout();
             this.tableLayoutPanel4.ResumeLayout(false);

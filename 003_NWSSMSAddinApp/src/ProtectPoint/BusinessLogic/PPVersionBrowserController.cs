@@ -12,8 +12,6 @@ using System.Threading;
 using NWSSMSAddinApp.ProtectPoint.MSAgentAdmin;
 using System.Windows.Forms.VisualStyles;
 using RENRILIO.RalsaFen.MarshalUtility.HelperClasses;
-using NWSSMSAddinApp.Common.DAL;
-using NWSSMSAddinApp.Common.Util.BrowseModel;
 using System.Data.SqlClient;
 using NWSSMSAddinApp.Properties;
 

@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using NWSSMSAddinApp.Common.BusinessLogic;
-using NWSSMSAddinApp.Common.Constants;
+using static NWSSMSAddinApp.Common.Constants;
 using NWSSMSAddinApp.Common.Model;
 using NWSSMSAddinApp.Common.UI;
 using NWSSMSAddinApp.ProtectPoint.BusinessLogic;

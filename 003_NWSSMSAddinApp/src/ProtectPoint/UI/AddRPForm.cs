@@ -1,0 +1,34 @@
+using System.Windows.Forms;
+using NWSSMSAddinApp.Common.BusinessLogic;
+using NWSSMSAddinApp.Common.UI;
+using NWSSMSAddinApp.ProtectPoint.Model;
+
+namespace NWSSMSAddinApp.ProtectPoint.UI
+{
+    /// <summary>
+    /// Asks for a RecoverPoint server and its credentials and stores them in the lockbox.
+    /// </summary>
+    public class AddRPForm : CredentialsDialog
+    {
+        public RecoverPointServer rpServer;
+
+        private readonly TextBox txtHost, txtUser, txtPassword;
+
+        public AddRPForm()
+        {
+            Text = "Add RecoverPoint Server";
+            txtHost = AddField("Host:");
+            txtUser = AddField("User:");
+            txtPassword = AddField("Password:", true);
+        }
+
+        protected override bool Save()
+        {
+            RecoverPointServer rp = new RecoverPointServer(txtHost.Text.Trim(), txtUser.Text.Trim());
+            if (!PersistedSettings.Add(rp, txtPassword.Text))
+                return false;
+            rpServer = rp;
+            return true;
+        }
+    }
+}
