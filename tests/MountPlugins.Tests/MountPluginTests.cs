@@ -1,12 +1,14 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using MountService;
 using MountService.Common;
 using RENRILIO.RalsaFen.VFSMountServicePlugIn;
 using Xunit;
 
-// The VFS and BBB mount plug-ins over a catalog of two save sets of client c1 (in a temporary
-// folder named by $BACKUP_CATALOG); the VFS server process nwfs runs unless a test stops it.
+// The VFS and BBB mount plug-ins as the mount service's plug-in lookup finds them, over a catalog
+// of two save sets of client c1 (in a temporary folder named by $BACKUP_CATALOG); the VFS server
+// process nwfs runs unless a test stops it.
 public class MountPluginTests : IDisposable
 {
     static readonly string Root = Path.Combine(Path.GetTempPath(), "mountplugins-" + Process.GetCurrentProcess().Id);
@@ -21,6 +23,7 @@ public class MountPluginTests : IDisposable
         File.WriteAllText(Path.Combine(Root, "catalog.tsv"),
             "ssid=2001\tclient=c1\tname=db\ttime=1\tlevel=full\nssid=2002\tclient=c1\tname=logs\ttime=2\tlevel=incr\n");
         Environment.SetEnvironmentVariable("BACKUP_CATALOG", Path.Combine(Root, "catalog.tsv"));
+        PlugInManager.Instance.LoadPlugIns();
     }
 
     public MountPluginTests()
@@ -37,15 +40,12 @@ public class MountPluginTests : IDisposable
         nwfs.WaitForExit();
     }
 
-    static readonly System.Collections.Generic.Dictionary<string, IMountPlugin> plugins = new System.Collections.Generic.Dictionary<string, IMountPlugin>();
-
+    // The plug-in the service's lookup gives for the mount type, initialised.
     static IMountPlugin Plugin(string type)
     {
-        if (plugins.ContainsKey(type)) return plugins[type];
-        IAppModule module = type == "VFS" ? (IAppModule)new RENRILIO.RalsaFen.VFSMountServicePlugIn.VFSPluginAppModule() : new RENRILIO.RalsaFen.BBBMountServicePlugIn.BBBPluginAppModule();
-        IMountPlugin plugin = (IMountPlugin)module.GetPluginInfo();
-        Assert.True(plugin.Initialize());
-        return plugins[type] = plugin;
+        IMountPlugin plugin = null;
+        Assert.True(PlugInManager.Instance.GetAndInitPlugin(type, ref plugin));
+        return plugin;
     }
 
     static string[] Mount(IMountPlugin plugin, string name, params string[] ssids)
