@@ -11,11 +11,13 @@ using Xunit;
 // process nwfs runs unless a test stops it.
 public class MountPluginTests : IDisposable
 {
-    static readonly string Root = Path.Combine(Path.GetTempPath(), "mountplugins-" + Process.GetCurrentProcess().Id);
+    static readonly string Root = Path.Combine(Path.GetTempPath(), "mountplugins-tests");
     readonly Process nwfs;
 
     static MountPluginTests()
     {
+        if (Directory.Exists(Root))
+            Directory.Delete(Root, true);
         Directory.CreateDirectory(Path.Combine(Root, "data", "2001"));
         Directory.CreateDirectory(Path.Combine(Root, "data", "2002", "logs"));
         File.WriteAllText(Path.Combine(Root, "data", "2001", "db.edb"), "mail");
