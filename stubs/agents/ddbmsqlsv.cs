@@ -51,10 +51,11 @@ static partial class Tools
         return attrs.Where(a => a.StartsWith(key + "=")).Select(a => a.Substring(key.Length + 1)).LastOrDefault() ?? "";
     }
 
-    // The SQL save sets of client -c (and time -t when given) whose name is one of the names.
+    // The SQL save sets of client -c (and time -t when given) whose name is one of the names (an
+    // index path "MSSQL:/db" names the save set "MSSQL:db").
     static List<Dictionary<string, string>> SqlSaveSets(Dictionary<char, List<string>> flags, List<string> names)
     {
         return Catalog.Load().Where(r => r.ContainsKey("app") && r["app"] == "mssql" && flags.ContainsKey('c') && r["client"] == flags['c'][0]
-            && names.Contains(r["name"]) && (!flags.ContainsKey('t') || r["time"] == flags['t'][0])).ToList();
+            && names.Select(n => n.Replace(":/", ":")).Contains(r["name"]) && (!flags.ContainsKey('t') || r["time"] == flags['t'][0])).ToList();
     }
 }

@@ -3,7 +3,8 @@
 // <version>[\<database>]\"); the client is -c. NSR_RESTORE_TYPE=mount copies each save set's data
 // to <catalog folder>/mounts/<ssid> and reports the mount on the -W status pipe (catalog keys
 // mount, snapshot, snapshotset); any other restore type copies the data back into Exchange's
-// Mailbox/<database> folder, or <NSR_EXCH_TARGET_DB_NAME> when given.
+// Mailbox/<database> folder, or <NSR_EXCH_TARGET_DB_NAME> when given. SQL Server snapshot
+// restores (MSSQL index paths): msagentrc_sql.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,11 @@ static partial class Tools
                 var set = new NsrArgs(NsrArgs.Split(line));
                 string id = set.Get('t'), path = (set.Names.FirstOrDefault() ?? a.Names.FirstOrDefault() ?? "").TrimEnd('\\');
                 string time = id == null ? null : id.Substring(id.IndexOf(':') + 1);
+                if (path.StartsWith("MSSQL"))
+                {
+                    failed += MsagentrcSql(a, set, time, path, records) ? 0 : 1;
+                    continue;
+                }
                 string[] parts = path.StartsWith(ExchangePrefix) ? path.Substring(ExchangePrefix.Length).Split(new[] { '\\' }, 2) : new string[0];
                 var matches = records.Where(r => r.ContainsKey("gen") && string.Equals(r["client"], a.Get('c'), StringComparison.OrdinalIgnoreCase)
                     && (time == null || r["time"] == time || r["gen"] == time) && (parts.Length < 2 || string.Equals(r["db"], parts[1], StringComparison.OrdinalIgnoreCase))).ToList();

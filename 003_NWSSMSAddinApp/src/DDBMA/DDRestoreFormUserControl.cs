@@ -13,7 +13,7 @@ namespace NWSSMSAddinApp.DDBMA
     /// </summary>
     public class DDRestoreFormUserControl : DDTabControl
     {
-        private readonly RestoreDatabaseVersionList versionList = new RestoreDatabaseVersionList { Height = 300 };
+        private readonly RestoreDatabaseVersionList versionList = new RestoreDatabaseVersionList { Height = 200 };
         private readonly TextBox txtRestoreAs = new TextBox();
         private readonly CheckBox chkTailLog = new CheckBox { Text = "Back up the tail of the log first" };
 
@@ -25,8 +25,14 @@ namespace NWSSMSAddinApp.DDBMA
             AddRow("Versions:", versionList);
             AddRow("Restore as:", txtRestoreAs);
             AddRow("", chkTailLog);
-            // Loading blocks the window's thread, so a display posted when it starts runs once the versions are in.
-            versionList.OnLoadingVersionsFromServer += (s, e) => BeginInvoke(new Action(() => ShowVersions(((NWSqlDatabaseEventArgs)e).Database)));
+            // The versions already held are shown when loading starts; loading blocks the window's
+            // thread, so the display posted then runs once the loaded versions are in.
+            versionList.OnLoadingVersionsFromServer += (s, e) =>
+            {
+                NWSqlDatabase database = ((NWSqlDatabaseEventArgs)e).Database;
+                ShowVersions(database);
+                BeginInvoke(new Action(() => ShowVersions(database)));
+            };
             dbList.SingleDatabaseSelected += (s, e) => versionList.LoadVersions();
             dbList.MultipleDatabaseSelected += (s, e) => versionList.Clear();
         }
