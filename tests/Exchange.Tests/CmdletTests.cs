@@ -82,6 +82,40 @@ namespace Exchange.Tests
         }
 
         [Fact]
+        public void BlockBasedMountGoesThroughTheMountServiceAndGetAndDismountSeeIt()
+        {
+            Backup("sv.lab");
+            // The mount service registered in this machine's registry; the COM stand-in starts it.
+            string bin = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../019_MountService/bin/Debug/net48/")), service = bin + "MountService.exe";
+            Environment.SetEnvironmentVariable("COM_STANDIN_DIR", Path.Combine(Host.Root, "com"));
+            Environment.SetEnvironmentVariable("LOG_DIR", Host.Root);
+            Action<string[]> mono = args => System.Diagnostics.Process.Start("mono", args).WaitForExit();
+            mono(new[] { service, "-register" });
+            mono(new[] { bin + "ComStandIn.exe", service });
+            try
+            {
+                // A database mount and a log mount, each of the database's save set.
+                var mounts = Host.Run("Mount-ExchangeBackup -Backup (Get-ExchangeBackup -BBB -ClientName sv.lab @dd) -ClientName sv.lab -ExcludeClientNameResolution @dd")
+                    .Select(o => (ExchangeMount)o.BaseObject).ToArray();
+                Assert.Equal(2, mounts.Length);
+                Assert.Equal("pages of DB1", File.ReadAllText(Path.Combine(mounts[0].MountPath, "DB1", "DB1.edb")));
+                string get = "Get-ExchangeBackupMount -BackupID " + mounts[0].BackupID.Single();
+                Assert.Equal(mounts[0].MountPath, ((ExchangeMount)Host.Run(get).Single().BaseObject).MountPath);
+                Assert.Single(Host.Run(get + " | Dismount-ExchangeBackupMount @dd -Confirm:$false"));
+                Assert.False(Directory.Exists(mounts[0].MountPath));
+                Assert.Empty(Host.Run(get));
+            }
+            finally
+            {
+                var helper = new MountService.Common.MountClientHelper(null);
+                if (helper.GetComObject())
+                    helper.EndAllMountServiceProcesses();
+                mono(new[] { bin + "ComStandIn.exe", service, "/u" });
+                mono(new[] { service, "-unregister" });
+            }
+        }
+
+        [Fact]
         public void RestoreSendsTheChosenDatabaseAndReportsTheAgentsExit()
         {
             ExchangeBackup backup = Backup("rs.lab", "DB1,DB2");

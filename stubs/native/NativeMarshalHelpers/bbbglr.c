@@ -1,8 +1,9 @@
 /* Stands in for the block-based backup mount calls of the product's NativeMarshalHelpers.dll
  * (bbbglr_mount, bbbglr_unmount, FreeMsgPointer), over the local backup catalog of
  * stubs/agents/Catalog.cs ($BACKUP_CATALOG, else ~/.backup-catalog/catalog.tsv; a save set's data
- * in data/<ssid>/ beside it). Mounting a save set of the client copies its data into a new folder
- * and gives that folder's path and an opaque handle; unmounting by the handle removes the folder.
+ * in data/<ssid>/ beside it). Mounting a save set of the client (by ssid or save time) copies its
+ * data into a new folder, gives that folder's path and an opaque handle and notes the mount in the
+ * catalog; unmounting by the handle removes the folder and the note.
  * Strings are UTF-16 (LPWStr). An error comes back as a message freed by FreeMsgPointer. */
 #define _XOPEN_SOURCE 700
 #include <errno.h>
@@ -64,16 +65,51 @@ static int has_field(const char *line, const char *key, const char *value)
     return 0;
 }
 
-static int in_catalog(const char *catalog, const char *client, const char *ssid)
+/* Finds a save set of the client by its ssid or its save time; found gets its ssid. */
+static int in_catalog(const char *catalog, const char *client, const char *ssid, char *found)
 {
     char line[8192];
-    int found = 0;
+    int ok = 0;
     FILE *f = fopen(catalog, "r");
-    while (f && !found && fgets(line, sizeof line, f))
-        found = has_field(line, "ssid", ssid) && has_field(line, "client", client);
+    while (f && !ok && fgets(line, sizeof line, f))
+        ok = (has_field(line, "ssid", ssid) || has_field(line, "time", ssid)) && has_field(line, "client", client);
+    if (ok)
+        sscanf(line, "ssid=%63[^\t\r\n]", found);
     if (f)
         fclose(f);
-    return found;
+    return ok;
+}
+
+/* Keeps the catalog's mount fields as msagentrc does, so the agents' mounts list shows the mount:
+ * with ssid, the save set's line (one without a mount) gets mount, snapshotset and snapshot (the
+ * folder's name); without, the line mounted at folder loses them. */
+static void record_mount(const char *ssid, const char *folder)
+{
+    char catalog[4096], temp[4200], line[8192];
+    const char *name = strrchr(folder, '/') + 1;
+    catalog_path(catalog, sizeof catalog);
+    snprintf(temp, sizeof temp, "%s.bbbglr", catalog);
+    FILE *in = fopen(catalog, "r"), *out = in ? fopen(temp, "w") : NULL;
+    while (out && fgets(line, sizeof line, in))
+    {
+        line[strcspn(line, "\r\n")] = 0;
+        if (ssid && has_field(line, "ssid", ssid) && !strstr(line, "\tmount="))
+            fprintf(out, "%s\tmount=%s\tsnapshotset=%s\tsnapshot=%s\n", line, folder, name, name);
+        else if (!ssid && has_field(line, "mount", folder))
+        {
+            int first = 1;
+            for (char *f = strtok(line, "\t"); f; f = strtok(NULL, "\t"))
+                if (strncmp(f, "mount=", 6) && strncmp(f, "snapshotset=", 12) && strncmp(f, "snapshot=", 9))
+                    fprintf(out, first ? "%s" : "\t%s", f), first = 0;
+            fputc('\n', out);
+        }
+        else
+            fprintf(out, "%s\n", line);
+    }
+    if (in)
+        fclose(in);
+    if (out && !fclose(out))
+        rename(temp, catalog);
 }
 
 static const char *copy_from, *copy_to;
@@ -104,20 +140,20 @@ uint16_t *bbbglr_mount(const uint16_t *server, const uint16_t *client, const uin
                        const uint16_t **options, int optionsLen, uint16_t **mountPath, void **opaque)
 {
     char catalog[4096], data[4096], folder[4096];
-    char *c = utf8(client), *s = utf8(ssid), *slash;
+    char *c = utf8(client), *s = utf8(ssid), *slash, id[64] = "";
     uint16_t *error = NULL;
     const char *tmp = getenv("TMPDIR");
 
     *mountPath = NULL;
     catalog_path(catalog, sizeof catalog);
-    if (!in_catalog(catalog, c, s))
+    if (!in_catalog(catalog, c, s, id))
     {
         error = message("Save set %s of client %s is not in the backup catalog", s, c);
         goto done;
     }
     slash = strrchr(catalog, '/');
-    snprintf(data, sizeof data, "%.*s/data/%s", slash ? (int)(slash - catalog) : 1, slash ? catalog : ".", s);
-    snprintf(folder, sizeof folder, "%s/bbbglr-%s-XXXXXX", tmp && *tmp ? tmp : "/tmp", s);
+    snprintf(data, sizeof data, "%.*s/data/%s", slash ? (int)(slash - catalog) : 1, slash ? catalog : ".", id);
+    snprintf(folder, sizeof folder, "%s/bbbglr-%s-XXXXXX", tmp && *tmp ? tmp : "/tmp", id);
     if (!mkdtemp(folder))
     {
         error = message("Cannot create a mount folder for save set %s: %s", s, strerror(errno));
@@ -133,6 +169,7 @@ uint16_t *bbbglr_mount(const uint16_t *server, const uint16_t *client, const uin
     }
     *mountPath = utf16(folder);
     *opaque = strdup(folder);
+    record_mount(id, folder);
 done:
     free(c);
     free(s);
@@ -145,6 +182,7 @@ uint16_t *bbbglr_unmount(void *opaque)
         return utf16("Nothing is mounted under this handle");
     if (nftw(opaque, remove_entry, 16, FTW_DEPTH | FTW_PHYS) && errno != ENOENT)
         return message("Cannot unmount %s: %s", opaque, strerror(errno));
+    record_mount(NULL, opaque);
     free(opaque);
     return NULL;
 }
