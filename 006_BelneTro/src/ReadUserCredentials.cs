@@ -14,7 +14,7 @@ namespace BelneTro
     /// Reads the stored service account from the registry under HKLM and decrypts its password with
     /// DPAPI.
     /// </summary>
-    static class ReadUserCredentials
+    public static class ReadUserCredentials
     {
         public static Boolean GetUserDetails(out string userName, out string password)
         {

@@ -14,5 +14,12 @@ namespace Microsoft.Win32
 
         public static readonly RegistryKey CurrentUser = new RegistryKey(Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono", "registry", "CurrentUser"));
+
+        // keyName is "HKEY_LOCAL_MACHINE\<path>": null when the key is missing, defaultValue when the value is.
+        public static object GetValue(string keyName, string valueName, object defaultValue)
+        {
+            RegistryKey key = LocalMachine.OpenSubKey(keyName.Substring(keyName.IndexOf('\\') + 1));
+            return key == null ? null : key.GetValue(valueName, defaultValue);
+        }
     }
 }

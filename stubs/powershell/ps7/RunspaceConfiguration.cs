@@ -27,7 +27,9 @@ namespace System.Management.Automation.Runspaces
 
         public static implicit operator InitialSessionState(RunspaceConfiguration configuration)
         {
+            // Opened and run on the caller's thread, as the snap-ins were loaded then.
             InitialSessionState state = InitialSessionState.CreateDefault();
+            state.ThreadOptions = PSThreadOptions.UseCurrentThread;
             state.ImportPSModule(configuration.modules.ToArray());
             return state;
         }

@@ -1,0 +1,111 @@
+using System.Collections.ObjectModel;
+using System.Management.Automation;
+
+namespace RENRILIO
+{
+    /// <summary>
+    /// The Exchange 2010 and later shell helpers the native Exchange agent calls through COM.
+    /// </summary>
+    public interface IExchangeManagementShellv2
+    {
+        bool GetSendAsReceiveAsPermissions(string serverName);
+        string[] GetArchivedMailboxesInDatabase(string dbName);
+        bool IsMounted(string dbName);
+        bool IsMountedOnServer(string dbName, string serverName);
+        string[] GetServersForDBInDag(string dbName);
+        string[] GetServerForPFDatabase(string dbName);
+        string[] GetServerRoles(string serverName);
+        bool IsClientAccessServer(string serverName);
+        bool IsClientAccessArray(string casArrayName);
+        bool IsActive(string dbName);
+        bool IsActiveOnServer(string dbName, string serverName);
+        bool IsDBActiveOnNamedServer(string dbName, string serverName);
+        bool IsDBPassiveOnNamedServer(string dbName, string serverName);
+        string[] GetAllRDBs();
+        string[] GetLocalRDBs();
+        string[] GetServerRDBs(string serverName);
+        string GetMountedRDBonServer(string serverName);
+        bool CreateRDB(string dbName, string edbFilePath, string logFolderPath);
+        bool CreateRDBOnServer(string dbName, string server, string edbFilePath, string logFolderPath);
+        bool CheckDatabaseOverwrite(string dbName);
+        bool DeleteRDB(string dbName);
+        bool MountDB(string dbName);
+        bool MountRDB(string dbName);
+        bool MountRDBOnServer(string dbName, string server, string storageGrp);
+        bool DismountDB(string dbName);
+        bool DismountRDB(string dbName);
+        bool DismountRDBOnServer(string dbName, string server, string storageGrp);
+        string GetServersDAGFQDN(string serverName);
+        string GetDatabaseDAGFQDN(string dbName);
+        string GetDatabaseDistinguishedName(string dbName);
+        string GetPublicFoldersServer(string dbName);
+        string GetDatabaseObjectClass(string dbName);
+        string GetDatabaseDAG(string dbName);
+        string GetServersDAG(string serverName);
+        string[] GetDAGs();
+        bool IsDAG(string name);
+        string GetDAGIP(string dagName);
+        string[] GetServersInDAG(string dagName);
+        string[] GetPFDatabasesInDAG(string dagName);
+        string[] GetDatabasesInDAG(string dagName);
+        string[] GetDatabasesOnServer();
+        string[] GetDatabasesOnServer(string serverName);
+        string[] GetMountedDatabases();
+        string[] GetMountedDatabases(string serverName);
+        bool IsSuspendedOnServer(string dbName, string serverName);
+        string[] GetActiveDatabases();
+        string[] GetActiveDatabasesOnServer(string serverName);
+        string[] GetPassiveDatabases();
+        string[] GetPassiveDatabasesOnServer(string serverName);
+        bool IsReplicated(string dbName);
+        bool IsDAGMember(string strServer, out string strDAGName);
+        Collection<PSObject> GetPublicFolderDatabase2010(string dbName);
+        bool IsPublicFolderDatabase(string dbName);
+        string GetEDBDirectory(string strDBName);
+        string GetEDBPath(string dbName);
+        string GetLogFolderPath(string dbName);
+        string GetLogPrefix(string dbName);
+        string GetGUID(string dbName);
+        bool CheckDBExists(string name);
+        bool CheckDBCircularLoggingEnabled(string name);
+        string[] GetMountedDBList(bool excludeRDB);
+        int CheckDBReplicationSuspended(string dbName);
+        string GetDBStatus(string dbName);
+        int DBReplicationCount(string dbName);
+        string[] GetExchangeServers();
+        bool DatabaseOverwriteEnable(string dbName);
+        bool SetOverwriteFlag(string dbName, bool allow);
+        string GetLastError();
+        string[] GetDisconnectedUsers(string dbName);
+        string[] GetMailboxUsersList();
+        string[] GetMailboxUser(string name, string field);
+        string GetClientAccessArray();
+        void SetCAStoRDBs(string CASServerName);
+        void SetRPCClientAccessServer(string dbName, string clientAccessServerName);
+        string GetRPCServerGuid();
+        string GetRPCProxyServer(string serverName);
+        string GetUserSMTPAddress(string userName);
+        bool RemoveRestoreRequest(string identity);
+        string GetRestoreStatusOrId(bool status);
+        bool CopyRDBContents(string dbName, string sourceMailbox, string targetFolder, string targetMailbox);
+        void DisableIndexSearching(string rdbName);
+        string GetClientAccessServerForMountedRDB();
+        string[] GetHealthMailboxes();
+        string[] GetDiscoveyMailboxes();
+        string[] GetArbitrationMailboxes();
+        string GetLoggedUserSMTPAddress();
+        bool GetAuthenticationInfo(string serverName, out string externalClientAuthenticationMethod, out string internalClientAuthenticationMethod);
+        string GetLegacyDN(bool casArray, string serverName);
+        bool GetUserMailboxDatabaseNServer(string userName, out string databaseName, out string serverName);
+        string GetContentIndexState(string dbNServerName);
+        string[] GetPublicFolderDatabasesOnServer(string serverName);
+        long GetDatabaseSize();
+        string GetFullExchangeVersion(string serverName);
+        bool IsTrustedForDelegation(string computerName);
+        int GetExchangeVersionEnum(string serverName);
+        string GetExchangeServerGUID(string serverName);
+        string GetExchangeDagGUID(string DagName);
+        bool IsRDB(string dbId);
+        void DisableMaintenanceSchedule(string rdbName);
+    }
+}
