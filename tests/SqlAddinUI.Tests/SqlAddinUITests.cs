@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using NWSSMSAddinApp;
+using NWSSMSAddinApp.Common.BusinessLogic;
+using NWSSMSAddinApp.Common.Model;
+using NWSSMSAddinApp.Common.UI;
+using NWSSMSAddinApp.ProtectPoint;
+using NWSSMSAddinApp.ProtectPoint.UI;
+using Xunit;
+using Res = NWSSMSAddinApp.Properties.Resources;
+
+// The tests share the registry, the catalog, the lockbox and the app's storage singleton, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The main window in each mode, driven as a user would: its tabs browse the backup catalog through
+// the native stand-in, run the agent stand-ins and report in message boxes, which a timer answers
+// with their default button and records.
+public class SqlAddinUITests : IDisposable
+{
+    static readonly string Temp = Path.Combine(Path.GetTempPath(), "sqladdinui-tests-" + Process.GetCurrentProcess().Id);
+    static readonly string Catalog = Path.Combine(Temp, "catalog.tsv");
+    static readonly long T1 = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 7200, T2 = T1 + 3600;
+
+    readonly List<string> boxes = new List<string>();
+    readonly System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 100 };
+    BasePluginMainForm form;
+
+    static SqlAddinUITests()
+    {
+        Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Temp, "registry"));
+        Environment.SetEnvironmentVariable("BACKUP_CATALOG", Catalog);
+        Directory.CreateDirectory(Path.Combine(Temp, "install", "config"));
+        string bin = Path.Combine(Temp, "bin");
+        Process.Start("sh", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "install.sh") + "\" \"" + bin + "\"").WaitForExit();
+        Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+        Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\RENRILIO\DDBMSS", "Path", Path.Combine(Temp, "install"));
+        const string sales = "client=sqlhost.example\tapp=mssql\thost=localhost\tdevice=/su1\tuser=ddboost\tinstance=PROD\tdb=sales";
+        File.WriteAllLines(Catalog, new[]
+        {
+            "ssid=2001\ttime=" + T1 + "\tlevel=full\tname=MSSQL$PROD:sales\t" + sales,
+            "ssid=2002\ttime=" + T2 + "\tlevel=incr\tname=MSSQL$PROD:sales\t" + sales,
+            "ssid=2005\ttime=" + T2 + "\tlevel=full\tname=APPLICATIONS:\\SqlServerWriter\\SQLHOST%5cPROD\\sales\tsnapshotset=ss-1\tsnapshottypes=DataDomain"
+                + "\tvolumes=vol1|E:|E:\\\tdbfiles=/e/data/sales.mdf\tlogfiles=/e/logs/sales_log.ldf\t" + sales,
+        });
+        PersistedSettings.Add(DataDomain(), false, "secret", null);
+    }
+
+    public SqlAddinUITests()
+    {
+        answerer.Tick += (s, e) =>
+        {
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+            {
+                boxes.Add(Text(box));
+                box.Close();
+            }
+        };
+        answerer.Start();
+    }
+
+    public void Dispose()
+    {
+        answerer.Dispose();
+        if (form != null)
+            form.Dispose();
+    }
+
+    static DDRInfo DataDomain()
+    {
+        return new DDRInfo { IP = "localhost", STORAGE_UNIT = "/su1", USER_NAME = "ddboost", FC_SERVICE_NAME = "", VDISK_USER_NAME = "" };
+    }
+
+    // The message of a message box (Mono keeps it in a private field).
+    static string Text(Form box)
+    {
+        return string.Join("|", box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+            .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)));
+    }
+
+    static void PumpUntil(Func<bool> done)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(watch.ElapsedMilliseconds < 60000, "timed out");
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+    }
+
+    static IEnumerable<Control> All(Control root)
+    {
+        return root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+    }
+
+    static T Find<T>(Control root, int index = 0) where T : Control
+    {
+        return All(root).OfType<T>().ElementAt(index);
+    }
+
+    AbstractBackupRestoreControl Open(AppMode mode, int tab)
+    {
+        Program.LaunchAppMode = mode;
+        form = new BasePluginMainForm();
+        Utilities.UIContext = SynchronizationContext.Current;
+        form.Tabs = Program.CreateTabs();
+        form.Show();
+        Find<TabControl>(form).SelectedIndex = tab;
+        return form.Tabs[tab].TabControl;
+    }
+
+    // Picks the data domain; the tab loads its first client and instance, and lists its databases.
+    static ListView BrowseToDatabases(AbstractBackupRestoreControl tab)
+    {
+        Find<DDSelector>(tab).Server = DataDomain();
+        ListView databases = Find<ListView>(Find<RestoreDatabaseDatabaseList>(tab));
+        PumpUntil(() => databases.Items.Count > 0);
+        return databases;
+    }
+
+    void RunAndWait(AbstractBackupRestoreControl tab, string message)
+    {
+        tab.btnRun_Click(null, EventArgs.Empty);
+        PumpUntil(() => boxes.Any(b => b.Contains(message)));
+    }
+
+    [Theory]
+    [InlineData(AppMode.DD)]
+    [InlineData(AppMode.ProtectPoint)]
+    [InlineData(AppMode.VM)]
+    public void WindowOpensWithTheModesBackupAndRestoreTabs(AppMode mode)
+    {
+        Open(mode, 0);
+
+        Assert.Equal(new[] { Res.BackupTab, Res.DatabaseRestoreTab }, Find<TabControl>(form).TabPages.Cast<TabPage>().Select(p => p.Text));
+        Assert.Equal(mode == AppMode.DD ? "DDBackupFormUserControl" : "PPBackupFormUserControl", form.Tabs[0].TabControl.GetType().Name);
+    }
+
+    [Fact]
+    public void DDBackupTabBacksUpTheChosenDatabases()
+    {
+        var tab = Open(AppMode.DD, 0);
+        ListView databases = BrowseToDatabases(tab);
+        RunAndWait(tab, Res.SelectDBError);
+
+        databases.Items[0].Selected = true;
+        RunAndWait(tab, Res.BackupCompleteMsg);
+
+        Assert.Contains("ddbmsqlsv: saved MSSQL$PROD:sales of sqlhost.example, level full", tab.StdoutDest.Text);
+        Assert.Contains(File.ReadAllLines(Catalog), l => l.Contains("name=MSSQL$PROD:sales\tlevel=full") && l.Contains("attrs=NSR_DFA_SI_DD_HOST=localhost;"));
+    }
+
+    [Fact]
+    public void DDRestoreTabScriptsAndRestoresTheChosenVersion()
+    {
+        var tab = Open(AppMode.DD, 1);
+        BrowseToDatabases(tab).Items[0].Selected = true;
+        ListView versions = Find<ListView>(Find<RestoreDatabaseVersionList>(tab));
+        PumpUntil(() => versions.Items.Count >= 2);
+        versions.Items.Cast<ListViewItem>().Single(i => ((NWSqlVersion)i.Tag).RalsafenBackupTime == T1).Selected = true;
+
+        All(tab).OfType<Button>().Single(b => b.Text == "Copy T-SQL").PerformClick();
+        Assert.Contains("EXEC   @returnCode = dbo.RunRestore '-c sqlhost.example -t " + T1 + " MSSQL$PROD:/sales'", tab.StdoutDest.Text);
+
+        RunAndWait(tab, Res.RestoreCompleteMsg);
+        Assert.Contains("ddbmsqlrc: restored MSSQL$PROD:/sales from save set 2001", tab.StdoutDest.Text);
+    }
+
+    [Fact]
+    public void SnapshotRestoreTabBrowsesTheSnapshotVersionsAndRestoresOne()
+    {
+        var tab = Open(AppMode.ProtectPoint, 1);
+        Find<PPVersionBrowser>(tab).SelectedDataDomain = DataDomain();
+        Button showVersions = All(tab).OfType<Button>().Single(b => b.Text == "Show Versions");
+        PumpUntil(() => showVersions.Enabled);
+        showVersions.PerformClick();
+        ListView databases = Find<ListView>(Find<RestoreDatabaseDatabaseList>(tab));
+        PumpUntil(() => databases.Items.Count > 0);
+        databases.Items[0].Selected = true;
+        ListView versions = All(Find<PPVersionBrowser>(tab)).OfType<ListView>().Single(l => !(l.Parent is RestoreDatabaseDatabaseList));
+        PumpUntil(() => versions.Items.Count > 0);
+        versions.Items[0].Selected = true;
+        RestoreMethodSelector method = Find<RestoreMethodSelector>(tab);
+        Find<ComboBox>(method).SelectedIndex = (int)Technology.DataDomain;
+        method.Controls.Find("txtDevicePool", true)[0].Text = "pool1";
+        method.Controls.Find("txtDeviceGroup", true)[0].Text = "group1";
+
+        RunAndWait(tab, Res.RestoreCompleteMsg);
+
+        Assert.Contains("msagentrc: restored MSSQL$PROD:/sales from snapshot set ss-1 of " + T2 + " RESTORE_DEVICE_POOL=pool1 RESTORE_DEVICE_GROUP=group1", tab.StdoutDest.Text);
+    }
+
+    [Fact]
+    public void SnapshotLogBackupNeedsADatabaseAndADataDomain()
+    {
+        var tab = Open(AppMode.ProtectPoint, 0);
+        Find<ComboBox>(tab).Text = @"SQLHOST\PROD";
+        RunAndWait(tab, Res.SelectDBError);
+
+        CheckedListBox databases = Find<CheckedListBox>(tab);
+        databases.Items.Add("sales", true);
+        RunAndWait(tab, Res.NoDDSelectedError);
+    }
+
+    [Fact]
+    public void ClosingWhileAJobRunsAsksToCancelFirst()
+    {
+        Open(AppMode.DD, 0);
+        form.SetRunningState(true);
+        Assert.False(All(form).OfType<Button>().Single(b => b.Text == "Run").Enabled);
+
+        form.Close();
+        PumpUntil(() => boxes.Any(b => b.Contains(Res.CancelAsk)));
+        Assert.True(form.Visible);
+
+        form.SetRunningState(false);
+        form.Close();
+        Assert.True(form.IsDisposed);
+    }
+}
