@@ -26,11 +26,16 @@ function Out($r) {
     [pscustomobject]$o | Add-Member ScriptMethod ToString { $this.Identity } -Force -PassThru
 }
 
-function Get-StorageGroup($Identity, $Server) {
-    $found = @(Find ($s = [ExchangeStandIn.Store]::new()) storagegroup $Identity | Where-Object { -not $Server -or $_['Server'] -eq $Server })
-    if ($Identity -and -not $found) { NotFound $Identity }
+# The objects of a kind that pass the filter, those of one identity when given (an error when none).
+function Get($kind, $identity, [scriptblock]$filter = { $true }) {
+    $found = @(Find ([ExchangeStandIn.Store]::new()) $kind $identity | Where-Object $filter)
+    if ($identity -and -not $found) { NotFound $identity }
     $found | ForEach-Object { Out $_ }
 }
+
+function Get-ExchangeServer($Identity) { Get server $Identity }
+
+function Get-StorageGroup($Identity, $Server) { Get storagegroup $Identity { -not $Server -or $_['Server'] -eq $Server } }
 
 function New-StorageGroup($Name, $Server, $LogFolderPath, $SystemFolderPath, [switch]$Recovery) {
     $s = [ExchangeStandIn.Store]::new()
@@ -55,10 +60,8 @@ function Remove-StorageGroup {
 
 # Mailbox databases; Mounted is read only with -Status.
 function Get-MailboxDatabase($Identity, $Server, $StorageGroup, [switch]$Status, $DomainController) {
-    $found = @(Find ([ExchangeStandIn.Store]::new()) database $Identity | Where-Object {
-            (-not $Server -or $_['Server'] -eq $Server) -and (-not $StorageGroup -or $_['Server'] + '\' + $_['StorageGroup'] -eq $StorageGroup) })
-    if ($Identity -and -not $found) { NotFound $Identity }
-    $found | ForEach-Object { $o = Out $_; if (-not $Status) { $o.PSObject.Properties.Remove('Mounted') }; $o }
+    Get database $Identity { (-not $Server -or $_['Server'] -eq $Server) -and (-not $StorageGroup -or $_['Server'] + '\' + $_['StorageGroup'] -eq $StorageGroup) } |
+        ForEach-Object { if (-not $Status) { $_.PSObject.Properties.Remove('Mounted') }; $_ }
 }
 
 # A database in a storage group; a recovery group's database names the database it recovers.
@@ -111,15 +114,7 @@ function Dismount-Database {
     $s.Save()
 }
 
-function Get-PublicFolderDatabase($Identity, $Server, [switch]$Status) {
-    $found = @(Find ([ExchangeStandIn.Store]::new()) publicfolderdatabase $Identity | Where-Object { -not $Server -or $_['Server'] -eq $Server })
-    if ($Identity -and -not $found) { NotFound $Identity }
-    $found | ForEach-Object { Out $_ }
-}
+function Get-PublicFolderDatabase($Identity, $Server, [switch]$Status) { Get publicfolderdatabase $Identity { -not $Server -or $_['Server'] -eq $Server } }
 
 # Mailboxes by identity, or by ambiguous name resolution (-Anr: names starting with the text).
-function Get-Mailbox($Identity, $Anr, $ResultSize) {
-    $found = @(Find ([ExchangeStandIn.Store]::new()) mailbox $Identity | Where-Object { -not $Anr -or $_['Name'] -like "$Anr*" })
-    if ($Identity -and -not $found) { NotFound $Identity }
-    $found | ForEach-Object { Out $_ }
-}
+function Get-Mailbox($Identity, $Anr, $ResultSize) { Get mailbox $Identity { -not $Anr -or $_['Name'] -like "$Anr*" } }
