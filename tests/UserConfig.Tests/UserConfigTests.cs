@@ -186,6 +186,8 @@ public class UserConfigTests : IDisposable
 
     FormUpdateAdmin UpdatePassword(string current, string newPassword, string confirm)
     {
+        // Without a saved user the form's Load shows a message box.
+        Assert.NotNull(Registry.GetValue(VssKey, "Exchange Username", null));
         FormUpdateAdmin form = new FormUpdateAdmin(ref m_cfg);
         Call(form, "FormUpdateAdmin_Load", null, EventArgs.Empty);
         Field<TextBox>(form, "Password_1_Tb").Text = current;
