@@ -705,7 +705,7 @@ namespace RENRILIO
             {
                 throw new ArgumentNullException("serverName", "get_publicfolder_dbList() : serverName == null");
             }
-            string cmd = "Get-MailBoxDatabase";
+            string cmd = "Get-PublicFolderDatabase";
             List<KeyValuePair<string, object>> argsList = new List<KeyValuePair<string, object>>();
             argsList.Add(new KeyValuePair<string, object>("server", 
                                                           serverName));

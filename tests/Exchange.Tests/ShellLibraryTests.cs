@@ -63,10 +63,12 @@ namespace Exchange.Tests
             string db = Rdb("List");
             var store = new Store();
             store.Add("storagegroup", "First Storage Group", "Server", Server, "Recovery", "False");
+            store.Add("publicfolderdatabase", "Public Folder Database", "Server", Server);
             store.Save();
             Assert.Equal(new[] { db }, MonadSupportv2.get_storage_group_database("List"));
             Assert.Contains(Server + @"\List", MonadSupportv2.GetStorageGroupsForServer(Server));
             Assert.Equal(new[] { Server + @"\First Storage Group" }, new MonadSupportv2().GetStorageGroupsForBackup(Server));
+            Assert.Equal(new[] { "Public Folder Database" }, MonadSupportv2.get_publicfolder_databaseList(Server));
             string log = null, system = null;
             Assert.True(MonadSupportv2.GetStorageGroupFolders(Server + @"\List", ref log, ref system));
             Assert.Equal(Files, log);
