@@ -27,7 +27,8 @@ namespace System.Management.Automation.Runspaces
 
         public static implicit operator InitialSessionState(RunspaceConfiguration configuration)
         {
-            // Opened and run on the caller's thread, as the snap-ins were loaded then.
+            // Opened and run on the caller's thread, where PowerShell 1/2 loaded snap-ins: a caller
+            // opening it from a static constructor would otherwise wait on its own resolve handler.
             InitialSessionState state = InitialSessionState.CreateDefault();
             state.ThreadOptions = PSThreadOptions.UseCurrentThread;
             state.ImportPSModule(configuration.modules.ToArray());
