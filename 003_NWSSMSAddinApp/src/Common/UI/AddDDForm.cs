@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using NWSSMSAddinApp.Common.BusinessLogic;
 using NWSSMSAddinApp.Common.Model;
+using NWSSMSAddinApp.Properties;
 
 namespace NWSSMSAddinApp.Common.UI
 {
@@ -31,6 +32,9 @@ namespace NWSSMSAddinApp.Common.UI
 
         protected override bool Save()
         {
+            if (!Filled(txtHost, Resources.EnterDDError) || !Filled(txtStorageUnit, Resources.EnterSUError) || !Filled(txtUser, Resources.EnterUserError)
+                || !Filled(txtPassword, Resources.EnterPassError) || (txtVdiskUser != null && txtVdiskUser.Text.Trim().Length > 0 && !Filled(txtVdiskPassword, Resources.EnterVdiskPassError)))
+                return false;
             DDRInfo dd = new DDRInfo
             {
                 IP = txtHost.Text.Trim(), STORAGE_UNIT = txtStorageUnit.Text.Trim(), USER_NAME = txtUser.Text.Trim(), FC_SERVICE_NAME = txtFCService.Text.Trim(),

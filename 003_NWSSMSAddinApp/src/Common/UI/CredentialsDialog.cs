@@ -10,7 +10,7 @@ namespace NWSSMSAddinApp.Common.UI
     /// </summary>
     public class CredentialsDialog : Form
     {
-        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Fill, AutoSize = true };
+        private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true };
 
         public CredentialsDialog()
         {
@@ -45,6 +45,18 @@ namespace NWSSMSAddinApp.Common.UI
             fields.Controls.Add(box);
             ClientSize = new Size(ClientSize.Width, ClientSize.Height + 27);
             return box;
+        }
+
+        /// <summary>
+        /// False, after telling the user what to enter, when the box is empty.
+        /// </summary>
+        protected bool Filled(TextBox box, string message)
+        {
+            if (box.Text.Trim().Length > 0)
+                return true;
+            MessageBox.Show(this, message, Program.MessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            box.Focus();
+            return false;
         }
 
         protected virtual bool Save()

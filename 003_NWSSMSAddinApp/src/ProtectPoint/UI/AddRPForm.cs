@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using NWSSMSAddinApp.Common.BusinessLogic;
 using NWSSMSAddinApp.Common.UI;
 using NWSSMSAddinApp.ProtectPoint.Model;
+using NWSSMSAddinApp.Properties;
 
 namespace NWSSMSAddinApp.ProtectPoint.UI
 {
@@ -24,6 +25,8 @@ namespace NWSSMSAddinApp.ProtectPoint.UI
 
         protected override bool Save()
         {
+            if (!Filled(txtHost, Resources.EnterRPError) || !Filled(txtUser, Resources.EnterUserError) || !Filled(txtPassword, Resources.EnterPassError))
+                return false;
             RecoverPointServer rp = new RecoverPointServer(txtHost.Text.Trim(), txtUser.Text.Trim());
             if (!PersistedSettings.Add(rp, txtPassword.Text))
                 return false;

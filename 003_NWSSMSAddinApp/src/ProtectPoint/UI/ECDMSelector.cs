@@ -5,6 +5,7 @@ using NWSSMSAddinApp.Common.BusinessLogic;
 using DNWSSMSAddinApp.Common.UI;
 using NWSSMSAddinApp.Common.UI;
 using NWSSMSAddinApp.ProtectPoint.BusinessLogic;
+using NWSSMSAddinApp.Properties;
 
 namespace NWSSMSAddinApp.ProtectPoint.UI
 {
@@ -43,10 +44,12 @@ namespace NWSSMSAddinApp.ProtectPoint.UI
         {
             using (ServerListDialog dialog = new ServerListDialog())
             {
-                dialog.Text = "PowerProtect Data Manager";
+                dialog.Text = Resources.ECDMList_Title;
                 dialog.ColumnHeaders = new ColumnHeader[]
                 {
-                    new ColumnHeader { Text = "Host", Width = 200 }, new ColumnHeader { Text = "User", Width = 120 }, new ColumnHeader { Text = "Tenant", Width = 100 }
+                    new ColumnHeader { Text = Resources.ECDMList_HostColumn, Width = 200 },
+                    new ColumnHeader { Text = Resources.ECDMList_UserColumn, Width = 120 },
+                    new ColumnHeader { Text = Resources.ECDMList_TenantColumn, Width = 100 }
                 };
                 foreach (ECDMAppliance item in PersistedSettings.ListECDMAppliances())
                     dialog.AddItem(new string[] { item.IP, item.USER_NAME, item.TENANT }, item, item.Equals(appliance));
