@@ -111,6 +111,20 @@ namespace Exchange.Tests
         }
 
         [Fact]
+        public void MailboxFolderIsCopiedFromTheMountedRecoveryDatabase()
+        {
+            string db = Rdb("Copy");
+            var store = new Store();
+            store.Add("mailbox", "Bob Example", "Database", "Mailbox Database 01");
+            store.Save();
+            Assert.False(MonadSupportv2.CopyRSGContents(db, "Bob Example", "Inbox", "Recovered", "Bob Example"));
+            File.WriteAllText(Path.Combine(Files, "Copy.edb"), "pages");
+            Assert.Null(MonadSupportv2.mount_recover_db(Server, "Copy", "RDB"));
+            Assert.True(MonadSupportv2.CopyRSGContents(db, "Bob Example", "Inbox", "Recovered", "Bob Example"));
+            Assert.Equal(@"Recovered\Inbox", new Store().Find("mailbox", "Bob Example")["Restored"]);
+        }
+
+        [Fact]
         public void RemoteShellStopsAtWSMan()
         {
             Exception e = Assert.ThrowsAny<Exception>(() => new RemotePowershellBase("LAB\\admin", "pw"));

@@ -118,3 +118,18 @@ function Get-PublicFolderDatabase($Identity, $Server, [switch]$Status) { Get pub
 
 # Mailboxes by identity, or by ambiguous name resolution (-Anr: names starting with the text).
 function Get-Mailbox($Identity, $Anr, $ResultSize) { Get mailbox $Identity { -not $Anr -or $_['Name'] -like "$Anr*" } }
+
+# Copies a mailbox's folders from a mounted recovery database (which holds the mailboxes of the
+# database it recovers) into a folder of the target mailbox, noted on the target's record.
+function Restore-Mailbox {
+    [CmdletBinding(SupportsShouldProcess)] param($Identity, $RSGDatabase, $RSGMailbox, $IncludeFolders, $TargetFolder)
+    $s = [ExchangeStandIn.Store]::new()
+    if (-not ($db = Find $s database $RSGDatabase) -or $db['Mounted'] -ne 'True' -or $db['Recovery'] -ne 'True') {
+        return Write-Error "The database '$RSGDatabase' isn't a mounted recovery database."
+    }
+    $source = Find $s mailbox ($RSGMailbox ?? $Identity) | Where-Object { ($_['Database'] -split '\\')[-1] -eq ($db['MailboxDatabaseToRecover'] -split '\\')[-1] }
+    if (-not $source -or -not ($target = Find $s mailbox $Identity)) { return NotFound ($source ? $Identity : ($RSGMailbox ?? $Identity)) }
+    $target['Restored'] = (@($target['Restored']) + ($IncludeFolders | ForEach-Object { "$TargetFolder\$_" }) | Where-Object { $_ }) -join ';'
+    $s.Save()
+    [pscustomobject]@{ Identity = $Identity; RSGMailbox = $source['Name']; TargetFolder = $TargetFolder; Status = 'Completed' }
+}
