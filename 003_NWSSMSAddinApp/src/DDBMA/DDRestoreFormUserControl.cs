@@ -13,7 +13,7 @@ namespace NWSSMSAddinApp.DDBMA
     /// </summary>
     public class DDRestoreFormUserControl : DDTabControl
     {
-        private readonly RestoreDatabaseVersionList versionList = new RestoreDatabaseVersionList { Height = 200 };
+        private readonly RestoreDatabaseVersionList versionList = new RestoreDatabaseVersionList { Height = 170 };
         private readonly TextBox txtRestoreAs = new TextBox();
         private readonly CheckBox chkTailLog = new CheckBox { Text = "Back up the tail of the log first" };
 

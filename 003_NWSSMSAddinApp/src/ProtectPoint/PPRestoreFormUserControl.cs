@@ -15,8 +15,8 @@ namespace NWSSMSAddinApp.ProtectPoint
     /// </summary>
     public class PPRestoreFormUserControl : CommandTabControl
     {
-        private readonly PPVersionBrowser versionBrowser = new PPVersionBrowser { Height = 340 };
-        private readonly RestoreMethodSelector methodSelector = new RestoreMethodSelector { Height = 150 };
+        private readonly PPVersionBrowser versionBrowser = new PPVersionBrowser { Height = 280 };
+        private readonly RestoreMethodSelector methodSelector = new RestoreMethodSelector { Height = 140 };
         private readonly TextBox txtRestoreAs = new TextBox();
         private readonly Label lblDDServer = new Label { AutoSize = true };
         private readonly Label lblInstance = new Label { AutoSize = true };
