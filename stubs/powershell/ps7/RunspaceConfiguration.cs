@@ -1,7 +1,6 @@
 // Stands in for PowerShell 1/2's RunspaceConfiguration, which PowerShell 7 dropped: a snap-in
 // added is the module of that name beside this assembly, imported into the real InitialSessionState
 // the runspace is made from. (.NET 10 only: the Mono stand-in's project around it compiles it empty.)
-#if NETCOREAPP
 using System.Collections.Generic;
 using System.IO;
 
@@ -36,4 +35,3 @@ namespace System.Management.Automation.Runspaces
         }
     }
 }
-#endif

@@ -1,6 +1,5 @@
 // Stands in for PowerShell 1/2's RunspaceInvoke, which PowerShell 7 dropped: runs script text in
 // a runspace through the real PowerShell API. (.NET 10 only, as RunspaceConfiguration.cs.)
-#if NETCOREAPP
 using System.Collections.ObjectModel;
 
 namespace System.Management.Automation.Runspaces
@@ -24,4 +23,3 @@ namespace System.Management.Automation.Runspaces
         }
     }
 }
-#endif
