@@ -47,13 +47,21 @@ namespace NWSSMSAddinApp
                 {
                     new Tab { name = Properties.Resources.BackupTab, TabControl = new DDBackupFormUserControl() },
                     new Tab { name = Properties.Resources.DatabaseRestoreTab, TabControl = new DDRestoreFormUserControl() },
+                    new Tab { name = Properties.Resources.TableRestoreTab, TabControl = new DDTableRestoreFormUserControl() },
                 };
             }
-            return new List<Tab>
+            List<Tab> tabs = new List<Tab>
             {
                 new Tab { name = Properties.Resources.BackupTab, TabControl = new PPBackupFormUserControl() },
                 new Tab { name = Properties.Resources.DatabaseRestoreTab, TabControl = new PPRestoreFormUserControl() },
             };
+            // The volume and table restore tabs are the snapshot mode's; VM mode's third tab is instant access.
+            if (LaunchAppMode == AppMode.ProtectPoint)
+            {
+                tabs.Add(new Tab { name = Properties.Resources.VolumeRestoreTab, TabControl = new PPVolumeRestoreFormUserControl() });
+                tabs.Add(new Tab { name = Properties.Resources.TableRestoreTab, TabControl = new DDTableRestoreFormUserControl() });
+            }
+            return tabs;
         }
     }
 }

@@ -12,6 +12,7 @@ using NWSSMSAddinApp.Common.BusinessLogic;
 using NWSSMSAddinApp.Common.Model;
 using NWSSMSAddinApp.Common.UI;
 using NWSSMSAddinApp.ProtectPoint;
+using NWSSMSAddinApp.ProtectPoint.BusinessLogic;
 using NWSSMSAddinApp.ProtectPoint.UI;
 using Xunit;
 using Res = NWSSMSAddinApp.Properties.Resources;
@@ -125,6 +126,15 @@ public class SqlAddinUITests : IDisposable
         return databases;
     }
 
+    // As BrowseToDatabases, on the named client.
+    static ListView BrowseToDatabases(AbstractBackupRestoreControl tab, string client)
+    {
+        ListView databases = BrowseToDatabases(tab);
+        All(tab).OfType<ComboBox>().First(c => c.Items.Count > 0).SelectedItem = Find<ComboBox>(tab).Items.Cast<object>().Single(c => c.ToString() == client);
+        PumpUntil(() => databases.Items.Count > 0);
+        return databases;
+    }
+
     void RunAndWait(AbstractBackupRestoreControl tab, string message)
     {
         tab.btnRun_Click(null, EventArgs.Empty);
@@ -135,11 +145,14 @@ public class SqlAddinUITests : IDisposable
     [InlineData(AppMode.DD)]
     [InlineData(AppMode.ProtectPoint)]
     [InlineData(AppMode.VM)]
-    public void WindowOpensWithTheModesBackupAndRestoreTabs(AppMode mode)
+    public void WindowOpensWithTheModesTabs(AppMode mode)
     {
         Open(mode, 0);
 
-        Assert.Equal(new[] { Res.BackupTab, Res.DatabaseRestoreTab }, Find<TabControl>(form).TabPages.Cast<TabPage>().Select(p => p.Text));
+        var tabs = mode == AppMode.DD ? new[] { Res.BackupTab, Res.DatabaseRestoreTab, Res.TableRestoreTab }
+            : mode == AppMode.VM ? new[] { Res.BackupTab, Res.DatabaseRestoreTab }
+            : new[] { Res.BackupTab, Res.DatabaseRestoreTab, Res.VolumeRestoreTab, Res.TableRestoreTab };
+        Assert.Equal(tabs, Find<TabControl>(form).TabPages.Cast<TabPage>().Select(p => p.Text));
         Assert.Equal(mode == AppMode.DD ? "DDBackupFormUserControl" : "PPBackupFormUserControl", form.Tabs[0].TabControl.GetType().Name);
     }
 
@@ -173,10 +186,10 @@ public class SqlAddinUITests : IDisposable
         Assert.Contains("ddbmsqlrc: restored MSSQL$PROD:/sales from save set 2001", tab.StdoutDest.Text);
     }
 
-    [Fact]
-    public void SnapshotRestoreTabBrowsesTheSnapshotVersionsAndRestoresOne()
+    // Picks the data domain, lists its snapshot versions and picks the first database's first
+    // version, to be restored from the Data Domain vdisk.
+    static void BrowseSnapshotVersions(AbstractBackupRestoreControl tab)
     {
-        var tab = Open(AppMode.ProtectPoint, 1);
         Find<PPVersionBrowser>(tab).SelectedDataDomain = DataDomain();
         Button showVersions = All(tab).OfType<Button>().Single(b => b.Text == "Show Versions");
         PumpUntil(() => showVersions.Enabled);
@@ -191,10 +204,86 @@ public class SqlAddinUITests : IDisposable
         Find<ComboBox>(method).SelectedIndex = (int)Technology.DataDomain;
         method.Controls.Find("txtDevicePool", true)[0].Text = "pool1";
         method.Controls.Find("txtDeviceGroup", true)[0].Text = "group1";
+    }
+
+    [Fact]
+    public void SnapshotRestoreTabBrowsesTheSnapshotVersionsAndRestoresOne()
+    {
+        var tab = Open(AppMode.ProtectPoint, 1);
+        BrowseSnapshotVersions(tab);
 
         RunAndWait(tab, Res.RestoreCompleteMsg);
 
         Assert.Contains("msagentrc: restored MSSQL$PROD:/sales from snapshot set ss-1 of " + T2 + " RESTORE_DEVICE_POOL=pool1 RESTORE_DEVICE_GROUP=group1", tab.StdoutDest.Text);
+    }
+
+    // Local volumes come from WMI, which isn't here: the tab says so and offers the original location.
+    [Fact]
+    public void VolumeRestoreTabRestoresTheSnapshotSetToItsOriginalLocation()
+    {
+        var tab = Open(AppMode.ProtectPoint, 2);
+        BrowseSnapshotVersions(tab);
+        PumpUntil(() => boxes.Any(b => b.Contains(new NotImplementedException().Message)));
+        Assert.Contains(All(tab).OfType<Label>(), l => l.Text == @"ss-1 (E:\)");
+        Assert.Contains(All(tab).OfType<ComboBox>(), c => c.SelectedItem == VolumeRestoreTarget.OriginalLocation);
+
+        // The confirmation's answer here is Cancel, which stops the restore before it starts.
+        RunAndWait(tab, Res.ConfirmVolumeRestore);
+        Assert.Equal("", tab.StdoutDest.Text);
+        UIPersistentStorage.Singleton.PPVolumeRestorePrefs.ConfirmRestore = false;
+        RunAndWait(tab, Res.RestoreCompleteMsg);
+        Assert.Contains("msagentrc: restored MSSQL$PROD:/sales from snapshot set ss-1 of " + T2, tab.StdoutDest.Text);
+    }
+
+    [Fact]
+    public void TableRestoreTabMountsTheChosenFullBackupAndDismountsIt()
+    {
+        string bin = AppDomain.CurrentDomain.BaseDirectory, service = Path.Combine(bin, "MountService.exe"), folder = Path.Combine(Temp, "tables");
+        Environment.SetEnvironmentVariable("COM_STANDIN_DIR", Path.Combine(Temp, "com"));
+        Environment.SetEnvironmentVariable("LOG_DIR", Temp);
+        Mono(service, "-register");
+        Mono(Path.Combine(bin, "ComStandIn.exe"), "\"" + service + "\"");
+        // The table-level check looks the SQL Server host up in DNS, so this backup's client is this machine.
+        File.AppendAllLines(Catalog, File.ReadAllLines(Catalog).Where(l => l.StartsWith("ssid=2001\t") || l.StartsWith("ssid=2002\t"))
+            .Select(l => l.Replace("ssid=200", "ssid=300").Replace("sqlhost.example", "localhost")));
+        Directory.CreateDirectory(Path.Combine(Temp, "data", "3001"));
+        File.WriteAllText(Path.Combine(Temp, "data", "3001", "sales.mdf"), "pages");
+        Process nwfs = Process.Start(Path.Combine(bin, "nwfs"));
+        try
+        {
+            var tab = Open(AppMode.DD, 2);
+            BrowseToDatabases(tab, "localhost").Items[0].Selected = true;
+            RunAndWait(tab, Res.TableRestoreNoBackupVersion);
+            ListView versions = Find<ListView>(Find<RestoreDatabaseVersionList>(tab));
+            PumpUntil(() => versions.Items.Count >= 2);
+            versions.Items.Cast<ListViewItem>().Single(i => ((NWSqlVersion)i.Tag).RalsafenBackupTime == T2).Selected = true;
+            RunAndWait(tab, Res.TableRestoreLogsWarning);
+            versions.SelectedItems.Clear();
+            versions.Items.Cast<ListViewItem>().Single(i => ((NWSqlVersion)i.Tag).RalsafenBackupTime == T1).Selected = true;
+            RunAndWait(tab, Res.TableRestoreEmptyMountFolderWarning);
+
+            All(tab).OfType<TextBox>().Last().Text = folder;
+            RunAndWait(tab, Res.MountServiceSuccess);
+            Assert.Equal("pages", File.ReadAllText(Path.Combine(folder, "3001", "sales.mdf")));
+
+            All(tab).OfType<Button>().Single(b => b.Text == "Dismount").PerformClick();
+            PumpUntil(() => boxes.Any(b => b.Contains(Res.DisMountServiceSuccess)));
+            Assert.False(Directory.Exists(Path.Combine(folder, "3001")));
+        }
+        finally
+        {
+            var helper = new MountService.Common.MountClientHelper("VFS");
+            if (helper.GetComObject())
+                helper.EndAllMountServiceProcesses();
+            nwfs.Kill();
+            nwfs.WaitForExit();
+            File.WriteAllLines(Catalog, File.ReadAllLines(Catalog).Where(l => !l.StartsWith("ssid=300")));
+        }
+    }
+
+    static void Mono(string exe, string args)
+    {
+        Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + args) { UseShellExecute = false }).WaitForExit();
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using NWSSMSAddinApp.Common.BusinessLogic;
 using NWSSMSAddinApp.Common.Model;
 using NWSSMSAddinApp.Common.UI;
 
@@ -44,6 +45,30 @@ namespace NWSSMSAddinApp.DDBMA
         protected NWSqlInstance Instance
         {
             get { return cbInstance.SelectedItem as NWSqlInstance; }
+        }
+
+        /// <summary>
+        /// Adds the list of the chosen database's versions, loaded when one database is chosen.
+        /// </summary>
+        protected RestoreDatabaseVersionList AddVersionList()
+        {
+            RestoreDatabaseVersionList versionList = new RestoreDatabaseVersionList { Height = 170 };
+            versionList.Columns.Add("Backup Level", 100);
+            versionList.Columns.Add("Backup Time", 200);
+            AddRow("Versions:", versionList);
+            // The versions already held are shown when loading starts; loading blocks the window's
+            // thread, so the display posted then runs once the loaded versions are in.
+            Action<NWSqlDatabase> show = database => versionList.GetVersionToDisplay(database, Utilities.GetQueryPageSize(),
+                v => new ListViewItem(new string[] { Utilities.ConvertBackupLeveltoString(v.BackupLevel), v.BackupTime.ToString() }));
+            versionList.OnLoadingVersionsFromServer += (s, e) =>
+            {
+                NWSqlDatabase database = ((NWSqlDatabaseEventArgs)e).Database;
+                show(database);
+                BeginInvoke(new Action(() => show(database)));
+            };
+            dbList.SingleDatabaseSelected += (s, e) => versionList.LoadVersions();
+            dbList.MultipleDatabaseSelected += (s, e) => versionList.Clear();
+            return versionList;
         }
 
         /// <summary>
