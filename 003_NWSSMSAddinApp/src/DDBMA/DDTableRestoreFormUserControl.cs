@@ -48,10 +48,21 @@ namespace NWSSMSAddinApp.DDBMA
                 message = Resources.TableRestoreLogsWarning;
             else if (prefs.MountFolder.Length == 0)
                 message = Resources.TableRestoreEmptyMountFolderWarning;
-            else if (!Utilities.GLRCapabilityCheck(Client.Name, Server.IP))
-                message = Resources.TableRestoreGLRWarning;
-            else if (mount.IsMountVDIComponent(version.SaveSetName))
-                message = Resources.MountPointAlreadyMounted;
+            else
+            {
+                // The table-level check looks the instance's host up in DNS first.
+                try
+                {
+                    if (!Utilities.GLRCapabilityCheck(Client.Name, Server.IP))
+                        message = Resources.TableRestoreGLRWarning;
+                    else if (mount.IsMountVDIComponent(version.SaveSetName))
+                        message = Resources.MountPointAlreadyMounted;
+                }
+                catch (Exception ex)
+                {
+                    message = ex.Message;
+                }
+            }
             if (message != null)
             {
                 ShowError(message);
