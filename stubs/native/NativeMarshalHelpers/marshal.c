@@ -20,6 +20,7 @@
 #include <strings.h>
 #include <sys/socket.h>
 #include <unistd.h>
+#include "utf16.h"
 
 typedef struct { int errnum; char *errstr; } errinfo;
 
@@ -32,35 +33,6 @@ static errinfo *error(int num, const char *format, const char *arg)
     return e;
 }
 
-static char *narrow(const uint16_t *w)
-{
-    size_t n = 0;
-    while (w[n])
-        n++;
-    char *out = malloc(n * 3 + 1), *o = out;
-    for (size_t i = 0; i < n; i++) {
-        uint32_t c = w[i];
-        if (c >= 0xD800 && c < 0xDC00 && w[i + 1] >= 0xDC00 && w[i + 1] < 0xE000)
-            c = 0x10000 + ((c - 0xD800) << 10) + (w[++i] - 0xDC00);
-        if (c < 0x80) {
-            *o++ = c;
-        } else if (c < 0x800) {
-            *o++ = 0xC0 | c >> 6;
-            *o++ = 0x80 | (c & 0x3F);
-        } else if (c < 0x10000) {
-            *o++ = 0xE0 | c >> 12;
-            *o++ = 0x80 | (c >> 6 & 0x3F);
-            *o++ = 0x80 | (c & 0x3F);
-        } else {
-            *o++ = 0xF0 | c >> 18;
-            *o++ = 0x80 | (c >> 12 & 0x3F);
-            *o++ = 0x80 | (c >> 6 & 0x3F);
-            *o++ = 0x80 | (c & 0x3F);
-        }
-    }
-    *o = 0;
-    return out;
-}
 
 static uint16_t *widen(const char *s)
 {

@@ -20,6 +20,7 @@
 #include <sys/stat.h>
 #include <sys/types.h>
 #include <unistd.h>
+#include "utf16.h"
 
 typedef struct { int errnum; char *errstr; } errinfo;
 typedef struct vl { struct vl *next; uint16_t *value; } vallist;
@@ -47,30 +48,6 @@ static errinfo *err(int num, const char *fmt, ...)
     return e;
 }
 
-static char *narrow(const uint16_t *w)
-{
-    if (!w)
-        return strdup("");
-    size_t n = 0;
-    while (w[n])
-        n++;
-    char *out = malloc(n * 3 + 1), *o = out;
-    for (size_t i = 0; i < n; i++) {
-        uint32_t c = w[i];
-        if (c < 0x80) {
-            *o++ = c;
-        } else if (c < 0x800) {
-            *o++ = 0xC0 | c >> 6;
-            *o++ = 0x80 | (c & 0x3F);
-        } else {
-            *o++ = 0xE0 | c >> 12;
-            *o++ = 0x80 | (c >> 6 & 0x3F);
-            *o++ = 0x80 | (c & 0x3F);
-        }
-    }
-    *o = 0;
-    return out;
-}
 
 static uint16_t *wide(const char *s)
 {
