@@ -89,6 +89,14 @@ public class MountClTests : IDisposable
     }
 
     [Fact]
+    public void OnePathIsGivenToEverySaveSetOfTheMount()
+    {
+        string output = MountCl("-m", "Mount", "--mt=BBB", "-c", "c1", "-n", "m1", "-p", "/unused", "--bn=db1,db1", "--bt=1700000000,1700000000", "--bl=full,full", "--ssids=7001,7001", "-t", "600000");
+        Assert.Contains("Mount Succeeded for m1", output);
+        Assert.Equal(2, output.Split('\n').Count(l => l.StartsWith("\t")));
+    }
+
+    [Fact]
     public void IsMountFailsForANameNotMounted()
     {
         Mount("m1");

@@ -293,15 +293,15 @@ namespace MountCl
                     ParseCmdLine.optionsArr = sOptions.Split(ParseCmdLine.delimIntChar);
                 }
 
-                // --paths wins when both are given. A single --path becomes a one-element array.
+                // --paths wins when both are given. A single --path is given to every save set.
                 if (ParseCmdLine.paths != null)
                 {
                     ParseCmdLine.pathsArr = paths.Split(ParseCmdLine.delimIntChar);
                 }
                 else if(ParseCmdLine.path != null)
                 {
-                    ParseCmdLine.pathsArr = new string[1];
-                    ParseCmdLine.pathsArr[0] = path;
+                    ParseCmdLine.pathsArr = new string[ssIdsArr == null ? 1 : ssIdsArr.Length];
+                    for (int i = 0; i < ParseCmdLine.pathsArr.Length; i++) ParseCmdLine.pathsArr[i] = path;
                 }
 
                 if (ParseCmdLine.backupNames != null)
