@@ -37,6 +37,8 @@ public class BreadCrumbTests : IDisposable
 
     readonly Logger logger = new Logger();
     readonly string destination = Path.Combine(Temp, "out");
+    // The settings file is the machine's own; one that was there before a test is put back after it.
+    readonly byte[] savedSettings = File.Exists(BreadCrumbGeneratorForm.SettingsFile) ? File.ReadAllBytes(BreadCrumbGeneratorForm.SettingsFile) : null;
 
     public BreadCrumbTests()
     {
@@ -49,6 +51,8 @@ public class BreadCrumbTests : IDisposable
     public void Dispose()
     {
         File.Delete(BreadCrumbGeneratorForm.SettingsFile);
+        if (savedSettings != null)
+            File.WriteAllBytes(BreadCrumbGeneratorForm.SettingsFile, savedSettings);
         Directory.Delete(destination, true);
     }
 
@@ -57,7 +61,7 @@ public class BreadCrumbTests : IDisposable
         var form = new BreadCrumbGeneratorForm(logger);
         form.DestinationTextBox.Text = destination;
         foreach (string client in clients)
-            form.SourcesGridView.Rows.Add(true, client, "dd1.example", "/su1", "ddboost", "DD6900");
+            form.SourcesGridView.Rows.Add(true, client, "dd1.example", "/su1", "ddboost", "DDX100");
         return form;
     }
 
@@ -112,7 +116,7 @@ public class BreadCrumbTests : IDisposable
             Assert.Equal(destination, form.DestinationTextBox.Text);
             var rows = form.SourcesGridView.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Where(r => !r.IsNewRow)
                 .Select(r => string.Join(",", r.Cells.Cast<System.Windows.Forms.DataGridViewCell>().Select(c => c.Value))).ToArray();
-            Assert.Equal(new[] { "True,sql1,dd1.example,/su1,ddboost,DD6900", "False,sql2,dd1.example,/su1,ddboost,DD6900" }, rows);
+            Assert.Equal(new[] { "True,sql1,dd1.example,/su1,ddboost,DDX100", "False,sql2,dd1.example,/su1,ddboost,DDX100" }, rows);
         }
     }
 
@@ -122,7 +126,7 @@ public class BreadCrumbTests : IDisposable
         using (var form = Form())
         {
             Assert.StartsWith("Unable to find any source", Generate(form, false));
-            form.SourcesGridView.Rows.Add(true, " ", "dd1.example", "/su1", "ddboost", "DD6900");
+            form.SourcesGridView.Rows.Add(true, " ", "dd1.example", "/su1", "ddboost", "DDX100");
             Assert.StartsWith("Client Name cannot be empty", Generate(form, false));
             form.SourcesGridView.Rows[0].Cells[1].Value = "nosuchhost";
             Assert.StartsWith("Client Name is incorrect: nosuchhost", Generate(form, false));
