@@ -1492,10 +1492,15 @@ namespace RENRILIO.RalsaFen.PlugInApi
             }
 
             // The stale entry for that subtree, or else the entry for the node itself, is removed
-            // before DoExclusionSelection adds entries again, so there are no duplicates.
+            // before DoExclusionSelection adds entries again, so there are no duplicates. The
+            // root has no entry: its subtree is the whole tree, which starts afresh.
             ExclusionTreeNode cNode = selectionTree.FindNode(child.RawPath);
 
-            if (cNode != null)
+            if (child.Parent == null)
+            {
+                InitilizeExclusionTree();
+            }
+            else if (cNode != null)
             {
                 selectionTree.Remove(cNode);
             }
@@ -1520,10 +1525,10 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
             ParentNode parent = node.Parent;
 
-            // if the node is a child of root, there is nothing to be done
-            // except that the node is not included (top-level nodes are always
+            // if the node is the root or a child of root, there is nothing to be done
+            // except that a positive node is included (top-level nodes are always
             // part of the selection tree)
-            if (parent == null)
+            if (parent == null || parent.Parent == null)
             {
                 if (node.MarkingInclination == PlugInConstants.MarkingInclination.positive_inclined)
                 {

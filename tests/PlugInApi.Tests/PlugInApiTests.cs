@@ -111,6 +111,22 @@ public class PlugInApiTests
     }
 
     [Fact]
+    public void TopLevelMarksAndRootMarksIncludeTopLevelEntriesOnTheirOwn()
+    {
+        // Two of three marked turn the root positive; the top level still counts on its own.
+        Node("\\docs").MarkUnmark();
+        Node("\\readme.txt").MarkUnmark();
+        Assert.Equal("Inclusive \\docs; Inclusive \\readme.txt", Selection());
+        Node("\\pics").MarkUnmark();
+        Assert.Equal("Inclusive \\docs; Inclusive \\pics; Inclusive \\readme.txt", Selection());
+
+        session.Root.MarkUnmark();
+        Assert.Equal("", Selection());
+        session.Root.MarkUnmark();
+        Assert.Equal("Inclusive \\docs; Inclusive \\pics; Inclusive \\readme.txt", Selection());
+    }
+
+    [Fact]
     public void NodesMarkableByInheritanceFollowTheirParentOnly()
     {
         DataNode notes = Node("\\docs\\notes.md");
