@@ -24,6 +24,7 @@ namespace PlugInExample
             "quit";
 
         static FolderSession session;
+        static bool dumping;
         static AutoResetEvent finished = new AutoResetEvent(false);
 
         static int Main(string[] args)
@@ -83,6 +84,7 @@ namespace PlugInExample
                 case "dump":
                     string[] parts = Split(rest);
                     NwAttrList criteria = new NwAttrList();
+                    dumping = command == "dump";
                     criteria.Add(NwAttr.createSimple(PlugInConstants.START_PATH, Raw(parts[1])));
                     if (command == "search")
                     {
@@ -119,7 +121,9 @@ namespace PlugInExample
             }
             else if (e.action == PlugInConstants.TaskState.searchSucceeded || e.action == PlugInConstants.TaskState.searchFailed)
             {
-                Console.WriteLine("{0}: {1} found", e.message, session.searchCounts);
+                // A dump's own outcome (Dump succeeded/failed) came as its message box.
+                if (!dumping)
+                    Console.WriteLine("{0}: {1} found", e.message, session.searchCounts);
                 finished.Set();
             }
         }
