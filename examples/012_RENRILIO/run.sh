@@ -3,7 +3,7 @@
 # pinned PowerShell 7.6 over a new Exchange stand-in store in a scratch folder.
 set -e
 cd "$(dirname "$0")/../.."
-dotnet build -v q -nologo 012_RENRILIO/RENRILIO.csproj >/dev/null
-dotnet tool restore >/dev/null
 dir=$(mktemp -d)
+dotnet build -v q -nologo 012_RENRILIO/RENRILIO.csproj >"$dir/build.log" || { grep -E ' error ' "$dir/build.log" >&2; exit 1; }
+dotnet tool restore >/dev/null
 EXCHANGE_STORE="$dir/store.tsv" dotnet pwsh -NoProfile -File examples/012_RENRILIO/Example.ps1 "$dir"
