@@ -64,6 +64,9 @@ class Catalog
         foreach (var kv in fields)
             record[kv.Key] = kv.Value;
         string data = DataFolder(record["ssid"]);
+        // An interrupted run may have left part of its copy under the same new ssid.
+        if (Directory.Exists(data))
+            Directory.Delete(data, true);
         Directory.CreateDirectory(data);
         foreach (string source in sources ?? Enumerable.Empty<string>())
             CopyInto(source, data);

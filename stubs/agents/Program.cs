@@ -30,8 +30,14 @@ static partial class Tools
         }
         catch (TargetInvocationException ex)
         {
-            Console.Error.WriteLine(args[0] + ": " + ex.InnerException.Message);
-            return 1;
+            return ExitingWithFailure(args[0], ex.InnerException.Message);
         }
+    }
+
+    // The last line of a failed run, in the form the callers keep as its reason.
+    public static int ExitingWithFailure(string tool, string reason)
+    {
+        Console.Error.WriteLine(tool + ": Exiting with failure: " + reason);
+        return 1;
     }
 }

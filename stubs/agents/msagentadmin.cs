@@ -3,12 +3,14 @@
 // others can be added: list (Exchange backups of --client on --ddhost/--ddpath, --before/--after
 // Unix times, --limit backups, --appid), delete (save times of backups or save sets from stdin
 // up to a blank line),
-// mounts and dismount (--bybackupid, --bypath, --byssid, comma lists). list and delete print
-// "1 KEY<TAB>value" lines; mounts and dismount print "KEY<TAB>value" records ended by a blank line.
+// mounts and dismount (--bybackupid, --bypath, --byssid, comma lists; a mount the mount service
+// made is ended by the service). list and delete print "1 KEY<TAB>value" lines; mounts and
+// dismount print "KEY<TAB>value" records ended by a blank line.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using MountService.Common;
 
 static partial class Tools
 {
@@ -124,6 +126,11 @@ static partial class Tools
                 + "\nOriginalVolumeName\t" + r["logdir"] + "\nSaveTime\t" + r["app"] + ":" + r["time"] + "\nBookmark\t" + r["bookmark"] + "\n");
             if (dismount)
             {
+                // The mount service's BBB plug-in notes its folder's name as the snapshot; such a
+                // mount is ended by the service, as its client MountCl does, with the other save
+                // sets of that mount.
+                if (r["snapshot"] == Path.GetFileName(r["mount"]))
+                    ServiceDisMount(r["mount"]);
                 if (Directory.Exists(r["mount"]))
                     Directory.Delete(r["mount"], true);
                 r.Remove("mount");
@@ -134,5 +141,18 @@ static partial class Tools
         if (dismount)
             Catalog.Save(records);
         return 0;
+    }
+
+    static void ServiceDisMount(string folder)
+    {
+        var helper = new MountClientHelper("BBB");
+        MountPoints mounts;
+        if (!helper.GetComObject())
+            throw new Exception(helper.GetLastErrorMessage());
+        if (helper.GetAllMountPoints(out mounts) && mounts != null)
+            foreach (MountInfo m in mounts.MountInfoList.Where(m => m.BackupInfoList.Any(b => b.MountPath == folder)))
+                if (!helper.DisMount(m.Name))
+                    throw new Exception(helper.GetLastErrorMessage());
+        helper.ReleaseComObject(true);
     }
 }

@@ -19,7 +19,8 @@ static partial class Tools
         string snapshotSet = Guid.NewGuid().ToString();
         var records = Catalog.Load();
         int failed = 0;
-        using (var pipe = new StatusPipe(a.Get('W')))
+        var reasons = new List<string>();
+        using (var pipe = new StatusPipe(a.Get('W'), "msagentrc"))
         {
             foreach (string line in a.Input)
             {
@@ -38,7 +39,7 @@ static partial class Tools
                     matches = matches.Where(r => r["gen"] == matches.Max(m => long.Parse(m["gen"])).ToString()).ToList();
                 if (matches.Count == 0)
                 {
-                    Console.Error.WriteLine("msagentrc: no backup of " + path + (id == null ? "" : " at " + id) + " for " + a.Get('c'));
+                    reasons.Add("no backup of " + path + (id == null ? "" : " at " + id) + " for " + a.Get('c'));
                     failed++;
                     continue;
                 }
@@ -72,6 +73,6 @@ static partial class Tools
             if (mount)
                 Catalog.Save(records);
         }
-        return failed == 0 && a.Input.Count > 0 ? 0 : 1;
+        return failed == 0 && a.Input.Count > 0 ? 0 : reasons.Count > 0 ? ExitingWithFailure("msagentrc", string.Join("; ", reasons)) : 1;
     }
 }

@@ -4,9 +4,9 @@
 // Exchange's install path (registry: SOFTWARE\Microsoft\ExchangeServer\v*\Setup, MsiInstallPath);
 // each becomes a save set in the catalog with a save time of its own; the run's first save time,
 // before theirs, is the backup's id (its generation). Progress and the outcome go to the -W
-// status pipe (STEP, META_ATTRS, EXIT). Catalog keys added: app (msapp_pp, or msapp_bbb with
-// NSR_BBB_TRANSPORT=Yes), gen, version, db, guid, dbfile, logdir, host, device, user, expiry,
-// bookmark.
+// status pipe (STEP, META_ATTRS, EXIT); a failed run's last line gives its reasons. Catalog keys
+// added: app (msapp_pp, or msapp_bbb with NSR_BBB_TRANSPORT=Yes), gen, version, db, guid, dbfile,
+// logdir, host, device, user, expiry, bookmark.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,20 +44,20 @@ static partial class Tools
             .Where(r => r.ContainsKey("app") && r["client"] == client).Select(r => long.Parse(r["time"]) + 1).DefaultIfEmpty(0).Max());
         long days;
         long expiry = gen + (long.TryParse((a.Get('y') ?? "").Trim('+', 'd'), out days) ? days * 86400 : 0);
-        int failed = 0;
+        var reasons = new List<string>();
         var bookmarks = new List<string>();
-        using (var pipe = new StatusPipe(a.Get('W')))
+        using (var pipe = new StatusPipe(a.Get('W'), "msagentsv"))
         {
             foreach (string[] target in targets)
             {
                 string time = (gen + 1 + targets.IndexOf(target)).ToString();
                 string name = ExchangePrefix + target[0] + "\\" + target[1], folder = Path.Combine(mailbox, target[1]);
                 pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "starting", "saveset name", name);
+                pipe.InProgress = new[] { "<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "saveset id", time, "completion status", "failed" };
                 if (!Directory.Exists(folder))
                 {
-                    Console.Error.WriteLine("msagentsv: database " + target[1] + " not found in " + mailbox);
-                    pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "saveset id", time, "completion status", "failed");
-                    failed++;
+                    reasons.Add("database " + target[1] + " not found in " + mailbox);
+                    pipe.Send(pipe.InProgress);
                     continue;
                 }
                 string[] files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories);
@@ -73,15 +73,16 @@ static partial class Tools
                 pipe.Send("<TYPE>", "STEP", "type", "SAVEUNIT", "job state", "completed", "saveset name", name, "saveset id", time,
                     "file count", files.Length.ToString(), "data size", files.Sum(f => new FileInfo(f).Length).ToString(),
                     "completion status", "succeeded", "NSR_EXCHANGE_SOURCE_DB_GUID", guid, "files", edb);
+                pipe.InProgress = null;
                 Console.WriteLine("msagentsv: saved " + name + " (" + files.Length + " files)");
             }
             pipe.Send(new[] { "<TYPE>", "META_ATTRS" }.Concat(bookmarks.SelectMany(b => new[] { "RP_BOOKMARKS", b })).ToArray());
             if (bookmarks.Count > 0)
                 pipe.Send("<TYPE>", "STEP", "type", "SAVEROOTINDEX", "job state", "completed", "saveset name", ExchangePrefix + targets[0][0],
                     "saveset id", gen.ToString(), "completion status", "succeeded");
-            pipe.Send("<TYPE>", "EXIT", "completion status", failed == 0 ? "succeeded" : "failed", "retention time", expiry.ToString());
+            pipe.Send("<TYPE>", "EXIT", "completion status", reasons.Count == 0 ? "succeeded" : "failed", "retention time", expiry.ToString());
         }
-        return failed == 0 ? 0 : 1;
+        return reasons.Count == 0 ? 0 : ExitingWithFailure("msagentsv", string.Join("; ", reasons));
     }
 
     static string Option(NsrArgs a, string key)

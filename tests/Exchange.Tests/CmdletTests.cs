@@ -95,8 +95,8 @@ namespace Exchange.Tests
             try
             {
                 // A database mount and a log mount, each of the database's save set.
-                var mounts = Host.Run("Mount-ExchangeBackup -Backup (Get-ExchangeBackup -BBB -ClientName sv.lab @dd) -ClientName sv.lab -ExcludeClientNameResolution @dd")
-                    .Select(o => (ExchangeMount)o.BaseObject).ToArray();
+                string mount = "Mount-ExchangeBackup -Backup (Get-ExchangeBackup -BBB -ClientName sv.lab @dd) -ClientName sv.lab -ExcludeClientNameResolution @dd";
+                var mounts = Host.Run(mount).Select(o => (ExchangeMount)o.BaseObject).ToArray();
                 Assert.Equal(2, mounts.Length);
                 Assert.Equal("pages of DB1", File.ReadAllText(Path.Combine(mounts[0].MountPath, "DB1", "DB1.edb")));
                 string get = "Get-ExchangeBackupMount -BackupID " + mounts[0].BackupID.Single();
@@ -104,6 +104,9 @@ namespace Exchange.Tests
                 Assert.Single(Host.Run(get + " | Dismount-ExchangeBackupMount @dd -Confirm:$false"));
                 Assert.False(Directory.Exists(mounts[0].MountPath));
                 Assert.Empty(Host.Run(get));
+                // The service's mount ended too, the log mount with it, so the backup mounts again.
+                Assert.False(Directory.Exists(mounts[1].MountPath));
+                Assert.Equal(2, Host.Run(mount).Count);
             }
             finally
             {
@@ -123,7 +126,7 @@ namespace Exchange.Tests
             Assert.Equal(new[] { "DB2.edb", "E00.log" }, Directory.GetFiles(Path.Combine(Host.Mailbox, "DB2copy")).Select(Path.GetFileName).OrderBy(f => f));
             Assert.False(Directory.Exists(Path.Combine(Host.Mailbox, "DB1copy")));
             Directory.Delete(Path.Combine(Host.Mailbox, "DB2copy"), true);
-            Assert.Equal("The restore failed with exit code 1: ", Host.Fails("Restore-ExchangeBackup -NormalRestore -BackupID msapp_bbb:42 -Identity DB1 -ClientName rs.lab @dd -Confirm:$false"));
+            Assert.Equal(@"The restore failed with exit code 1: msagentrc: Exiting with failure: no backup of APPLICATIONS:\Microsoft Exchange 2016\DB1 at msapp_bbb:42 for rs.lab", Host.Fails("Restore-ExchangeBackup -NormalRestore -BackupID msapp_bbb:42 -Identity DB1 -ClientName rs.lab @dd -Confirm:$false"));
         }
 
         [Fact]
@@ -227,12 +230,13 @@ namespace Exchange.Tests
         [Fact]
         public void AnAgentExitingNonZeroEndsInTheCmdletsError()
         {
-            Assert.Equal("The backup failed with exit code 1: ", Host.Fails("Backup-Exchange -BBB -ClientName nz.lab -Identity DB9 @dd"));
+            Assert.Equal("The backup failed with exit code 1: msagentsv: Exiting with failure: database DB9 not found in " + Host.Mailbox,
+                Host.Fails("Backup-Exchange -BBB -ClientName nz.lab -Identity DB9 @dd"));
             Assert.Empty(Host.Catalog("nz.lab"));
         }
 
         [Fact]
-        public void StoppingTheCommandStopsTheAgent()
+        public void StoppingTheCommandOrItsJobStopsTheAgent()
         {
             string agent = Host.FakeAgent("slow");
             File.AppendAllText(agent, "exec sleep 60\n");
@@ -245,6 +249,24 @@ namespace Exchange.Tests
             Assert.True(running.AsyncWaitHandle.WaitOne(20000));
             Assert.Equal(PSInvocationState.Stopped, ps.InvocationStateInfo.State);
             Assert.True(DateTime.UtcNow - started < TimeSpan.FromSeconds(30));
+
+            // A backup job whose agent is reading a database that gives nothing (a FIFO): the
+            // agent reports the interrupted save set and exits, and the job ends Failed with it.
+            string slow = Path.Combine(Host.Mailbox, "Slow");
+            Directory.CreateDirectory(slow);
+            System.Diagnostics.Process.Start("mkfifo", new[] { Path.Combine(slow, "Slow.edb") }).WaitForExit();
+            try
+            {
+                var job = (Job)Host.Run("$j = Backup-Exchange -BBB -ClientName sj.lab -Identity Slow @dd -AsJob; while (-not $j.Progress.Count) { Start-Sleep -m 100 }; " +
+                    "Stop-Job $j; Wait-Job $j -Timeout 20 | Out-Null; $j").Single().BaseObject;
+                Assert.Equal(JobState.Failed, job.JobStateInfo.State);
+                Assert.Equal("msagentsv: Exiting with failure: interrupted", job.StatusMessage);
+                Assert.StartsWith("msapp_bbb:", ((ExchangeBackup)job.Output.Single().BaseObject).BackupDatabases.Single().BackupID);
+            }
+            finally
+            {
+                Directory.Delete(slow, true);
+            }
         }
 
         [Fact]
