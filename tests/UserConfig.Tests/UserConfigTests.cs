@@ -151,6 +151,21 @@ public class UserConfigTests : IDisposable
         Assert.Null(Registry.GetValue(VssKey, "Exchange Username", null));
     }
 
+    [Fact]
+    public void ConfigureAdminSucceedsForTheSameNameAfterARollback()
+    {
+        Assert.False(Field<bool>(Configure(true, "Pw#1first", "Pw#1first", "No Such Database"), "m_status"));
+
+        FormConfigureAdmin form = Configure(true, "Pw#1first", "Pw#1first", "Mailbox Database 01");
+
+        Assert.True(Field<bool>(form, "m_status"), FormText(form));
+        string sam = "", dn = "";
+        Assert.True(m_cfg.DoesUserExist(m_user, ref sam, ref dn));
+        Assert.True(m_cfg.IsUserLocalAdminOfServer(sam, Environment.MachineName));
+        var missing = new System.Collections.Generic.List<string>();
+        Assert.True(m_cfg.AreGroupMembershipsValid(dn, "Pw#1first", ref missing));
+    }
+
     [Theory]
     [InlineData("", "", "A user name and a password are required.")]
     [InlineData("Pw#1first", "Pw#1other", "The passwords are empty or do not match.")]

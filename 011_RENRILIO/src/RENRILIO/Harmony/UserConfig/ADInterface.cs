@@ -239,7 +239,7 @@ namespace RENRILIO.Harmony.UserConfig
       public bool IsUserLocalAdminOfServer(string samName, string serverName)
       {
          DirectoryEntry user = FindUser(samName);
-         return user != null && LocalAdmins().Properties["member"].Cast<object>().Any(m => string.Equals(m.ToString(), DnOf(user.Path), StringComparison.OrdinalIgnoreCase));
+         return user != null && Member(LocalAdmins(), DnOf(user.Path)) != null;
       }
 
       /// <summary>
@@ -258,12 +258,7 @@ namespace RENRILIO.Harmony.UserConfig
 
       public bool RemoveUserFromLocalAdmins(string userName, string serverName)
       {
-         return Try("RemoveUserFromLocalAdmins " + serverName, () =>
-         {
-            DirectoryEntry group = LocalAdmins();
-            group.Properties["member"].Remove(DnOf(FindUser(userName).Path));
-            group.CommitChanges();
-         });
+         return Try("RemoveUserFromLocalAdmins " + serverName, () => RemoveMember(LocalAdmins(), DnOf(FindUser(userName).Path)));
       }
 
       /// <summary>
@@ -276,7 +271,7 @@ namespace RENRILIO.Harmony.UserConfig
          {
             DirectoryEntry group = FindGroup(name);
             if (DnOf(group.Path).IndexOf(",CN=Builtin,", StringComparison.OrdinalIgnoreCase) < 0 &&
-               !Try("ResetGroups " + name, () => { group.Properties["member"].Remove(userDn); group.CommitChanges(); }))
+               !Try("ResetGroups " + name, () => RemoveMember(group, userDn)))
             {
                return false;
             }
@@ -291,7 +286,7 @@ namespace RENRILIO.Harmony.UserConfig
 
       private void AddMember(DirectoryEntry group, string memberDn)
       {
-         if (!group.Properties["member"].Cast<object>().Any(m => string.Equals(m.ToString(), memberDn, StringComparison.OrdinalIgnoreCase)))
+         if (Member(group, memberDn) == null)
          {
             group.Properties["member"].Add(memberDn);
             group.CommitChanges();
@@ -344,6 +339,23 @@ namespace RENRILIO.Harmony.UserConfig
       private DirectoryEntry LocalAdmins()
       {
          return Entry("CN=Administrators,CN=Builtin," + m_domainDn);
+      }
+
+      /// <summary>
+      /// The group's stored member value naming this DN (names compare ignoring case); null if none.
+      /// </summary>
+      private static object Member(DirectoryEntry group, string memberDn)
+      {
+         return group.Properties["member"].Cast<object>().FirstOrDefault(m => string.Equals(m.ToString(), memberDn, StringComparison.OrdinalIgnoreCase));
+      }
+
+      /// <summary>
+      /// Removes the group's stored value naming this member (names compare ignoring case).
+      /// </summary>
+      private static void RemoveMember(DirectoryEntry group, string memberDn)
+      {
+         group.Properties["member"].Remove(Member(group, memberDn) ?? memberDn);
+         group.CommitChanges();
       }
 
       private SearchResult Search(string filter)
