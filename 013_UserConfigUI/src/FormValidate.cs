@@ -178,9 +178,9 @@ namespace UserConfigUI
                 foreach (KeyValuePair<string, string> item in m_selectedServers)
                 {
                     string server = item.Key;
-                    // Registered settings are read only for the server this dialog was opened for
-                    // (names compared ignoring case). Every other selected server gets a warning.
-                    if (string.Equals(server, m_serverName, StringComparison.OrdinalIgnoreCase))
+                    // Registered settings are read only for the server this dialog was opened for.
+                    // Every other selected server gets a warning instead of a check.
+                    if (server == m_serverName)
                     {
                         PostProgressInfo(String.Format(Properties.Resources.ItemListPrefixFormat,
                             server));

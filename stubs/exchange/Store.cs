@@ -34,7 +34,7 @@ namespace ExchangeStandIn
         // A new organization: this machine as its one Exchange 2016 server, with one database.
         void Seed()
         {
-            string server = Environment.MachineName.ToUpperInvariant();
+            string server = Environment.MachineName;
             Add("server", server, "AdminDisplayVersion", "Version 15.1 (Build 2507.6)", "IsClientAccessServer", "True",
                 "DistinguishedName", "CN=" + server + ",CN=Servers,CN=Exchange Administrative Group (FYDIBOHF23SPDLT),CN=Administrative Groups,CN=First Organization,CN=Microsoft Exchange,CN=Services,CN=Configuration,DC=lab,DC=local");
             Add("database", "Mailbox Database 01", "Server", server, "Recovery", "False");

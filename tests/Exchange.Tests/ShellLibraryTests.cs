@@ -16,7 +16,7 @@ namespace Exchange.Tests
     // Exchange stand-in's store, and where its remote (2010 and later) path stops.
     public class ShellLibraryTests
     {
-        static readonly string Server = Environment.MachineName.ToUpperInvariant(), Files = Path.Combine(Host.Root, "rsg");
+        static readonly string Server = Environment.MachineName, Files = Path.Combine(Host.Root, "rsg");
 
         static ShellLibraryTests()
         {
