@@ -1,6 +1,8 @@
 // Stand-in for ddbmsqlrc, the SQL Server restore agent: finds the save set of each name (client
-// -c, save time -t or else the latest) in the catalog and reports the restore with its -a
-// options (RENAME_TO, INSTANCE_TO, RELOCATE_TO, ...); SQL Server isn't here to receive the data.
+// -c, save time -t or else the latest) in the catalog, on the PowerProtect DD System and device
+// its -a NSR_DFA_SI_DD_HOST and NSR_DFA_SI_DEVICE_PATH name (as ddbmsqlsv records them), and
+// reports the restore with its -a options (RENAME_TO, INSTANCE_TO, RELOCATE_TO, ...); SQL Server
+// isn't here to receive the data.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,13 +13,16 @@ static partial class Tools
     {
         var names = new List<string>();
         var flags = SqlAgentArgs(args, names);
+        var attrs = flags.ContainsKey('a') ? flags['a'] : new List<string>();
+        string host = SqlAttr(attrs, "NSR_DFA_SI_DD_HOST"), device = SqlAttr(attrs, "NSR_DFA_SI_DEVICE_PATH");
+        Func<Dictionary<string, string>, string, string> get = (r, key) => r.ContainsKey(key) ? r[key] : "";
         int failed = 0;
         foreach (string name in names)
         {
-            var set = SqlSaveSets(flags, new List<string> { name }).OrderBy(r => long.Parse(r["time"])).LastOrDefault();
+            var set = SqlSaveSets(flags, new List<string> { name }).Where(r => get(r, "host") == host && get(r, "device") == device).OrderBy(r => long.Parse(r["time"])).LastOrDefault();
             if (set == null)
             {
-                Console.Error.WriteLine("ddbmsqlrc: no backup of " + name + " found");
+                Console.Error.WriteLine("ddbmsqlrc: no backup of " + name + " found on " + host + ":" + device);
                 failed++;
                 continue;
             }

@@ -78,6 +78,10 @@ public class SqlAddinUITests : IDisposable
         return new DDRInfo { IP = "localhost", STORAGE_UNIT = "/su1", USER_NAME = "ddboost", FC_SERVICE_NAME = "", VDISK_USER_NAME = "" };
     }
 
+    // The system's host, user and storage unit and the lockbox, as the backup tab names them.
+    static readonly string SystemAttributes = " -a \"NSR_DFA_SI_DD_HOST=localhost\" -a \"NSR_DFA_SI_DD_USER=ddboost\""
+        + " -a \"NSR_DFA_SI_DEVICE_PATH=/su1\" -a \"NSR_DFA_SI_DD_LOCKBOX_PATH=" + Path.Combine(Temp, "install", "config") + "\"";
+
     // The message of a message box (Mono keeps it in a private field).
     static string Text(Form box)
     {
@@ -170,20 +174,62 @@ public class SqlAddinUITests : IDisposable
         Assert.Contains(File.ReadAllLines(Catalog), l => l.Contains("name=MSSQL$PROD:sales\tlevel=full") && l.Contains("attrs=NSR_DFA_SI_DD_HOST=localhost;"));
     }
 
+    // Lists the chosen database's versions on the restore tab and picks the one of that time.
+    static ListView ChooseDDVersion(AbstractBackupRestoreControl tab, long time)
+    {
+        BrowseToDatabases(tab).Items[0].Selected = true;
+        ListView versions = Find<ListView>(Find<RestoreDatabaseVersionList>(tab));
+        PumpUntil(() => versions.Items.Count >= 2);
+        versions.Items.Cast<ListViewItem>().Single(i => ((NWSqlVersion)i.Tag).RalsafenBackupTime == time).Selected = true;
+        return versions;
+    }
+
     [Fact]
     public void DDRestoreTabScriptsAndRestoresTheChosenVersion()
     {
         var tab = Open(AppMode.DD, 1);
-        BrowseToDatabases(tab).Items[0].Selected = true;
-        ListView versions = Find<ListView>(Find<RestoreDatabaseVersionList>(tab));
-        PumpUntil(() => versions.Items.Count >= 2);
-        versions.Items.Cast<ListViewItem>().Single(i => ((NWSqlVersion)i.Tag).RalsafenBackupTime == T1).Selected = true;
+        ChooseDDVersion(tab, T1);
 
         All(tab).OfType<Button>().Single(b => b.Text == "Copy T-SQL").PerformClick();
-        Assert.Contains("EXEC   @returnCode = dbo.RunRestore '-c sqlhost.example -t " + T1 + " MSSQL$PROD:/sales'", tab.StdoutDest.Text);
+        Assert.Contains("EXEC   @returnCode = dbo.RunRestore '-c sqlhost.example" + SystemAttributes + " -t " + T1 + " MSSQL$PROD:/sales'", tab.StdoutDest.Text);
 
         RunAndWait(tab, Res.RestoreCompleteMsg);
         Assert.Contains("ddbmsqlrc: restored MSSQL$PROD:/sales from save set 2001", tab.StdoutDest.Text);
+    }
+
+    // The tail-log backup goes to the chosen system, so the tab lists it once browsed up to now.
+    [Fact]
+    public void DDRestoreTabBacksUpTheTailOfTheLogToTheSystemFirst()
+    {
+        var tab = Open(AppMode.DD, 1);
+        ListView versions = ChooseDDVersion(tab, T2);
+        int listed = versions.Items.Count;
+        Find<CheckBox>(tab).Checked = true;
+
+        RunAndWait(tab, Res.RestoreCompleteMsg);
+        Assert.Contains("ddbmsqlsv.exe -c sqlhost.example -l incr" + SystemAttributes, tab.StdoutDest.Text);
+        Assert.Contains("ddbmsqlrc: restored MSSQL$PROD:/sales from save set 2002", tab.StdoutDest.Text);
+
+        Find<DateTimePicker>(tab).Value = DateTime.Now.AddMinutes(1);
+        All(tab).OfType<Button>().Single(b => b.Text == "Show Versions").PerformClick();
+        PumpUntil(() => versions.Items.Count == listed + 1);
+    }
+
+    // Under another name the restore takes the streamed (VDI) path, which first looks the name up
+    // among the instance's databases in SQL Server; that isn't here, so its error is shown and
+    // nothing runs.
+    [Fact]
+    public void DDRestoreTabUnderAnotherNameStopsAtTheSqlServerLookUp()
+    {
+        var tab = Open(AppMode.DD, 1);
+        ChooseDDVersion(tab, T1);
+        All(tab).OfType<TextBox>().Last().Text = "sales_copy";
+
+        tab.btnRun_Click(null, EventArgs.Empty);
+        PumpUntil(() => boxes.Count > 0);
+        Assert.DoesNotContain(Res.RestoreCompleteMsg, boxes[0]);
+        Assert.DoesNotContain("ddbmsqlrc", tab.StdoutDest.Text);
+        Assert.True(All(form).OfType<Button>().Single(b => b.Text == "Run").Enabled);
     }
 
     // Picks the data domain, lists its snapshot versions and picks the first database's first

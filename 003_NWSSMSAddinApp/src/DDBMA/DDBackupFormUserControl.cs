@@ -37,6 +37,15 @@ namespace NWSSMSAddinApp.DDBMA
             command.AppendFormat("-c {0}", client);
         }
 
+        /// <summary>
+        /// Adds the PowerProtect DD System's host, user and storage unit, and the lockbox.
+        /// </summary>
+        public static void AppendDataDomain(StringBuilder command, DDRInfo server)
+        {
+            command.AppendFormat(" -a \"NSR_DFA_SI_DD_HOST={0}\" -a \"NSR_DFA_SI_DD_USER={1}\" -a \"NSR_DFA_SI_DEVICE_PATH={2}\" -a \"NSR_DFA_SI_DD_LOCKBOX_PATH={3}\"",
+                server.IP, server.USER_NAME, server.STORAGE_UNIT, DDBMAUtil.GetLBPath());
+        }
+
         protected override bool BuildCommandLine(out string arguments, out string stdin)
         {
             arguments = stdin = string.Empty;
@@ -55,8 +64,7 @@ namespace NWSSMSAddinApp.DDBMA
             StringBuilder command = new StringBuilder();
             AppendClientName(command, false, null, Client.Name);
             command.AppendFormat(" -l {0}", cbLevel.SelectedItem);
-            command.AppendFormat(" -a \"NSR_DFA_SI_DD_HOST={0}\" -a \"NSR_DFA_SI_DD_USER={1}\" -a \"NSR_DFA_SI_DEVICE_PATH={2}\" -a \"NSR_DFA_SI_DD_LOCKBOX_PATH={3}\"",
-                Server.IP, Server.USER_NAME, Server.STORAGE_UNIT, DDBMAUtil.GetLBPath());
+            AppendDataDomain(command, Server);
             string saveSet = Resources.SavesetRoot + (Instance.Name.Contains(@"\") ? "$" + SQLUtil.GetInstanceNameFromPath(Instance.Name) : "") + ":";
             foreach (NWSqlDatabase database in databases)
                 command.Append(" ").AppendArgumentForCLI("{0}", saveSet + Utilities.EscapeSpecialCharacters(database.Name));

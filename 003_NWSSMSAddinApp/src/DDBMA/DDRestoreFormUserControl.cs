@@ -4,6 +4,7 @@ using NWSSMSAddinApp.Common.BusinessLogic;
 using NWSSMSAddinApp.Common.Model;
 using NWSSMSAddinApp.Common.UI;
 using NWSSMSAddinApp.Properties;
+using NWSSMSAddinApp.ProtectPoint;
 
 namespace NWSSMSAddinApp.DDBMA
 {
@@ -44,10 +45,13 @@ namespace NWSSMSAddinApp.DDBMA
                 return null;
             }
 
-            DDRestoreCommandBuilder builder = new DDRestoreCommandBuilder
+            // The streamed (VDI) restore of the snapshot modes' builder; without another name the
+            // database keeps its own.
+            string restoreAs = txtRestoreAs.Text.Trim();
+            PPRestoreCommandBuilder builder = new PPRestoreCommandBuilder
             {
-                SourceHost = Client.Name, SourceInstance = Instance.Name, DestInstance = Instance.Name,
-                DestDatabase = txtRestoreAs.Text.Trim(), TailLogBackup = chkTailLog.Checked
+                SourceHost = Client.Name, SourceInstance = Instance.Name, DestInstance = Instance.Name, DataDomain = Server,
+                DestDatabase = restoreAs.Length > 0 ? restoreAs : database.Name, TailLogBackup = chkTailLog.Checked
             };
             foreach (NWSqlVersion version in versionList.SelectedItems)
                 new VDIBackupVersion(Instance.Name, database, version).AddToCommandLine(builder);

@@ -96,7 +96,8 @@ namespace NWSSMSAddinApp.ProtectPoint
             // version to ppRestores and sets RestoreStartTime, and the restores below read that
             // state.
             ResolveHybridRestores(errors); //This must occur before the VDI restore items to set the UseRestoreStartTime variable
-            AppendPPRestore(commands, errors);
+            // Streamed (VDI) versions alone, as in DD mode, queue no appliance restore.
+            if (ppRestores.Count > 0) AppendPPRestore(commands, errors);
 
             // Versions that match NotRenamedOrRelocated are restored in one batch. The rest are
             // restored one at a time below, because each needs its own file relocation list.
@@ -468,7 +469,7 @@ namespace NWSSMSAddinApp.ProtectPoint
             private void ResolveHybridRestores(List<string> errors)
             {
                 List<DateTime> transactionLogTimes = new List<DateTime>();
-                foreach (VDIBackupVersion version in vdiVersions.FindAll(version => BackupLevel.Logs == version.BackupLevel))
+                foreach (VDIBackupVersion version in vdiVersions.FindAll(version => BackupLevel.Logs == version.BackupLevel && version is PPLogBackup))
                 {
                     PPBackupVersion ppFullBackup = ((PPLogBackup)version).FullBackup;
                     if (ppFullBackup == null)

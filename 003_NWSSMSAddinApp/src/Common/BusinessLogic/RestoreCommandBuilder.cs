@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using NWSSMSAddinApp.Common.Model;
+using NWSSMSAddinApp.DDBMA;
 using NWSSMSAddinApp.ProtectPoint.BusinessLogic;
 using NWSSMSAddinApp.Properties;
 using RENRILIO.RalsaFen.PlugInUtility;
@@ -29,6 +30,10 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
         public string SourceDatabase { get; set; }
         public string DestDatabase { get; set; }
         public string SourceHost { get; set; }
+        /// <summary>
+        /// The PowerProtect DD System the streamed backups are on, named to the tail-log backup and the restores.
+        /// </summary>
+        public DDRInfo DataDomain { get; set; }
         public string PreferredInstance { get; set; }
         public string SelectedInstanceForRestore { get; set; }
         public bool IsRestoreNow { get; set; }
@@ -119,6 +124,7 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
 
             StringBuilder cli = new StringBuilder();
             cli.AppendFormat("-c {0} -l incr", sourceHost);
+            if (DataDomain != null) DDBackupFormUserControl.AppendDataDomain(cli, DataDomain);
             if (TailLogSkipBackupPromotion) cli.Append(" -a \"SKIP_BACKUP_PROMOTION=TRUE\"");
             if (TailLogSkipSimpleDatabase) cli.Append(" -a \"SKIP_SIMPLE_DATABASE=TRUE\"");
             if (TailLogSkipNonBackupableState) cli.Append(" -a \"NSR_SKIP_NON_BACKUPABLE_STATE_DB=TRUE\"");
@@ -139,6 +145,7 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
             {
                 StringBuilder cli = new StringBuilder();
                 cli.AppendFormat("-c {0}", SourceHost);
+                if (DataDomain != null) DDBackupFormUserControl.AppendDataDomain(cli, DataDomain);
                 AddCommonParameters("-a", cli, true);
                 if (!UseRestoreStartTime)
                 {

@@ -90,19 +90,28 @@ namespace NWSSMSAddinApp.Common.UI
                 if (!String.IsNullOrWhiteSpace(data.Data))
                     BeginInvoke(new Action(() => rtStdout.AppendText("\r\n" + data.Data)));
             };
-            executor.OnValidationErrors += errors =>
+            Action<List<string>> refuse = errors =>
             {
                 executor = null;
                 mainForm.SetRunningState(false);
                 ShowError(string.Join(Environment.NewLine, errors));
             };
+            executor.OnValidationErrors += refuse;
             executor.OnRestoreFinished += (message, icon) => BeginInvoke(new Action(() =>
             {
                 executor = null;
                 MessageBox.Show(this, message, Program.MessageBoxCaption, MessageBoxButtons.OK, icon);
                 mainForm.SetRunningState(false);
             }));
-            executor.Run();
+            try
+            {
+                executor.Run();
+            }
+            catch (Exception ex)
+            {
+                // A check the builder asks of SQL Server failed (its connection error).
+                refuse(new List<string> { ex.Message });
+            }
         }
 
         public override void btnCancel_Click(object sender, EventArgs e)
@@ -122,7 +131,15 @@ namespace NWSSMSAddinApp.Common.UI
                 if (builder == null)
                     return;
                 List<string> errors = new List<string>();
-                commands = builder.BuildCommands(errors).ToList();
+                try
+                {
+                    commands = builder.BuildCommands(errors).ToList();
+                }
+                catch (Exception ex)
+                {
+                    errors.Add(ex.Message);
+                    commands = null;
+                }
                 if (errors.Count > 0)
                 {
                     ShowError(string.Join(Environment.NewLine, errors));
