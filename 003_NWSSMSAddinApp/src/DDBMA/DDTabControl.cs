@@ -52,7 +52,7 @@ namespace NWSSMSAddinApp.DDBMA
         /// </summary>
         protected RestoreDatabaseVersionList AddVersionList()
         {
-            RestoreDatabaseVersionList versionList = new RestoreDatabaseVersionList { Height = 170 };
+            RestoreDatabaseVersionList versionList = new RestoreDatabaseVersionList();
             versionList.Columns.Add("Backup Level", 100);
             versionList.Columns.Add("Backup Time", 200);
             AddRow("Versions:", versionList);

@@ -16,7 +16,7 @@ namespace NWSSMSAddinApp.ProtectPoint
     public class PPVersionTabControl : CommandTabControl
     {
         protected readonly PPVersionBrowser versionBrowser = new PPVersionBrowser { Height = 280 };
-        protected readonly RestoreMethodSelector methodSelector = new RestoreMethodSelector { Height = 140 };
+        protected readonly RestoreMethodSelector methodSelector = new RestoreMethodSelector();
         private readonly Label lblDDServer = new Label { AutoSize = true };
         private readonly Label lblInstance = new Label { AutoSize = true };
         private readonly PPVersionBrowserController controller;
