@@ -18,6 +18,7 @@ namespace NWSSMSAddinApp.Common.UI
         private readonly TableLayoutPanel fields = new TableLayoutPanel { ColumnCount = 2, Dock = DockStyle.Top, AutoSize = true };
         private readonly RichTextBox rtStdout = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true };
         private readonly RichTextBox rtStderr = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true };
+        private readonly Button btnScript = new Button { Text = "Copy T-SQL", AutoSize = true, Dock = DockStyle.Top };
         private RestoreCommandExecutor executor;
 
         public CommandTabControl(string exeName, string tsqlName)
@@ -25,7 +26,7 @@ namespace NWSSMSAddinApp.Common.UI
         {
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 150F));
             fields.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
-            Button btnScript = new Button { Text = "Copy T-SQL", AutoSize = true, Dock = DockStyle.Top };
+            AutoScroll = true;
             btnScript.Click += btnScript_Click;
             SplitContainer output = new ResizableSplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
             output.Panel1.Controls.Add(rtStdout);
@@ -50,6 +51,15 @@ namespace NWSSMSAddinApp.Common.UI
             fields.Controls.Add(control);
             if (label == null)
                 fields.SetColumnSpan(control, 2);
+        }
+
+        /// <summary>
+        /// The output keeps room to be read; where the fields leave too little of it, the tab scrolls.
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            AutoScrollMinSize = new System.Drawing.Size(0, fields.Height + btnScript.Height + 160);
+            base.OnLayout(e);
         }
 
         protected void ShowError(string message)
