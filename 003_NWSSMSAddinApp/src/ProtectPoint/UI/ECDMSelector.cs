@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using NWSSMSAddinApp.Common.BusinessLogic;
 using DNWSSMSAddinApp.Common.UI;
@@ -45,14 +46,25 @@ namespace NWSSMSAddinApp.ProtectPoint.UI
             using (ServerListDialog dialog = new ServerListDialog())
             {
                 dialog.Text = Resources.ECDMList_Title;
+                // VM mode stores every appliance under one fixed tenant, so the list and the add
+                // form show the tenant only in the other modes.
+                bool showTenant = Program.LaunchAppMode != AppMode.VM;
                 dialog.ColumnHeaders = new ColumnHeader[]
                 {
                     new ColumnHeader { Text = Resources.ECDMList_HostColumn, Width = 200 },
                     new ColumnHeader { Text = Resources.ECDMList_UserColumn, Width = 120 },
                     new ColumnHeader { Text = Resources.ECDMList_TenantColumn, Width = 100 }
-                };
+                }.Take(showTenant ? 3 : 2).ToArray();
                 foreach (ECDMAppliance item in PersistedSettings.ListECDMAppliances())
                     dialog.AddItem(new string[] { item.IP, item.USER_NAME, item.TENANT }, item, item.Equals(appliance));
+                dialog.AddClicked += (s, args) =>
+                {
+                    using (AddECDMForm add = new AddECDMForm(showTenant))
+                    {
+                        if (add.ShowDialog(dialog) == DialogResult.OK)
+                            dialog.AddItem(new string[] { add.appliance.IP, add.appliance.USER_NAME, add.appliance.TENANT }, add.appliance, true);
+                    }
+                };
                 dialog.OKClicked += (s, args) =>
                 {
                     Appliance = (ECDMAppliance)dialog.SelectedItem;
