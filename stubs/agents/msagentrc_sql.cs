@@ -2,7 +2,9 @@
 // input line "-t <save time> [-A KEY=value]... MSSQL[$<instance>]:/<db>" names a snapshot backup
 // of client -c in the backup catalog (the records msagentadmin lists, catalog key snapshotset).
 // SQL Server isn't here to take the data, so the restore is reported with its -A options
-// (the command line's, e.g. RESTORE_DEVICE_POOL, then the line's, e.g. RENAME_TO, RELOCATE_TO).
+// (the command line's, e.g. RESTORE_DEVICE_POOL, then the line's, e.g. RENAME_TO, RELOCATE_TO);
+// NSR_RESTORE_TYPE=live_mount reports the live mount of the database under its RENAME_TO name
+// (else its own), the data manager and timeout among those options (DM_HOST, DM_MOUNT_TIMEOUT).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,7 +23,9 @@ static partial class Tools
             Console.Error.WriteLine("msagentrc: no snapshot backup of " + path + (time == null ? "" : " at " + time) + " for " + a.Get('c'));
             return false;
         }
-        Console.WriteLine("msagentrc: restored " + path + " from snapshot set " + r["snapshotset"] + " of " + r["time"]
+        string action = Option(a, "NSR_RESTORE_TYPE") != "live_mount" ? "restored " + path
+            : "live mounted " + path + " as " + (set.A.ContainsKey("RENAME_TO") ? set.A["RENAME_TO"] : db);
+        Console.WriteLine("msagentrc: " + action + " from snapshot set " + r["snapshotset"] + " of " + r["time"]
             + string.Concat(a.A.Concat(set.A).Select(o => " " + o.Key + "=" + o.Value)));
         return true;
     }
