@@ -61,6 +61,8 @@ namespace NWSSMSAddinApp
                 tabs.Add(new Tab { name = Properties.Resources.VolumeRestoreTab, TabControl = new PPVolumeRestoreFormUserControl() });
                 tabs.Add(new Tab { name = Properties.Resources.TableRestoreTab, TabControl = new DDTableRestoreFormUserControl() });
             }
+            else
+                tabs.Add(new Tab { name = Properties.Resources.InstantAccessTab, TabControl = new PPInstantAccessFormUserControl() });
             return tabs;
         }
     }

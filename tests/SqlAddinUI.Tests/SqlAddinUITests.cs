@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using DNWSSMSAddinApp.Common.UI;
 using Microsoft.Win32;
 using NWSSMSAddinApp;
 using NWSSMSAddinApp.Common.BusinessLogic;
@@ -150,7 +151,7 @@ public class SqlAddinUITests : IDisposable
         Open(mode, 0);
 
         var tabs = mode == AppMode.DD ? new[] { Res.BackupTab, Res.DatabaseRestoreTab, Res.TableRestoreTab }
-            : mode == AppMode.VM ? new[] { Res.BackupTab, Res.DatabaseRestoreTab }
+            : mode == AppMode.VM ? new[] { Res.BackupTab, Res.DatabaseRestoreTab, Res.InstantAccessTab }
             : new[] { Res.BackupTab, Res.DatabaseRestoreTab, Res.VolumeRestoreTab, Res.TableRestoreTab };
         Assert.Equal(tabs, Find<TabControl>(form).TabPages.Cast<TabPage>().Select(p => p.Text));
         Assert.Equal(mode == AppMode.DD ? "DDBackupFormUserControl" : "PPBackupFormUserControl", form.Tabs[0].TabControl.GetType().Name);
@@ -187,7 +188,7 @@ public class SqlAddinUITests : IDisposable
     }
 
     // Picks the data domain, lists its snapshot versions and picks the first database's first
-    // version, to be restored from the Data Domain vdisk.
+    // version.
     static void BrowseSnapshotVersions(AbstractBackupRestoreControl tab)
     {
         Find<PPVersionBrowser>(tab).SelectedDataDomain = DataDomain();
@@ -200,6 +201,12 @@ public class SqlAddinUITests : IDisposable
         ListView versions = All(Find<PPVersionBrowser>(tab)).OfType<ListView>().Single(l => !(l.Parent is RestoreDatabaseDatabaseList));
         PumpUntil(() => versions.Items.Count > 0);
         versions.Items[0].Selected = true;
+    }
+
+    // As BrowseSnapshotVersions, to be restored from the Data Domain vdisk.
+    static void BrowseSnapshotVersionsForVdisk(AbstractBackupRestoreControl tab)
+    {
+        BrowseSnapshotVersions(tab);
         RestoreMethodSelector method = Find<RestoreMethodSelector>(tab);
         Find<ComboBox>(method).SelectedIndex = (int)Technology.DataDomain;
         method.Controls.Find("txtDevicePool", true)[0].Text = "pool1";
@@ -210,11 +217,64 @@ public class SqlAddinUITests : IDisposable
     public void SnapshotRestoreTabBrowsesTheSnapshotVersionsAndRestoresOne()
     {
         var tab = Open(AppMode.ProtectPoint, 1);
-        BrowseSnapshotVersions(tab);
+        BrowseSnapshotVersionsForVdisk(tab);
 
         RunAndWait(tab, Res.RestoreCompleteMsg);
 
         Assert.Contains("msagentrc: restored MSSQL$PROD:/sales from snapshot set ss-1 of " + T2 + " RESTORE_DEVICE_POOL=pool1 RESTORE_DEVICE_GROUP=group1", tab.StdoutDest.Text);
+    }
+
+    // The data manager list's Add opens the add dialog, which refuses a missing user with the
+    // form's message, then stores the appliance in the lockbox; the list's OK chooses it.
+    [Fact]
+    public void DataManagerAddedThroughItsDialogIsStoredAndChosen()
+    {
+        var tab = Open(AppMode.VM, 1);
+        string user = "";
+        // Each tick acts on the topmost dialog; the click is posted, since a timer does not tick
+        // again while its own tick runs a dialog. After a minute the dialogs are closed.
+        var driver = new System.Windows.Forms.Timer { Interval = 150 };
+        Stopwatch watch = Stopwatch.StartNew();
+        driver.Tick += (s, e) =>
+        {
+            Form top = Application.OpenForms.Cast<Form>().Last();
+            if (watch.ElapsedMilliseconds > 60000 && top != form)
+                top.Close();
+            else if (top is AddECDMForm)
+            {
+                string[] fields = { "dm1.example", "8443", user, "pw1" };
+                foreach (var box in All(top).OfType<TextBox>().Zip(fields, (b, f) => new { b, f }))
+                    box.b.Text = box.f;
+                user = "dmadmin";
+                top.BeginInvoke(new Action(top.AcceptButton.PerformClick));
+            }
+            else if (top is ServerListDialog)
+                top.BeginInvoke(new Action(All(top).OfType<Button>().Single(b => b.Text == (((ServerListDialog)top).SelectedItem == null ? "Add..." : "OK")).PerformClick));
+        };
+        driver.Start();
+        ECDMSelector selector = Find<ECDMSelector>(tab);
+        All(selector).OfType<Button>().Single().PerformClick();
+        driver.Dispose();
+
+        Assert.Contains(boxes, b => b.Contains(Res.EnterUserError));
+        Assert.Equal("dm1.example", selector.Appliance.IP);
+        Assert.Equal(8443, selector.Appliance.PORT);
+        Assert.Contains(PersistedSettings.ListECDMAppliances(), a => a.IP == "dm1.example" && a.USER_NAME == "dmadmin");
+    }
+
+    [Fact]
+    public void InstantAccessTabLiveMountsTheChosenVersionThroughTheDataManager()
+    {
+        var tab = Open(AppMode.VM, 2);
+        BrowseSnapshotVersions(tab);
+        Find<ECDMSelector>(tab).Appliance = new ECDMAppliance { IP = "dm2.example", PORT = 8443, USER_NAME = "dmadmin" };
+
+        RunAndWait(tab, Res.RestoreCompleteMsg);
+
+        // The mount timeout is the kept 7 days, in minutes.
+        Assert.Contains("-A VM_DIRECT=TRUE -A DM_MOUNT_TIMEOUT=10080 -A DM_HOST=dm2.example -A DM_PORT=8443 -A DM_USER=dmadmin -c sqlhost.example", tab.StdoutDest.Text);
+        Assert.Contains("-A NSR_RESTORE_TYPE=live_mount -I -", tab.StdoutDest.Text);
+        Assert.Contains("msagentrc: live mounted MSSQL$PROD:/sales as sales from snapshot set ss-1 of " + T2, tab.StdoutDest.Text);
     }
 
     // Local volumes come from WMI, which isn't here: the tab says so and offers the original location.
@@ -222,7 +282,7 @@ public class SqlAddinUITests : IDisposable
     public void VolumeRestoreTabRestoresTheSnapshotSetToItsOriginalLocation()
     {
         var tab = Open(AppMode.ProtectPoint, 2);
-        BrowseSnapshotVersions(tab);
+        BrowseSnapshotVersionsForVdisk(tab);
         PumpUntil(() => boxes.Any(b => b.Contains(new NotImplementedException().Message)));
         Assert.Contains(All(tab).OfType<Label>(), l => l.Text == @"ss-1 (E:\)");
         Assert.Contains(All(tab).OfType<ComboBox>(), c => c.SelectedItem == VolumeRestoreTarget.OriginalLocation);
