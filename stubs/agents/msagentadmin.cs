@@ -4,7 +4,7 @@
 // Unix times, --limit backups, --appid), delete (save times of backups or save sets from stdin
 // up to a blank line),
 // mounts and dismount (--bybackupid, --bypath, --byssid, comma lists; a mount the mount service
-// made is ended by the service). list and delete print "1 KEY<TAB>value" lines; mounts and
+// made is ended by the service; a --bypath with no mount fails). list and delete print "1 KEY<TAB>value" lines; mounts and
 // dismount print "KEY<TAB>value" records ended by a blank line.
 using System;
 using System.Collections.Generic;
@@ -120,6 +120,7 @@ static partial class Tools
             && (paths == null || paths.Contains(r["mount"])) && (snapshots == null || snapshots.Contains(r["snapshot"]))).ToList();
         if (dismount && paths == null && snapshots == null)
             throw new Exception("dismount needs --bypath or --byssid");
+        var unmounted = (paths ?? new string[0]).Where(p => !mounted.Any(r => r["mount"] == p)).ToList();
         foreach (var r in mounted)
         {
             Console.WriteLine("MountPath\t" + r["mount"] + "\nSnapshotSetID\t" + r["snapshotset"] + "\nSnapshotID\t" + r["snapshot"]
@@ -140,7 +141,7 @@ static partial class Tools
         }
         if (dismount)
             Catalog.Save(records);
-        return 0;
+        return dismount && unmounted.Count > 0 ? ExitingWithFailure("msagentadmin", "no mount at " + string.Join(", ", unmounted)) : 0;
     }
 
     static void ServiceDisMount(string folder)

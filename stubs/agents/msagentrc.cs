@@ -1,10 +1,11 @@
 // Stand-in for msagentrc, the Exchange restore agent. Each -I input line names a save set
 // ("-t <app:save time>", its own or its backup's, or none for the latest backup, -A options, "APPLICATIONS:\Microsoft Exchange
-// <version>[\<database>]\"); the client is -c. NSR_RESTORE_TYPE=mount copies each save set's data
-// to <catalog folder>/mounts/<ssid> and reports the mount on the -W status pipe (catalog keys
-// mount, snapshot, snapshotset); any other restore type copies the data back into Exchange's
-// Mailbox/<database> folder, or <NSR_EXCH_TARGET_DB_NAME> when given. SQL Server snapshot
-// restores (MSSQL index paths): msagentrc_sql.cs.
+// <version>[\<database>]\"); the client is -c, the PowerProtect DD System and device that hold
+// the save set -A NSR_DFA_SI_DD_HOST and NSR_DFA_SI_DEVICE_PATH. NSR_RESTORE_TYPE=mount copies
+// each save set's data to <catalog folder>/mounts/<ssid> and reports the mount on the -W status
+// pipe (catalog keys mount, snapshot, snapshotset); any other restore type copies the data back
+// into Exchange's Mailbox/<database> folder, or <NSR_EXCH_TARGET_DB_NAME> when given. SQL Server
+// snapshot restores (MSSQL index paths): msagentrc_sql.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,12 +35,14 @@ static partial class Tools
                 }
                 string[] parts = path.StartsWith(ExchangePrefix) ? path.Substring(ExchangePrefix.Length).Split(new[] { '\\' }, 2) : new string[0];
                 var matches = records.Where(r => r.ContainsKey("gen") && string.Equals(r["client"], a.Get('c'), StringComparison.OrdinalIgnoreCase)
+                    && r["host"] == Option(a, "NSR_DFA_SI_DD_HOST") && r["device"] == Option(a, "NSR_DFA_SI_DEVICE_PATH")
                     && (time == null || r["time"] == time || r["gen"] == time) && (parts.Length < 2 || string.Equals(r["db"], parts[1], StringComparison.OrdinalIgnoreCase))).ToList();
                 if (time == null && matches.Count > 0)
                     matches = matches.Where(r => r["gen"] == matches.Max(m => long.Parse(m["gen"])).ToString()).ToList();
                 if (matches.Count == 0)
                 {
-                    reasons.Add("no backup of " + path + (id == null ? "" : " at " + id) + " for " + a.Get('c'));
+                    reasons.Add("no backup of " + path + (id == null ? "" : " at " + id) + " for " + a.Get('c')
+                        + " on " + Option(a, "NSR_DFA_SI_DD_HOST") + ":" + Option(a, "NSR_DFA_SI_DEVICE_PATH"));
                     failed++;
                     continue;
                 }

@@ -1,7 +1,7 @@
 // Stands in for COM's local-server activation, which Linux lacks. A client's CreateInstance(ProgID)
 // finds the CLSID under HKCR\<ProgID>\CLSID, connects to the server that registered that class
-// object, or starts HKCR\CLSID\{clsid}\LocalServer32 with -Embedding (under Mono; under xvfb-run
-// when there is no $DISPLAY, for the server's windows) and waits for it to register.
+// object, or starts HKCR\CLSID\{clsid}\LocalServer32 with -Embedding (under Mono in a session of
+// its own; under xvfb-run when there is no $DISPLAY, for the server's windows) and waits for it to register.
 // A serving process's RegisterClassObject listens on a loopback port and publishes it in
 // $COM_STANDIN_DIR (default: <temp>/com-standin-<user>) as a file named for the CLSID.
 using System;
@@ -46,9 +46,10 @@ namespace ComStandIn
             {
                 string exe = ReadClassesRoot("CLSID\\" + clsid + "\\LocalServer32");
                 if (exe == null) throw new COMException("Class not registered: " + clsid, REGDB_E_CLASSNOTREG);
-                // Detached from the client's console; given a display of its own when the client has none.
+                // Detached from the client's console in a session of its own (so a console signal to
+                // the client's session spares it); given a display of its own when the client has none.
                 string x = String.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")) ? "xvfb-run -a " : "";
-                ProcessStartInfo psi = new ProcessStartInfo("/bin/sh", "-c \"exec " + x + "mono '" + exe + "' -Embedding </dev/null >/dev/null 2>&1\"");
+                ProcessStartInfo psi = new ProcessStartInfo("/bin/sh", "-c \"exec setsid " + x + "mono '" + exe + "' -Embedding </dev/null >/dev/null 2>&1\"");
                 psi.UseShellExecute = false;
                 Process.Start(psi).Dispose();
                 for (int i = 0; i < 300 && (c = Connect(clsid)) == null; i++) Thread.Sleep(100);

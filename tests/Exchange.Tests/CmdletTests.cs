@@ -81,11 +81,10 @@ namespace Exchange.Tests
             Assert.Contains("mount failed", Host.Fails("Mount-ExchangeBackup -Backup (Get-ExchangeBackup -BBB -ClientName bb.lab @dd) -ClientName bb.lab @dd"));
         }
 
-        [Fact]
-        public void BlockBasedMountGoesThroughTheMountServiceAndGetAndDismountSeeIt()
+        // The mount service registered in this machine's registry, for the action; the COM
+        // stand-in starts it.
+        static void WithMountService(Action action)
         {
-            Backup("sv.lab");
-            // The mount service registered in this machine's registry; the COM stand-in starts it.
             string bin = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../019_MountService/bin/Debug/net48/")), service = bin + "MountService.exe";
             Environment.SetEnvironmentVariable("COM_STANDIN_DIR", Path.Combine(Host.Root, "com"));
             Environment.SetEnvironmentVariable("LOG_DIR", Host.Root);
@@ -94,19 +93,7 @@ namespace Exchange.Tests
             mono(new[] { bin + "ComStandIn.exe", service });
             try
             {
-                // A database mount and a log mount, each of the database's save set.
-                string mount = "Mount-ExchangeBackup -Backup (Get-ExchangeBackup -BBB -ClientName sv.lab @dd) -ClientName sv.lab -ExcludeClientNameResolution @dd";
-                var mounts = Host.Run(mount).Select(o => (ExchangeMount)o.BaseObject).ToArray();
-                Assert.Equal(2, mounts.Length);
-                Assert.Equal("pages of DB1", File.ReadAllText(Path.Combine(mounts[0].MountPath, "DB1", "DB1.edb")));
-                string get = "Get-ExchangeBackupMount -BackupID " + mounts[0].BackupID.Single();
-                Assert.Equal(mounts[0].MountPath, ((ExchangeMount)Host.Run(get).Single().BaseObject).MountPath);
-                Assert.Single(Host.Run(get + " | Dismount-ExchangeBackupMount @dd -Confirm:$false"));
-                Assert.False(Directory.Exists(mounts[0].MountPath));
-                Assert.Empty(Host.Run(get));
-                // The service's mount ended too, the log mount with it, so the backup mounts again.
-                Assert.False(Directory.Exists(mounts[1].MountPath));
-                Assert.Equal(2, Host.Run(mount).Count);
+                action();
             }
             finally
             {
@@ -118,6 +105,44 @@ namespace Exchange.Tests
             }
         }
 
+        // A database mount and a log mount, each of the client's database's save set.
+        static ExchangeMount[] BlockBasedMount(string client)
+        {
+            return Host.Run("Mount-ExchangeBackup -Backup (Get-ExchangeBackup -BBB -ClientName " + client + " @dd) -ClientName " + client + " -ExcludeClientNameResolution @dd")
+                .Select(o => (ExchangeMount)o.BaseObject).ToArray();
+        }
+
+        // Dismounts the database mount; the service ends the log mount with it.
+        static void DismountThroughTheService(ExchangeMount[] mounts)
+        {
+            string get = "Get-ExchangeBackupMount -BackupID " + mounts[0].BackupID.Single();
+            Assert.Equal(mounts[0].MountPath, ((ExchangeMount)Host.Run(get).Single().BaseObject).MountPath);
+            Assert.Single(Host.Run(get + " | Dismount-ExchangeBackupMount @dd -Confirm:$false"));
+            Assert.False(Directory.Exists(mounts[0].MountPath));
+            Assert.Empty(Host.Run(get));
+            Assert.False(Directory.Exists(mounts[1].MountPath));
+        }
+
+        [Fact]
+        public void BlockBasedMountGoesThroughTheMountServiceAndGetAndDismountSeeIt()
+        {
+            Backup("sv.lab");
+            WithMountService(() =>
+            {
+                var mounts = BlockBasedMount("sv.lab");
+                Assert.Equal(2, mounts.Length);
+                Assert.Equal("pages of DB1", File.ReadAllText(Path.Combine(mounts[0].MountPath, "DB1", "DB1.edb")));
+                DismountThroughTheService(mounts);
+                // A client without that save set: the service refuses, and says why.
+                Assert.Matches(@"^The mount failed with exit code 0: No Mount points added: Save set \d+ of client other\.lab is not in the backup catalog$",
+                    Host.Fails("Mount-ExchangeBackup -Backup (Get-ExchangeBackup -BBB -ClientName sv.lab @dd) -ClientName other.lab -ExcludeClientNameResolution @dd"));
+                // The service's mount ended, so the backup mounts again; the old path is no mount.
+                Assert.Equal(2, BlockBasedMount("sv.lab").Length);
+                Assert.Equal("The command failed with exit code 1: msagentadmin: Exiting with failure: no mount at " + mounts[0].MountPath,
+                    Host.Fails("Dismount-ExchangeBackupMount -MountPath " + mounts[0].MountPath + " @dd -Confirm:$false"));
+            });
+        }
+
         [Fact]
         public void RestoreSendsTheChosenDatabaseAndReportsTheAgentsExit()
         {
@@ -126,7 +151,10 @@ namespace Exchange.Tests
             Assert.Equal(new[] { "DB2.edb", "E00.log" }, Directory.GetFiles(Path.Combine(Host.Mailbox, "DB2copy")).Select(Path.GetFileName).OrderBy(f => f));
             Assert.False(Directory.Exists(Path.Combine(Host.Mailbox, "DB1copy")));
             Directory.Delete(Path.Combine(Host.Mailbox, "DB2copy"), true);
-            Assert.Equal(@"The restore failed with exit code 1: msagentrc: Exiting with failure: no backup of APPLICATIONS:\Microsoft Exchange 2016\DB1 at msapp_bbb:42 for rs.lab", Host.Fails("Restore-ExchangeBackup -NormalRestore -BackupID msapp_bbb:42 -Identity DB1 -ClientName rs.lab @dd -Confirm:$false"));
+            Assert.Equal(@"The restore failed with exit code 1: msagentrc: Exiting with failure: no backup of APPLICATIONS:\Microsoft Exchange 2016\DB1 at msapp_bbb:42 for rs.lab on dd1:/su1", Host.Fails("Restore-ExchangeBackup -NormalRestore -BackupID msapp_bbb:42 -Identity DB1 -ClientName rs.lab @dd -Confirm:$false"));
+            // The backup is on dd1, not on the system the restore names.
+            Assert.EndsWith("DB1 at " + backup.BackupID + " for rs.lab on dd2:/su1", Host.Fails("Restore-ExchangeBackup -NormalRestore -BackupID " + backup.BackupID
+                + " -Identity DB1 -ClientName rs.lab -DataDomainHost dd2 -DataDomainHostPath /su1 -DataDomainUser ddu -Confirm:$false"));
         }
 
         [Fact]
@@ -252,16 +280,23 @@ namespace Exchange.Tests
 
             // A backup job whose agent is reading a database that gives nothing (a FIFO): the
             // agent reports the interrupted save set and exits, and the job ends Failed with it.
+            // A block-based mount is up: the mount service outlives the stop and ends its mount.
             string slow = Path.Combine(Host.Mailbox, "Slow");
             Directory.CreateDirectory(slow);
             System.Diagnostics.Process.Start("mkfifo", new[] { Path.Combine(slow, "Slow.edb") }).WaitForExit();
+            Backup("sj.lab");
             try
             {
-                var job = (Job)Host.Run("$j = Backup-Exchange -BBB -ClientName sj.lab -Identity Slow @dd -AsJob; while (-not $j.Progress.Count) { Start-Sleep -m 100 }; " +
-                    "Stop-Job $j; Wait-Job $j -Timeout 20 | Out-Null; $j").Single().BaseObject;
-                Assert.Equal(JobState.Failed, job.JobStateInfo.State);
-                Assert.Equal("msagentsv: Exiting with failure: interrupted", job.StatusMessage);
-                Assert.StartsWith("msapp_bbb:", ((ExchangeBackup)job.Output.Single().BaseObject).BackupDatabases.Single().BackupID);
+                WithMountService(() =>
+                {
+                    var mounts = BlockBasedMount("sj.lab");
+                    var job = (Job)Host.Run("$j = Backup-Exchange -BBB -ClientName sj.lab -Identity Slow @dd -AsJob; while (-not $j.Progress.Count) { Start-Sleep -m 100 }; " +
+                        "Stop-Job $j; Wait-Job $j -Timeout 20 | Out-Null; $j").Single().BaseObject;
+                    Assert.Equal(JobState.Failed, job.JobStateInfo.State);
+                    Assert.Equal("msagentsv: Exiting with failure: interrupted", job.StatusMessage);
+                    Assert.StartsWith("msapp_bbb:", ((ExchangeBackup)job.Output.Single().BaseObject).BackupDatabases.Single().BackupID);
+                    DismountThroughTheService(mounts);
+                });
             }
             finally
             {

@@ -139,7 +139,7 @@ namespace BelneTro.Mount
 					else
 					{
 						this.AddError(new ErrorRecord(
-							new MountFailureException(Resources.MountExitFailure), 
+							new MountFailureException(String.Format(Resources.MountExitFailure, ExitCode, helper.GetLastErrorMessage())), 
 							"ExchangeFailure-Mount",
 							ErrorCategory.LimitsExceeded,
 							this));
@@ -151,7 +151,7 @@ namespace BelneTro.Mount
 				else
 				{
 					this.AddError(new ErrorRecord(
-						new MountFailureException(Resources.MountExitFailure), 
+						new MountFailureException(String.Format(Resources.MountExitFailure, ExitCode, helper.GetLastErrorMessage())), 
 						"ExchangeFailure-Com",
 						ErrorCategory.LimitsExceeded,
 						this));
