@@ -4,8 +4,8 @@
 // Unix times, --limit backups, --appid), delete (save times of backups or save sets from stdin
 // up to a blank line),
 // mounts and dismount (--bybackupid, --bypath, --byssid, comma lists; a mount the mount service
-// made is ended by the service; a --bypath with no mount fails). list and delete print "1 KEY<TAB>value" lines; mounts and
-// dismount print "KEY<TAB>value" records ended by a blank line.
+// made is ended by the service; a --bypath with no mount fails). list and delete print
+// "1 KEY<TAB>value" lines; mounts and dismount print "KEY<TAB>value" records ended by a blank line.
 using System;
 using System.Collections.Generic;
 using System.IO;

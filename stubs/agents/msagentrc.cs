@@ -17,7 +17,7 @@ static partial class Tools
     {
         var a = new NsrArgs(args, Console.In);
         bool mount = Option(a, "NSR_RESTORE_TYPE") == "mount";
-        string snapshotSet = Guid.NewGuid().ToString();
+        string snapshotSet = Guid.NewGuid().ToString(), host = Option(a, "NSR_DFA_SI_DD_HOST"), device = Option(a, "NSR_DFA_SI_DEVICE_PATH");
         var records = Catalog.Load();
         int failed = 0;
         var reasons = new List<string>();
@@ -35,14 +35,13 @@ static partial class Tools
                 }
                 string[] parts = path.StartsWith(ExchangePrefix) ? path.Substring(ExchangePrefix.Length).Split(new[] { '\\' }, 2) : new string[0];
                 var matches = records.Where(r => r.ContainsKey("gen") && string.Equals(r["client"], a.Get('c'), StringComparison.OrdinalIgnoreCase)
-                    && r["host"] == Option(a, "NSR_DFA_SI_DD_HOST") && r["device"] == Option(a, "NSR_DFA_SI_DEVICE_PATH")
+                    && r["host"] == host && r["device"] == device
                     && (time == null || r["time"] == time || r["gen"] == time) && (parts.Length < 2 || string.Equals(r["db"], parts[1], StringComparison.OrdinalIgnoreCase))).ToList();
                 if (time == null && matches.Count > 0)
                     matches = matches.Where(r => r["gen"] == matches.Max(m => long.Parse(m["gen"])).ToString()).ToList();
                 if (matches.Count == 0)
                 {
-                    reasons.Add("no backup of " + path + (id == null ? "" : " at " + id) + " for " + a.Get('c')
-                        + " on " + Option(a, "NSR_DFA_SI_DD_HOST") + ":" + Option(a, "NSR_DFA_SI_DEVICE_PATH"));
+                    reasons.Add("no backup of " + path + (id == null ? "" : " at " + id) + " for " + a.Get('c') + " on " + host + ":" + device);
                     failed++;
                     continue;
                 }

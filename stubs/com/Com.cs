@@ -1,7 +1,8 @@
 // Stands in for COM's local-server activation, which Linux lacks. A client's CreateInstance(ProgID)
 // finds the CLSID under HKCR\<ProgID>\CLSID, connects to the server that registered that class
 // object, or starts HKCR\CLSID\{clsid}\LocalServer32 with -Embedding (under Mono in a session of
-// its own; under xvfb-run when there is no $DISPLAY, for the server's windows) and waits for it to register.
+// its own; under xvfb-run when there is no $DISPLAY, for the server's windows) and waits for it
+// to register.
 // A serving process's RegisterClassObject listens on a loopback port and publishes it in
 // $COM_STANDIN_DIR (default: <temp>/com-standin-<user>) as a file named for the CLSID.
 using System;
