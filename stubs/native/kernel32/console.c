@@ -1,6 +1,7 @@
 /* Stand-in for kernel32.dll's GenerateConsoleCtrlEvent: CTRL_C (0) sends SIGINT and CTRL_BREAK
  * (1) sends SIGQUIT to the caller's child processes in the given process group or session
- * (0: all of them), e.g. the agent a cmdlet started. */
+ * (0: those in the caller's session, its console), e.g. the agent a cmdlet started. Where the
+ * session's leader is outside this PID namespace, the session reads 0: 0 is then this session. */
 #include <dirent.h>
 #include <signal.h>
 #include <stdio.h>
@@ -25,7 +26,7 @@ int GenerateConsoleCtrlEvent(unsigned int event, unsigned int group)
             continue;
         /* pid (comm) state ppid pgrp session; comm has no ") " in the agents' names */
         if (fscanf(stat, "%*d (%*[^)]) %*c %d %d %d", &ppid, &pgrp, &sid) == 3 && ppid == getpid()
-            && (group == 0 || (unsigned)pgrp == group || (unsigned)sid == group))
+            && (group == 0 ? sid == getsid(0) : (unsigned)pgrp == group || (unsigned)sid == group))
             sent += kill(pid, event == 0 ? SIGINT : SIGQUIT) == 0;
         fclose(stat);
     }
