@@ -48,8 +48,9 @@ namespace LannoNex.BrandSelector
             catch (Exception ex)
             {
                 // Any failure in setup or in running the installer ends here; Environment.ExitCode
-                // is then never set and the process exits with 0. Only the message is kept, and it
+                // is then set to 1 and the process exits with 1. Only the message is kept, and it
                 // overwrites setup.log in the working directory.
+                Environment.ExitCode = 1;
                 File.WriteAllText("setup.log", ex.Message);
             }
         }

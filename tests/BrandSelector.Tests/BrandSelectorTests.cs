@@ -57,7 +57,7 @@ public class BrandSelectorTests
     {
         int exitCode;
         string dir = RunLauncher("UserLcid", "<add key=\"1033\" value=\"Local\" />", "de_DE.UTF-8", "/s", out exitCode);
-        Assert.Equal(0, exitCode);
+        Assert.Equal(1, exitCode);
         Assert.False(File.Exists(Path.Combine(dir, "args.txt")));
         Assert.Contains("default location ID: -1", File.ReadAllText(Path.Combine(dir, "setup.log")));
     }
