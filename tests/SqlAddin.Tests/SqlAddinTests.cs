@@ -144,6 +144,9 @@ public class SqlAddinTests
         var rp = new RecoverPointServer("rp1.example", "admin");
         Assert.True(PersistedSettings.Add(rp, "rppass"));
         Assert.Equal("rp1.example", Assert.Single(PersistedSettings.ListRecoverPointServers()).IP);
+        // A second add of the same host and user is refused before the lockbox is written.
+        Assert.Throws<ArgumentException>(() => PersistedSettings.Add(new RecoverPointServer("rp1.example", "admin"), "newpass"));
+        Assert.DoesNotContain(LockboxLines(), line => line.Contains("newpass"));
 
         Program.LaunchAppMode = AppMode.ProtectPoint;
         var dm = new ECDMAppliance { IP = "dm1.example", PORT = 8443, USER_NAME = "admin", TENANT = "tenant1" };

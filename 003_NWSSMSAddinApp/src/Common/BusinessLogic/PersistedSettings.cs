@@ -87,9 +87,12 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
 			var boostAndVdisk = rtnValue.FindAll(r => r.HasBoostAndVdiskUsers());
 			foreach (var fullRecord in boostAndVdisk)
 			{
+				if (!rtnValue.Any(r => ReferenceEquals(r, fullRecord))) {
+					continue;
+				}
 				// Drops every other entry that shares this record's Boost user or its vdisk user,
-				// so only the record holding both is listed. The list is rebuilt on each pass, so
-				// a record already dropped can still act as the full record in a later pass.
+				// so only the record holding both is listed. The list is rebuilt on each pass, and
+				// a record already dropped is skipped in a later pass.
 				var matchByBoost = rtnValue.FindAll(r => r != fullRecord && r.EqualsByBoost(fullRecord));
 				var matchByVdisk = rtnValue.FindAll(r => r != fullRecord && r.EqualsByVdisk(fullRecord));
 				rtnValue = rtnValue.Except(matchByBoost).Except(matchByVdisk).ToList();
@@ -167,17 +170,18 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
 
 		public static bool Add(RecoverPointServer rpServer, string password)
 		{
-			// The credential goes into the lockbox before the duplicate check, so a duplicate
-			// still throws after the lockbox has been written.
-			if (!NWInterop.ddbm_store_recoverpoint_user(LockboxDir, rpServer.IP, rpServer.USER_NAME, password)) {
-				return false;
-			}
-
+			// The duplicate check runs before the credential goes into the lockbox, so a duplicate
+			// throws without the lockbox being written.
 			var persisted = LoadPersistedSettings();
 			var existing = persisted.SelectSingleNode(
 				string.Format(RP_SERVER_QUERY, rpServer.IP, rpServer.USER_NAME));
 			if (existing != null)
 				throw new ArgumentException(Resources.ExistingLockBoxError);
+
+			if (!NWInterop.ddbm_store_recoverpoint_user(LockboxDir, rpServer.IP, rpServer.USER_NAME, password)) {
+				return false;
+			}
+
 			var node = rpServer.ToXmlNode(persisted, "RecoverPointInfo");
 			persisted.DocumentElement.AppendChild(node);
 			SavePersistedSettings(persisted);
