@@ -1188,10 +1188,12 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
         {
             Action task = () =>
             {
-                // The loop below stops only when the callback sees a Full backup. Each pass
-                // re-queries from startTime with a larger page.
+                // The loop below stops when the callback sees a Full backup, when a query fails,
+                // or when a pass returns fewer entries than the page holds. Each pass re-queries
+                // from startTime with a larger page.
                 bool foundFull = false;
                 int pageSize = 0;
+                int entries = 0;
 
                 // Wrap the method to a callback that avoids unsafe methods
                 NWInterop.MSSQL_VERSION_CALLBACK versionFound =
@@ -1200,6 +1202,7 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
                         BackupLevel backupLevel = Utilities.ConvertToBackupLevel(level);
                         NWSqlVersion version = new NWSqlVersion(ssName, ssDesc, backupLevel, savetime, expiryTime);
 
+                        entries++;
                         if (backupLevel == BackupLevel.Full)
                         {
                             foundFull = true;
@@ -1228,9 +1231,11 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
                 {
                     // keep expanding 1 "network block" at a time until we find the first full backup.
                     pageSize += Utilities.GetQueryPageSize();
+                    entries = 0;
 
                     error = NWInterop.idxbrowse_get_entry_versions_for_mssql(db.IndexPath, versionFound, startTime, pageSize);
-                    Utilities.DispError(error);
+                    if (Utilities.DispError(error) || entries < pageSize)
+                        break;
                 }
 
                 return;
@@ -1662,15 +1667,18 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
                     {
                         // Each pass waits for its query before the loop condition reads maxDate.
                         // The loop stops once the oldest time returned is at or below the oldest
-                        // cached time. For example, with cached times 500 to 900, the passes
-                        // continue until some callback reports a time of 500 or less.
+                        // cached time, or when a pass does not lower maxDate. For example, with
+                        // cached times 500 to 900, the passes continue until some callback reports
+                        // a time of 500 or less.
+                        long prevMax;
                         do
                         {
+                            prevMax = maxDate;
                             // CancellationToken.None is passed because cache validation is not
                             // user initiated and must not be cut short by user load tokens.
                             Task task2 = LoadNWDatabaseVersions(init, server, client, instance, db, maxDate, CancellationToken.None, false, startProcessing, endProcessing, onVersionFound);
                             task2.Wait();
-                        } while (maxDate > minDate);
+                        } while (maxDate > minDate && maxDate < prevMax);
 
                         // Delete the Db if it we didn't find any versions for it! 
                         if (foundDB == false)
