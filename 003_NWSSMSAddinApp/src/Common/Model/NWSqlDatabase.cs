@@ -233,13 +233,13 @@ namespace NWSSMSAddinApp.Common.Model
             tmpList.Add(ver);
         }
         /// <summary>
-        /// Merges straight into m_Versions without the lazy getter, so the Versions getter or the
-        /// list constructor must have created it first. No status change happens here.
+        /// Merges into the version list through the lazy getter, creating the list if needed.
+        /// No status change happens here.
         /// </summary>
         public void EndAddVersions()
         {
             
-            m_Versions.MergeRange(tmpList);
+            Versions.MergeRange(tmpList);
             tmpList.Clear();
         }
 
