@@ -257,8 +257,8 @@ namespace NWSSMSAddinApp.Common.Model
         /// </summary>
         public override bool Equals(object obj)
         {
-            // Instances match by Name ignoring case, while GetHashCode uses the case-sensitive
-            // string hash, so "SRV" and "srv" are equal but can hash differently.
+            // Instances match by Name ignoring case, and GetHashCode uses the same case-insensitive
+            // comparer, so "SRV" and "srv" are equal and hash alike.
             if (obj is NWSqlInstance)
                 return this.Name.Equals(((NWSqlInstance)obj).Name, StringComparison.InvariantCultureIgnoreCase);
 
@@ -268,7 +268,7 @@ namespace NWSSMSAddinApp.Common.Model
         public override int GetHashCode()
         {
             if (Name != null)
-                return Name.GetHashCode();
+                return StringComparer.InvariantCultureIgnoreCase.GetHashCode(Name);
             return base.GetHashCode();
         }
 
