@@ -309,6 +309,7 @@ namespace NWSSMSAddinApp.Common.Model
         /// <para>Specifies a user-specified decryption passphrase to be used by the RalsaFen Module for Microsoft SQL Server
         /// to decrypt save set data during recovery only if SpecifyPassPhase is true</para>
         /// </summary>
+        [NonSerialized]
         private String                          m_DecryptionPassPhrase = string.Empty;
 
         /// <summary>
@@ -370,6 +371,7 @@ namespace NWSSMSAddinApp.Common.Model
         /// <para>Specifies a user-specified decryption passphrase to be used by the RalsaFen Module for Microsoft SQL Server
         /// to decrypt save set data during table save set recovery only if SpecifyPassPhase is true</para>
         /// </summary>
+        [NonSerialized]
         private String                          m_TableDecryptionPassPhrase = string.Empty;
 
         /// <summary>
@@ -451,6 +453,7 @@ namespace NWSSMSAddinApp.Common.Model
         /// <para>Specifies a user-specified decryption passphrase to be used by the RalsaFen Module for Microsoft SQL Server
         /// to decrypt save set data during recovery only if SpecifyPassPhase is true</para>
         /// </summary>
+        [XmlIgnore]
         public String DecryptionPassPhrase
         {
             get { return m_DecryptionPassPhrase; }
@@ -547,6 +550,7 @@ namespace NWSSMSAddinApp.Common.Model
         /// <para>Specifies a user-specified decryption passphrase to be used by the RalsaFen Module for Microsoft SQL Server
         /// to decrypt save set data during table save set recovery only if SpecifyPassPhase is true</para>
         /// </summary>
+        [XmlIgnore]
         public String TableDecryptionPassPhrase
         {
             get { return m_TableDecryptionPassPhrase; }
