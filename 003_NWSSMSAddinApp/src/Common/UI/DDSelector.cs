@@ -149,7 +149,8 @@ namespace NWSSMSAddinApp.Common.UI
                     Server = null;
                 }
                 // Two servers with IPs A and B show as "A,B".
-                this.txtDDServer.Text = string.Join(",", this.SelectedServers.Select(domain => domain.IP));
+                if (this.m_SelectedServers != null)
+                    this.txtDDServer.Text = string.Join(",", this.SelectedServers.Select(domain => domain.IP));
             }
         }
 
