@@ -14,7 +14,7 @@ namespace NWSSMSAddinApp.ProtectPoint.BusinessLogic
     public class VolumeRestoreTarget
     {
         /// <summary>
-        /// Equals compares references, since this class defines no == operator. GetHashCode
+        /// Equals compares Instance case-sensitively and Name case-insensitively. GetHashCode
         /// combines Instance, which is case-sensitive, with the upper-cased Name.
         /// </summary>
         public string Instance;
@@ -85,7 +85,10 @@ namespace NWSSMSAddinApp.ProtectPoint.BusinessLogic
 
         public override bool Equals(object obj)
         {
-            return obj is VolumeRestoreTarget && this == (VolumeRestoreTarget)obj;
+            var other = obj as VolumeRestoreTarget;
+            return other != null
+                && string.Equals(this.Instance, other.Instance, StringComparison.Ordinal)
+                && string.Equals(this.Name, other.Name, StringComparison.OrdinalIgnoreCase);
         }
 
         public override int GetHashCode()
