@@ -215,13 +215,11 @@ namespace NWSSMSAddinApp.ProtectPoint
 
         private bool NotRenamedOrRelocated(VDIBackupVersion version)
         {
-            // When DestInstance is null or blank, calling Equals on it throws instead of returning
-            // false. A non-blank DestInstance already fails the second test. So this method never
-            // returns true.
+            // A blank DestInstance, or one equal to SourceInstance, counts as the same instance.
             return String.IsNullOrWhiteSpace(DestDatabase) 
-                && String.IsNullOrWhiteSpace(DestInstance) 
-                && !relocations.ContainsKey(version.Database)
-                && DestInstance.Equals(SourceInstance); 
+                && (String.IsNullOrWhiteSpace(DestInstance) 
+                    || DestInstance.Equals(SourceInstance))
+                && !relocations.ContainsKey(version.Database); 
         }
 
         public void AppendPPRestore(Queue<Command> commands, List<string> errors)
