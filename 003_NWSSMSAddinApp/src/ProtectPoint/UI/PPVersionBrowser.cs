@@ -111,6 +111,7 @@ namespace NWSSMSAddinApp.ProtectPoint.UI
             set
             {
                 lvVersions.Items.Clear();
+                lvVersions.Enabled = true;
 
                 NWSqlDatabase db;
                 try
