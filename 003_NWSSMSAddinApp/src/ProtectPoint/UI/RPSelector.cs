@@ -98,7 +98,7 @@ namespace NWSSMSAddinApp.ProtectPoint.UI
         {
             // Column order must match ColumnHeaders: host first, then user.
             string[] item = new string[] { rpServer.IP, rpServer.USER_NAME };
-            dialog.AddItem(item, rpServer, true);
+            dialog.AddItem(item, rpServer, selected);
         }
 
         private void OKClicked(object sender, EventArgs eventArgs)
