@@ -92,9 +92,9 @@ namespace RENRILIO.RalsaFen.PlugInUtility
                     ExclusionTreeNode node = exclusion_tree.FindNode(subDirs[i].FullName);
                     if (node == null)
                     {
-                        // If no explicit ancestor exists, this dereference throws. The catch below
-                        // then skips the rest of this folder.
-                        if (last_explicit_parentNode.TypeOfNode == NodeType.Inclusive)
+                        // If no explicit ancestor exists, a child without its own node is not
+                        // passed on.
+                        if (last_explicit_parentNode != null && last_explicit_parentNode.TypeOfNode == NodeType.Inclusive)
                         {
 
                             DoDirectories(subDirs[i].FullName);
@@ -112,7 +112,7 @@ namespace RENRILIO.RalsaFen.PlugInUtility
                     ExclusionTreeNode node = exclusion_tree.FindNode(files[i].FullName);
                     if (node == null)
                     {
-                        if (last_explicit_parentNode.TypeOfNode == NodeType.Inclusive)
+                        if (last_explicit_parentNode != null && last_explicit_parentNode.TypeOfNode == NodeType.Inclusive)
                         {
 
                             DoFile(files[i].FullName);
