@@ -217,6 +217,7 @@ namespace RENRILIO.RalsaFen.PlugInUtility
                     }
                     // 230
                     SwapNodes(tree1, tree2);
+                    tree1.TypeOfNode = NodeType.Exclusive;
                     if (tree2.isEndNode)
                     {
                         return;
