@@ -326,7 +326,7 @@ namespace RENRILIO.RalsaFen.PlugInUtility
             }
             else
             {
-                CreateNode(node.parent.Name, false);
+                Include(node.parent.Name);
                 ExclusionTreeNode parent_node2 = FindNode(node.parent.Name);
                 if (parent_node2 != null)
                 {
