@@ -72,7 +72,7 @@ namespace RENRILIO.RalsaFen.PlugInUtility
             if((attributes & FileAttributes.Directory) > 0)
             {
                 // All Directories are identical - just use the same icon for all
-                if(s_nFolderIconIndex == -1)
+                if(_nFolderIconIndex == -1)
                 {
                     int imageListPosition = _imageList.Images.Count;
                     // Two images are added, small then large. The folder index refers to the small
@@ -89,9 +89,9 @@ namespace RENRILIO.RalsaFen.PlugInUtility
                         _imageList.Images.Add((Icon)large_icon.Clone());
                     }
 
-                    s_nFolderIconIndex = imageListPosition;
+                    _nFolderIconIndex = imageListPosition;
                 }
-                return s_nFolderIconIndex;
+                return _nFolderIconIndex;
             }
             else 
             {
@@ -185,16 +185,17 @@ namespace RENRILIO.RalsaFen.PlugInUtility
         /// </summary>
         public void ClearLists()
         {
-            // The static folder index is not reset here.
+            // The folder index is reset here as well.
             _imageList.Images.Clear();
             _extensionList.Clear();
+            _nFolderIconIndex = -1;
         }
 
         #region members
-        #region static internal data
+        #region internal data
 
         // All Directories have exactly the same icon
-        private static int s_nFolderIconIndex = -1;
+        private int _nFolderIconIndex = -1;
 
         #endregion
         // Hashtable of extensions->icon index
