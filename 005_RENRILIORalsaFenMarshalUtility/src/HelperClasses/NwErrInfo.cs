@@ -7,11 +7,10 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 	public class NwErrInfo
 	{
 		/// <summary>
-		/// Static fields, so every instance shares one error number and message; creating or
-		/// converting any instance overwrites what all others report.
+		/// Instance fields, so each instance keeps its own error number and message.
 		/// </summary>
-		static int m_errnum;
-		static string m_errstr;
+		int m_errnum;
+		string m_errstr;
 
 		/// <summary>
 		/// Default NwErrInfo Constructor
@@ -34,8 +33,8 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 		/// <param name="errstr">The error string.</param>
 		public NwErrInfo (int errnum, string errstr)
 		{
-			NwErrInfo.m_errnum = errnum;
-			NwErrInfo.m_errstr = errstr;
+			this.m_errnum = errnum;
+			this.m_errstr = errstr;
 		}
 
 		/// <summary>
@@ -46,7 +45,7 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 		{
 			get
 			{
-				return NwErrInfo.m_errnum;
+				return this.m_errnum;
 			}// EndGetAccessor
 		}// End Errnum
 
@@ -58,7 +57,7 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 		{
 			get
 			{
-				return NwErrInfo.m_errstr;
+				return this.m_errstr;
 			}// EndGetAccessor
 		}// End Errstr
 
@@ -110,8 +109,8 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 			// The native side returns a zero pointer when there is no error.
 			if (IntPtr.Zero == errinfo_p)
 			{
-				NwErrInfo.m_errnum = 0;
-				NwErrInfo.m_errstr = "The operation was successful";
+				this.m_errnum = 0;
+				this.m_errstr = "The operation was successful";
 				return;
 			}// EndIfIntPtr.Zero
 
@@ -121,14 +120,14 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 			// Convert from unmanaged pointer to managed errinfo structure
 			errinfoData = (DataTypes.errinfo) Marshal.PtrToStructure (errinfo_p, 
 				typeof (DataTypes.errinfo));
-			NwErrInfo.m_errnum = errinfoData.errnum;
+			this.m_errnum = errinfoData.errnum;
 
 			// A message of length zero is reported with a fixed text instead of being decoded.
 			ptrSize = MarshaledFunctions.GetUnmanagedUtf8StringLength (errinfoData.errstr);
 
 			if (ptrSize < 1)
 			{
-				NwErrInfo.m_errstr = "No error message available";
+				this.m_errstr = "No error message available";
 				return;
 			}// EndIfutf8_errstr
             
@@ -139,7 +138,7 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 			using(utf8Converter)
 			{
 				utf8Converter.Utf8StringPointer = errinfoData.errstr;
-				NwErrInfo.m_errstr = utf8Converter.UnicodeString;
+				this.m_errstr = utf8Converter.UnicodeString;
 			}
 		}// EndfuncConvert
 	}
