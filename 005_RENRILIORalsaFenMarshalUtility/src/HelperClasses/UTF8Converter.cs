@@ -48,9 +48,9 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 
             m_uft8EncodedBytes = new Byte[nLength];
             Marshal.Copy(pUtf8String, m_uft8EncodedBytes, 0, nLength);
-            int nGetCharCounter = s_utf8Decoder.GetCharCount(m_uft8EncodedBytes, 0, m_uft8EncodedBytes.Length);
+            int nGetCharCounter = s_Utf8Encoder.GetCharCount(m_uft8EncodedBytes, 0, m_uft8EncodedBytes.Length);
             char[] chRetVal = new char[nGetCharCounter];
-            s_utf8Decoder.GetChars(m_uft8EncodedBytes, 0, m_uft8EncodedBytes.Length, chRetVal, 0);
+            s_Utf8Encoder.GetChars(m_uft8EncodedBytes, 0, m_uft8EncodedBytes.Length, chRetVal, 0);
             m_strUnicodeString = new string(chRetVal);
         }    
     
@@ -171,9 +171,9 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
                 // here.
                 m_uft8EncodedBytes = new Byte[iLength];
                 Marshal.Copy(value, m_uft8EncodedBytes, 0, iLength);
-                int nGetCharCounter = s_utf8Decoder.GetCharCount(m_uft8EncodedBytes, 0, m_uft8EncodedBytes.Length);
+                int nGetCharCounter = s_Utf8Encoder.GetCharCount(m_uft8EncodedBytes, 0, m_uft8EncodedBytes.Length);
                 char[] chRetVal = new char[nGetCharCounter];
-                s_utf8Decoder.GetChars(m_uft8EncodedBytes, 0, m_uft8EncodedBytes.Length, chRetVal, 0);
+                s_Utf8Encoder.GetChars(m_uft8EncodedBytes, 0, m_uft8EncodedBytes.Length, chRetVal, 0);
                 m_strUnicodeString = new string(chRetVal); 
             }// EndSetAccessor
         }// End Property Utf8StringPointer
@@ -246,8 +246,6 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
         }
 
         static UTF8Encoding s_Utf8Encoder = new UTF8Encoding();
-
-        static Decoder s_utf8Decoder = s_Utf8Encoder.GetDecoder();
 
         bool m_isDisposed;
 
