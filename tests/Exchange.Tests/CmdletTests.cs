@@ -34,6 +34,8 @@ namespace Exchange.Tests
             Assert.Equal(new[] { "DB1", "DB2" }, backup.BackupDatabases.Select(d => d.Identity).OrderBy(i => i));
             Assert.True(backup.Successful);
             Assert.Equal(2, backup.Bookmarks.Count);
+            Assert.Equal("full", backup.Level);
+            Assert.Equal("incr", ((ExchangeBackup)Host.Run("Backup-Exchange -BBB -Incremental -ClientName bk.lab -Identity DB1 @dd")[0].BaseObject).Level);
         }
 
         [Fact]

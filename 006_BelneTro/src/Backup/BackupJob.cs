@@ -234,7 +234,7 @@ namespace BelneTro.Backup
                 result.BackupDateTimeUTC = DateTime.UtcNow;
             }
 
-            result.Level = "full";
+            result.Level = backupCmdlet.Incremental ? "incr" : "full";
 
             Output.Add(new PSObject(result));
             // Output is completed before the final progress record; nothing more may be added
