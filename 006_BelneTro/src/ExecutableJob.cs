@@ -481,13 +481,13 @@ namespace BelneTro
 			string[] splitUpResult2 = lineTail.Split(new char[] { ' ' }, 2);
 
 			int pos;
-			if ( splitUpResult2.Length != 2 || ! int.TryParse(splitUpResult2[0], out pos) )
+			if ( splitUpResult2.Length != 2 || ! int.TryParse(splitUpResult2[0], out pos) || pos < 0 || pos > splitUpResult2[1].Length )
 				return lineTail;
 
-			// For example, a tail of "5 hi %s 1 ..." gives formatSpec "hi %s". Substring throws if
-			// the length is larger than the text.
+			// For example, a tail of "5 hi %s 1 ..." gives formatSpec "hi %s". A length larger than
+			// the text leaves the tail as it is.
 			formatSpec = splitUpResult2[1].Substring(0, pos);
-			string restOfLine = splitUpResult2[1].Substring(pos + 1);
+			string restOfLine = pos < splitUpResult2[1].Length ? splitUpResult2[1].Substring(pos + 1) : "";
 
 			pos = restOfLine.IndexOf(' ');
 			if ( pos <= 0 )
@@ -589,7 +589,7 @@ namespace BelneTro
 			string[] splitUpResult = tail.Split(new char[] { ' ' }, 3);
 			int len;
 
-			if (int.TryParse(splitUpResult[1].Trim(), out len) && len <= splitUpResult[2].Length)
+			if (splitUpResult.Length == 3 && int.TryParse(splitUpResult[1].Trim(), out len) && len >= 0 && len <= splitUpResult[2].Length)
 			{
 				value = splitUpResult[2].Substring(0, len);
 				if (splitUpResult[2].Length > len)

@@ -68,11 +68,14 @@ namespace Exchange.Tests
         [Fact]
         public void LogFormatLinesAreReformattedAndStderrBecomesWarnings()
         {
-            string agent = Host.FakeAgent("restore", "0 86400 2 0 1 0 0 0 host msagentrc restore x 11 restored %s 1 0 3 DB1", "plain line");
+            string agent = Host.FakeAgent("restore", "0 86400 2 0 1 0 0 0 host msagentrc restore x 11 restored %s 1 0 3 DB1",
+                "0 86400 2 0 1 0 0 0 host msagentrc restore x 4 done", "plain line");
             System.IO.File.AppendAllText(agent, "echo 'disk slow' >&2\n");
             Host.Run("Restore-ExchangeBackup -NormalRestore -BackupID 1 -ExchVersion 2016 -ClientName x @dd -Confirm:$false -Verbose -ExeFileName " + agent, out PSDataStreams streams);
             string when = new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc).ToLocalTime().ToString("F");
             Assert.Contains(when + ": restored DB1", streams.Verbose.Select(v => v.Message));
+            // A message whose text ends the line has no string count after it.
+            Assert.Contains(when + ": done", streams.Verbose.Select(v => v.Message));
             Assert.Contains("plain line", streams.Verbose.Select(v => v.Message));
             Assert.Equal(new[] { "disk slow" }, streams.Warning.Select(w => w.Message));
         }
