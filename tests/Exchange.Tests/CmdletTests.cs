@@ -50,6 +50,8 @@ namespace Exchange.Tests
             Assert.Equal(new[] { second }, ids("-After " + string.Format(at, first)));
             Assert.Equal(new[] { first }, ids("-Before " + string.Format(at, second)));
             Assert.Equal(2, ((ExchangeBackup)Host.Run("Get-ExchangeBackup -BBB -ClientName ls.lab @dd -Limit 1")[0].BaseObject).BackupDatabases.Length);
+            // Without the switch every backup of the client is listed.
+            Assert.Equal(2, Host.Run("Get-ExchangeBackup -ClientName ls.lab @dd").Count);
         }
 
         [Fact]

@@ -21,7 +21,7 @@ namespace BelneTro.Get
         /// <summary>
         /// Restricts the list to block based backups
         /// </summary>
-        [Parameter(ParameterSetName = "BlockBasedBackup", ValueFromPipelineByPropertyName = true, Mandatory = true, HelpMessageResourceId = "BlockBasedBackupHelpMessage", HelpMessageBaseName = "BelneTro.Properties.Resources")]
+        [Parameter(ParameterSetName = "BlockBasedBackup", ValueFromPipelineByPropertyName = true, Mandatory = false, HelpMessageResourceId = "BlockBasedBackupHelpMessage", HelpMessageBaseName = "BelneTro.Properties.Resources")]
         [Alias("BBB", "BlockBasedBackup")]
         public SwitchParameter BackupViaBlockBasedBackup { get; set; }
 
