@@ -384,7 +384,7 @@ namespace BelneTro.ImportConfiguration
             // only when it is absent.
             if (!hash.ContainsKey("ClientName"))
             {
-                if (this.Backup)
+                if ((this.Backup) || ((Identity != null) && (Identity.Length != 0)))
                 {
                     // A standalone server uses its own host name. A DAG without an IP address uses
                     // the DAG name, and any other DAG uses the DAG FQDN.
@@ -672,13 +672,23 @@ namespace BelneTro.ImportConfiguration
                         }
                     }
                     // will add clientName to hashtable only if not provided by the configuration file.
+                    if (!hash.ContainsKey("ClientName"))
+                    {
+                        string error = "";
+                        if (!GetDagDetails(ref isDag, ref isIPLess, ref dagName, ref dagFQDN, ref dagGuid, ref error))
+                        {
+                            base.ThrowTerminatingError(new System.Management.Automation.ErrorRecord(GetTerminatingException(error),
+                                                                                         "ExchangeFailure-InvalidFilePath",
+                                                                                         ErrorCategory.InvalidData, this));
+                        }
+                    }
                     AddClientNameToHashTable();
-                    // The Fibre Channel host is kept only when DDBOOST_FC equals true.ToString(),
-                    // which is "True". The flag itself is always removed afterwards so it never
+                    // The Fibre Channel host is kept only when DDBOOST_FC equals "true", ignoring
+                    // case. The flag itself is always removed afterwards so it never
                     // reaches the output.
                     if (hash.ContainsKey("DDBOOST_FC"))
                     {
-                        if (hash["DDBOOST_FC"].ToString() != true.ToString())
+                        if (!CompareIgnoreCase(hash["DDBOOST_FC"].ToString(), true.ToString()))
                         {
                             hash.Remove("DataDomainFibreChannelHost");
                         }
