@@ -106,7 +106,7 @@ namespace BelneTro.Mount
 							"ExchangeFailure-Mount",
 							ErrorCategory.LimitsExceeded,
 							this));
-						return;
+						continue;
 					}
 
 					// Start mounting backup
