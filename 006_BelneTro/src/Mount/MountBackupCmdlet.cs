@@ -139,11 +139,12 @@ namespace BelneTro.Mount
                     }
 
 					// Without Identity the whole backup is mounted by rootBackupID; this fails if
-					// an earlier record already added databases, so both forms cannot be mixed.
+					// an earlier record already added databases or named another backup, so both
+					// forms cannot be mixed.
 					if (Identity == null)
 					{
 						// Can only do one backup set
-						if(backupDatabasesToMount.Count != 0) {
+						if(backupDatabasesToMount.Count != 0 || (rootBackupID != null && !String.Equals(rootBackupID, BackupID, StringComparison.OrdinalIgnoreCase))) {
 							 base.ThrowTerminatingError(new ErrorRecord(this.GetTerminatingException(Resources.MountMultipleBackups), "ExchangeFailure-MultipleBackupsToMount", ErrorCategory.InvalidArgument, this));
 						}
 
