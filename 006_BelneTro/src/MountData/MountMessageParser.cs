@@ -74,7 +74,7 @@ namespace BelneTro.MountData
              */
 
             // Check the format and set the properties accordingly
-            string[] pieces = message.Split(new char[] {'\t'}, 2);
+            string[] pieces = (message ?? String.Empty).Split(new char[] {'\t'}, 2);
             if (pieces.Length == 2)
             {
                 if (currentItem == null)
