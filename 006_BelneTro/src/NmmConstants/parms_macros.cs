@@ -1297,7 +1297,7 @@ namespace NmmConstants
         // additional for debugging	
         public const string NSR_SAP_CORES_DIR_PARM					= "NSR_SAP_CORES_DIR";
         public const string NSR_SAP_NO_PB_INQUIRY_RESTORE_PARM		= "NSR_SAP_NO_PB_INQUIRY_RESTORE";
-        public const string NSR_SAP_PS_ALLOW_ROLLBACK_RELOCATE_PARM = "NSR_SAP_NO_PB_INQUIRY_RESTORE";
+        public const string NSR_SAP_PS_ALLOW_ROLLBACK_RELOCATE_PARM = "NSR_SAP_PS_ALLOW_ROLLBACK_RELOCATE";
         public const string NSR_SAP_PS_DEBUG_LEVEL_PARM				= "NSR_SAP_PS_DEBUG_LEVEL";
         public const string NSR_SAP_PS_DEBUGGER_DELAY_PARM			= "NSR_SAP_PS_DEBUGGER_DELAY";
         public const string NSR_SAP_PS_NO_CVRSET_PARM				= "NSR_SAP_PS_NO_CVRSET";
