@@ -233,8 +233,8 @@ namespace BelneTro.Restore
                     if (BackupID.Length == 1)
                     {
                         // Refuses a whole-backup id once databases from earlier records are
-                        // already queued.
-                        if (backupDatabasesToRestore.Count > 0)
+                        // already queued, or once an earlier record gave another id.
+                        if (backupDatabasesToRestore.Count > 0 || (rootBackupID != null && rootBackupID != BackupID[0]))
                         {
                             ThrowTerminatingError(new ErrorRecord(GetTerminatingException(Resources.RestoreMultipleBackups), "ExchangeFailure-MultipleBackupsToRestore",
                                 ErrorCategory.InvalidArgument, this));
