@@ -710,7 +710,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
             DataNode currentNode = this;
             DataNode nextNode = this;
 
-            while( nextNode != null && nextNode.IsLastUnmarkedNode() )
+            while( nextNode != null && nextNode.Parent != null && nextNode.IsLastUnmarkedNode() )
             {
                 nextNode = currentNode.Parent;
                 currentNode = nextNode;
