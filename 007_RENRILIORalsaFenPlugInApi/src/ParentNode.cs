@@ -285,6 +285,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
                 this.numOfFullyMarkedChildren = 0;
                 this.numOfPartiallyMarkedChildren = 0;
                 this.numOfPositiveInclined = 0;
+                this.numOfUnselectableChildren = 0;
                 this.numOfImmeddiateChildren = 0;
 
                 // Once children are dropped a partial state cannot be kept, so it falls back to
