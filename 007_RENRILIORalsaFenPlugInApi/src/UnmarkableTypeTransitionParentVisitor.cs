@@ -48,8 +48,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
                 }
                 else if (immediateChildren == node.numOfUnselectableChildren) // all the children are unmarkable.
                 {
-                    node.SetMarkingType(PlugInConstants.MarkingType.regular);
-                    node.MarkingState = Constants.MarkingState.Unmarked;
+                    node.SetMarkingType(PlugInConstants.MarkingType.unmarkable);
+                    node.MarkingState = Constants.MarkingState.UnmarkableForceUnmarked;
                     node.MarkingInclination = PlugInConstants.MarkingInclination.negative_inclined;
                 }
                 else if (immediateChildren == unMarkableandSelectableChildren)
@@ -135,15 +135,17 @@ namespace RENRILIO.RalsaFen.PlugInApi
             if (node.PreviousInternalMarkingState != node.InternalMarkingState)
             {
                 changed = true;
-                // The unselectable count moves with the transition direction whenever the state
-                // changes, whatever the old and new states are.
+                // The unselectable count moves with the transition direction only when this node
+                // enters or leaves the unmarkable state.
                 if (transitionToUmarkable == true)
                 {
-                    parentNode.numOfUnselectableChildren++;
+                    if (node.InternalMarkingState == Constants.MarkingState.UnmarkableForceUnmarked)
+                        parentNode.numOfUnselectableChildren++;
                 }
                 else
                 {
-                    parentNode.numOfUnselectableChildren--;
+                    if (node.PreviousInternalMarkingState == Constants.MarkingState.UnmarkableForceUnmarked)
+                        parentNode.numOfUnselectableChildren--;
                 }
 
                 if ((node.PreviousInternalMarkingState == Constants.MarkingState.Marked) &&
