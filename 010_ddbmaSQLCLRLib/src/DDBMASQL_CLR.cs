@@ -194,12 +194,16 @@ namespace ddbmaSQLCLRLib
                     backupProcess.ErrorDataReceived += new DataReceivedEventHandler(collector.DataReceiver);
                     backupProcess.OutputDataReceived += new DataReceivedEventHandler(collector.DataReceiver);
 
+                    if (!string.IsNullOrEmpty(stdin))
+                    {
+                        backupProcess.StartInfo.EnvironmentVariables["NSR_CATCH_CHILD_STDOUT"] = "ON";
+                    }
+
                     backupProcess.Start();
                     backupProcess.BeginErrorReadLine();
                     backupProcess.BeginOutputReadLine();
                     if(!string.IsNullOrEmpty(stdin))
                     {
-                        backupProcess.StartInfo.EnvironmentVariables["NSR_CATCH_CHILD_STDOUT"] = "ON";
                         var utf8Encoder = new UTF8Encoding(false);
                         using (var output = new StreamWriter(backupProcess.StandardInput.BaseStream, utf8Encoder)) { output.Write(stdin); output.Close(); }
                     }
@@ -220,6 +224,7 @@ namespace ddbmaSQLCLRLib
                         }
                     }
 
+                    backupProcess.WaitForExit();
                     exitCode = backupProcess.ExitCode;
 
                     // send logMsg to client
