@@ -527,7 +527,10 @@ namespace UserConfigUI
                 DatabaseCb.Items.Add(new DbData(db.Key, db.Value));
             }
             // This selects the first database as the default.
-            DatabaseCb.SelectedIndex = 0;
+            if (DatabaseCb.Items.Count > 0)
+            {
+                DatabaseCb.SelectedIndex = 0;
+            }
         }
 
         /// <summary>
@@ -646,7 +649,8 @@ namespace UserConfigUI
 
                     // Returns false only when the user cancels the database prompt. In that case
                     // the run continues to registration without a mailbox.
-                    createMailbox = CreateMailboxForUser();
+                    bool mailboxExisted = m_userCfg.DoesUserMailboxExist(m_userName);
+                    createMailbox = CreateMailboxForUser() && !mailboxExisted;
                 }
 
                 PostProgressInfo(Properties.Resources.StatusRegisteringUser);
