@@ -186,6 +186,12 @@ namespace UserConfigUI
                         return;
                     }
                 }
+                else
+                {
+                    LogErrorMsg(Properties.Resources.ExchangeRegistryError + '\n' +
+                        m_userCfg.LastError);
+                    return;
+                }
             }
 
             LogMessage(Properties.Resources.StatusPasswordValidated);
