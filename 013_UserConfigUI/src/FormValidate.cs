@@ -114,6 +114,7 @@ namespace UserConfigUI
         {
             m_userCfg.LogInfoMsg("*** Validating user " + m_userName + " ***");
             string info = string.Empty;
+            string password = (string)e.Argument;
             int bad = 0;
 
             PostProgressInfo(String.Format(Properties.Resources.StatusCheckingForRoleGroup, RENRILIO.Harmony.UserConfig.UserConfig.ProductInstalled));
@@ -144,7 +145,7 @@ namespace UserConfigUI
                     PostProgressError(Properties.Resources.ErrorPasswordNeverExpires);
                     bad++;
                 }
-                if (!m_userCfg.IsPasswordValid(dn, PasswordTb.Text))
+                if (!m_userCfg.IsPasswordValid(dn, password))
                 {
                     PostProgressError(String.Format(Properties.Resources.ErrorInvalidPasswordForUser, m_userName));
                     bad++;
@@ -161,7 +162,7 @@ namespace UserConfigUI
                     bad++;
                 }
                 PostProgressInfo(Properties.Resources.StatusCheckingMemberships);
-                if (!VerifyGroupMemberships(samName, PasswordTb.Text))
+                if (!VerifyGroupMemberships(samName, password))
                 {
                     bad++;
                 }
@@ -192,7 +193,7 @@ namespace UserConfigUI
                             // regard to case, so a stored password that differs only in case
                             // passes.
                             if (!user.Equals(m_userName, StringComparison.OrdinalIgnoreCase) ||
-                                !pwd.Equals(PasswordTb.Text, StringComparison.OrdinalIgnoreCase) ||
+                                !pwd.Equals(password, StringComparison.OrdinalIgnoreCase) ||
                                 !domain.Equals(m_userCfg.GetCurrentDomain(), StringComparison.OrdinalIgnoreCase))
                             {
                                 PostProgressWarning(Properties.Resources.WarningRegisteredMismatch);
@@ -247,6 +248,9 @@ namespace UserConfigUI
                     return;
                 }
                 
+                // The user name is captured before the server dialog and the worker start, so
+                // both use the name from the moment the button was clicked.
+                m_userName = UserNameTb.Text;
                 using (FormGetServers fgServers = new FormGetServers(ref m_userCfg, m_userName,
                     Properties.Resources.ValidateUserDialogTitle))
                 {
@@ -276,11 +280,8 @@ namespace UserConfigUI
                 // second run cannot start while the worker reads them. m_isWorking is set at the
                 // same time.
                 EnableControls(false);
-                // The user name is captured before the worker starts, so PerformValidation uses
-                // the name from the moment the button was clicked.
-                m_userName = UserNameTb.Text;
                 ResultsTb.Clear();
-                m_worker.RunWorkerAsync();
+                m_worker.RunWorkerAsync(PasswordTb.Text);
             }
             catch (Exception ex)
             {
@@ -295,6 +296,10 @@ namespace UserConfigUI
             // are enabled again, so the next click makes a fresh one.
             m_worker.Dispose();
             m_worker = null;
+            if (e.Error != null)
+            {
+                PostProgressError("Exception: " + e.Error.Message);
+            }
             ResultsTb.AppendText("\n");
             ResultsTb.AppendText(Properties.Resources.StatusValidationCompleted);
             m_userCfg.LogInfoMsg(Properties.Resources.StatusValidationCompleted);

@@ -82,13 +82,13 @@ public class UserConfigTests : IDisposable
     }
 
     // Runs a form's worker method on this thread, its progress going to the form's own handler.
-    static string RunWorker(Form form, string method)
+    static string RunWorker(Form form, string method, object argument = null)
     {
         BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
         worker.ProgressChanged += (ProgressChangedEventHandler)Delegate.CreateDelegate(typeof(ProgressChangedEventHandler), form,
             form.GetType().GetMethod("ProgressChanged", BindingFlags.NonPublic | BindingFlags.Instance));
         Set(form, "m_worker", worker);
-        Call(form, method, null, null);
+        Call(form, method, null, new DoWorkEventArgs(argument));
         return Field<RichTextBox>(form, "m_displayTextBox").Text;
     }
 
@@ -185,9 +185,8 @@ public class UserConfigTests : IDisposable
         FormValidate form = new FormValidate(ref m_cfg, Environment.MachineName);
         Set(form, "m_userName", m_user);
         Set(form, "m_selectedServers", m_cfg.GetServersDistinguishedNames());
-        Field<TextBox>(form, "PasswordTb").Text = "Pw#1first";
 
-        string report = RunWorker(form, "PerformValidation");
+        string report = RunWorker(form, "PerformValidation", "Pw#1first");
 
         Assert.Contains("The user exists.", report);
         Assert.Contains("The group memberships are valid.", report);
@@ -195,8 +194,7 @@ public class UserConfigTests : IDisposable
         Assert.Contains("The ContentSubmitters group is valid.", report);
         Assert.EndsWith(string.Format("The user {0} is configured correctly.\n", m_user), report);
 
-        Field<TextBox>(form, "PasswordTb").Text = "wrong";
-        Assert.Contains(string.Format("The user {0} is not configured correctly.", m_user), RunWorker(form, "PerformValidation"));
+        Assert.Contains(string.Format("The user {0} is not configured correctly.", m_user), RunWorker(form, "PerformValidation", "wrong"));
     }
 
     FormUpdateAdmin UpdatePassword(string current, string newPassword, string confirm)
