@@ -42,7 +42,7 @@ namespace ObsaVo
         }
 
         /// <summary>
-        /// Only the SSMS2012 branch fetches the service; for every other version this returns null.
+        /// Every version fetches the service from the service provider.
         /// </summary>
         public static IObjectExplorerService GetObjectExplorer(Connect objConnect)
         {
@@ -53,6 +53,11 @@ namespace ObsaVo
             }
             else if(objConnect.SSMSVer == enSSMSVersion.SSMS2008R2)
             {
+                objectExplorer = (IObjectExplorerService)ServiceCache.ServiceProvider.GetService(typeof(IObjectExplorerService));
+            }
+            else
+            {
+                objectExplorer = (IObjectExplorerService)ServiceCache.ServiceProvider.GetService(typeof(IObjectExplorerService));
             }
 
             return objectExplorer;
@@ -60,7 +65,7 @@ namespace ObsaVo
 
         /// <summary>
         /// Only the first selected node is returned. Because GetObjectExplorer can return null,
-        /// this throws a NullReferenceException when the version is not SSMS2012.
+        /// this throws a NullReferenceException when the service provider yields no object explorer.
         /// </summary>
         public static INodeInformation GetObjectExplorerSelectedNode(Connect objConnect)
         {

@@ -1,7 +1,7 @@
 namespace ObsaVo
 {
     /// <summary>
-    /// Only SSMS2012 gets an Object Explorer service in GetObjectExplorer.
+    /// GetObjectExplorer fetches the Object Explorer service for every version.
     /// </summary>
     public enum enSSMSVersion
     {
