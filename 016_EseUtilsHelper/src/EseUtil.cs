@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Diagnostics;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Microsoft.Win32;
 
 namespace EseUtilsHelper
@@ -97,18 +98,19 @@ namespace EseUtilsHelper
 
                 process = Process.Start(startInfo);
                 StreamReader outputReader = process.StandardOutput;
-                // Waits at most 60 seconds; if the process is still running no output is read,
+                Task<string> outputTask = outputReader.ReadToEndAsync();
+                // Waits at most 60 seconds; if the process is still running its output is not used,
                 // eseOutput stays empty and the parsing below throws for any requested key.
                 process.WaitForExit(60000);
                 if (process.HasExited)
                 {
                     if (process.ExitCode == 0)
                     {
-                        eseOutput = outputReader.ReadToEnd();
+                        eseOutput = outputTask.Result;
                     }
                     else
                     {
-                        throw new Exception(outputReader.ReadToEnd());
+                        throw new Exception(outputTask.Result);
                     }
                 }
             }
@@ -193,6 +195,7 @@ namespace EseUtilsHelper
 
             Process process = null;
             StreamReader outputReader = null;
+            Task<string> outputTask = null;
             try
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo(_eseUtilPath, arguments.ToString());
@@ -203,12 +206,13 @@ namespace EseUtilsHelper
 
                 process = Process.Start(startInfo);
                 outputReader = process.StandardOutput;
+                outputTask = outputReader.ReadToEndAsync();
                 // Allows up to ten minutes, longer than header dumps, since recovery can take a
                 // while.
                 process.WaitForExit(600000);
                 if (process.HasExited && process.ExitCode != 0)
                 {
-                    throw new Exception(outputReader.ReadToEnd());
+                    throw new Exception(outputTask.Result);
                 }
             }
             catch (Exception ex)
@@ -217,15 +221,15 @@ namespace EseUtilsHelper
             }
             finally
             {
-                // Output is appended in finally so it is kept on success as well; after an
-                // exception, the message already thrown does not include it.
-                if (outputReader != null)
-                {
-                    eseOutput = eseOutput + outputReader.ReadToEnd();
-                }
                 if (process != null && !process.HasExited)
                 {
                     process.Kill();
+                }
+                // Output is appended in finally so it is kept on success as well; after an
+                // exception, the message already thrown does not include it.
+                if (outputTask != null)
+                {
+                    eseOutput = eseOutput + outputTask.Result;
                 }
             }
             // If the process was killed after the timeout, its exit code is read after the kill.
