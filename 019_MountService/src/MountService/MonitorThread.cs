@@ -15,6 +15,7 @@ namespace MountService
         private double mTimeOut;
         private NotifyTray mTrayIcon;
         private System.Timers.Timer mTimer;
+        private SynchronizationContext mTrayContext;
         #endregion Private
 
         /// <summary>
@@ -89,6 +90,7 @@ namespace MountService
 
             MonitorThread mt = (MonitorThread)monThreadObj;
             mt.mTrayIcon = new NotifyTray(mt);
+            mt.mTrayContext = new System.Windows.Forms.WindowsFormsSynchronizationContext();
             System.Windows.Forms.Application.Run(mt.mTrayIcon);
 
             mt.RunEnd();
@@ -96,8 +98,8 @@ namespace MountService
         }
 
         /// <summary>
-        /// Runs on the tray thread when its loop exits or on a timer thread when the timer fires;
-        /// either way it ends in MountManager.EndMount.
+        /// Runs on the tray thread when its loop exits; when the timer fires it ends that loop.
+        /// Either way it ends in MountManager.EndMount.
         /// </summary>
         public void RunEnd()
         {
@@ -132,7 +134,15 @@ namespace MountService
         public void TimerEnd()
         {
             Logger.LogUtil.Trace("Enter");
-            RunEnd();
+            SynchronizationContext ctx = this.mTrayContext;
+            if (ctx != null)
+            {
+                ctx.Post(state => System.Windows.Forms.Application.ExitThread(), null);
+            }
+            else
+            {
+                RunEnd();
+            }
             Logger.LogUtil.Trace("Exit");
         }
 
