@@ -126,7 +126,7 @@ namespace UserConfigUI
             }
             string samName = string.Empty;
             string dn = string.Empty;
-            if (m_userCfg.DoesUserExist(m_userName, ref dn, ref samName))
+            if (m_userCfg.DoesUserExist(m_userName, ref samName, ref dn))
             {
                 PostProgressInfo(Properties.Resources.StatusUserExists + '\n' + m_userCfg.LastError);
             }
@@ -140,12 +140,12 @@ namespace UserConfigUI
             if (0 == bad)
             {
                 PostProgressInfo(Properties.Resources.StatusPasswordNeverExpires);
-                if (!m_userCfg.CheckAndSetPasswordExpiration(samName))
+                if (!m_userCfg.CheckAndSetPasswordExpiration(dn))
                 {
                     PostProgressError(Properties.Resources.ErrorPasswordNeverExpires);
                     bad++;
                 }
-                if (!m_userCfg.IsPasswordValid(dn, password))
+                if (!m_userCfg.IsPasswordValid(samName, password))
                 {
                     PostProgressError(String.Format(Properties.Resources.ErrorInvalidPasswordForUser, m_userName));
                     bad++;
@@ -162,14 +162,14 @@ namespace UserConfigUI
                     bad++;
                 }
                 PostProgressInfo(Properties.Resources.StatusCheckingMemberships);
-                if (!VerifyGroupMemberships(samName, password))
+                if (!VerifyGroupMemberships(dn, password))
                 {
                     bad++;
                 }
-                // Local admin rights are checked with the distinguished name from DoesUserExist,
-                // while the membership check above gets the SAM name. Each selected server that
+                // Local admin rights are checked with the SAM name from DoesUserExist, while the
+                // membership check above gets the distinguished name. Each selected server that
                 // fails adds one to bad.
-                bad += CheckLocalAdminMembership(dn);
+                bad += CheckLocalAdminMembership(samName);
                 string user = string.Empty;
                 string pwd = string.Empty;
                 string domain = string.Empty;
