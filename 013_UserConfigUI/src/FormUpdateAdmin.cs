@@ -123,9 +123,9 @@ namespace UserConfigUI
         {
             // first lookup the account and see if it exists
             // if it does, fill in the password field and for the exchange acccount
-            string distinguishedName = string.Empty;
-            string dontCareAlias = string.Empty;
-            if (!m_userCfg.DoesUserExist(m_username, ref distinguishedName, ref dontCareAlias))
+            string samName = string.Empty;
+            string dontCareDn = string.Empty;
+            if (!m_userCfg.DoesUserExist(m_username, ref samName, ref dontCareDn))
             {
                 LogErrorMsg(Properties.Resources.ErrorUserDoesNotExist + '\n' +
                     m_userCfg.LastError);
@@ -134,13 +134,11 @@ namespace UserConfigUI
 
             LogMessage(Properties.Resources.StatusUserExists);
 
-            // password_1 and password_2 are the new password and its confirmation; the current
-            // password comes from Password_1_Tb.
-            string password_1 = Password_2_Tb.Text;
-            string password_2 = Password_3_Tb.Text;
+            string newPassword = Password_2_Tb.Text;
+            string confirmPassword = Password_3_Tb.Text;
 
             // if they entered different passwords
-            if (!password_1.Equals(password_2))
+            if (!newPassword.Equals(confirmPassword))
             {
                 LogErrorMsg(Properties.Resources.ErrorInvalidPasswords);
                 return;
@@ -150,7 +148,7 @@ namespace UserConfigUI
             string currentPassword = Password_1_Tb.Text;
 
             // see if the entered password matches the password in the registry
-            if (m_userCfg.IsPasswordValid(distinguishedName, currentPassword))
+            if (m_userCfg.IsPasswordValid(samName, currentPassword))
             {
                 changePassword = true;
             }
@@ -167,7 +165,7 @@ namespace UserConfigUI
                     if (currentPassword.Equals(regPassword, StringComparison.OrdinalIgnoreCase))
                     {
                         // we know this password is right,so blindly set the new password in the registry
-                        if (m_userCfg.IsPasswordValid(distinguishedName, password_2))
+                        if (m_userCfg.IsPasswordValid(samName, confirmPassword))
                         {
                             LogWarningMsg(Properties.Resources.StatusUpdatingRegisteredPassword);
                         }
@@ -199,7 +197,7 @@ namespace UserConfigUI
             // need to update the password
             if (changePassword)
             {
-                if (!m_userCfg.ChangePassword(m_domain, distinguishedName, currentPassword, password_1))
+                if (!m_userCfg.ChangePassword(m_domain, samName, currentPassword, newPassword))
                 {
                     LogErrorMsg(Properties.Resources.ErrorPasswordChangeFailed);
                     if (!string.IsNullOrEmpty(m_userCfg.LastError))
@@ -213,7 +211,7 @@ namespace UserConfigUI
 
             // Reached only after any needed directory change succeeded, so the saved password is
             // the one just set in the directory.
-            if (m_userCfg.SaveExchangeRegistryData(m_username, password_1, m_domain, m_serverName))
+            if (m_userCfg.SaveExchangeRegistryData(m_username, newPassword, m_domain, m_serverName))
             {
                 LogMessage(Properties.Resources.StatusExchangeDataSaved);
             }
