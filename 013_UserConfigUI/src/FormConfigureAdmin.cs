@@ -354,9 +354,9 @@ namespace UserConfigUI
                 // Clear any answer left from an earlier run before asking, or the poll below would
                 // return it at once.
                 SetDbName(dbname);
-                // Progress code 3 is not a percentage. ProgressChanged treats it as a request to
+                // This progress code is not a percentage. ProgressChanged treats it as a request to
                 // show the database picker on the UI thread.
-                m_worker.ReportProgress(3, string.Empty);
+                m_worker.ReportProgress((int)MessageLevels.PromptForDBName, string.Empty);
 
                 // An empty m_dbname means the UI thread has not answered yet, so the worker polls
                 // every 100 ms. The loop ends only when the dialog stores a database name or the
@@ -703,10 +703,10 @@ namespace UserConfigUI
         /// <param name="e">The e<see cref="ProgressChangedEventArgs"/></param>
         protected override void ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            // Code 3 comes from CreateMailboxForUser. It opens the database picker here because
+            // PromptForDBName comes from CreateMailboxForUser. It opens the database picker here because
             // only the UI thread may show forms. Other codes go to the base class for normal
             // progress text.
-            if (e.ProgressPercentage == 3)
+            if (e.ProgressPercentage == (int)MessageLevels.PromptForDBName)
             {
                 // The UI thread holds the mutex while the modal dialog is open. Any GetDbName call
                 // from the worker waits until a name or the sentinel has been written.

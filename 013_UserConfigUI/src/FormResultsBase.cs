@@ -87,24 +87,23 @@ namespace UserConfigUI
         }
         protected void PostProgressBlankLine()
         {
-            m_worker.ReportProgress(0, string.Empty);
+            m_worker.ReportProgress((int)MessageLevels.Info, string.Empty);
         }
         protected void PostProgressError(string msg)
         {
             PostProgressBlankLine();
-            m_worker.ReportProgress(2, string.Format(Resources.ErrorHeader, msg));
+            m_worker.ReportProgress((int)MessageLevels.Error, string.Format(Resources.ErrorHeader, msg));
             PostProgressBlankLine();
         }
         protected void PostProgressInfo(string msg)
         {
-            // Level 0 maps to MessageLevels.Info in ProgressChanged.
-            m_worker.ReportProgress(0, msg);
+            m_worker.ReportProgress((int)MessageLevels.Info, msg);
         }
         protected void PostProgressWarning(string msg)
         {
             // Warnings and errors are framed by blank lines so they stand apart in the output.
             PostProgressBlankLine();
-            m_worker.ReportProgress(1, string.Format(Resources.WarningHeader, msg));
+            m_worker.ReportProgress((int)MessageLevels.Warning, string.Format(Resources.WarningHeader, msg));
             PostProgressBlankLine();
         }
         protected virtual void ProgressChanged(object sender, ProgressChangedEventArgs e)
