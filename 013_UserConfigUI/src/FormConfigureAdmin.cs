@@ -46,11 +46,11 @@ namespace UserConfigUI
 
         private bool m_status = true;
         /// <summary>
-        /// Guards m_dbname, which the worker thread reads and the UI thread writes during the
+        /// Guards m_pickedDbName, which the worker thread reads and the UI thread writes during the
         /// database prompt.
         /// </summary>
         private Mutex m_dbnameLock = new Mutex();
-        private string m_dbname = string.Empty;
+        private string m_pickedDbName = string.Empty;
         /// <summary>
         /// Sentinel returned by the database picker exchange when the user cancels. It must never
         /// match a real database name, and it must not be empty, because empty means "no answer
@@ -358,7 +358,7 @@ namespace UserConfigUI
                 // show the database picker on the UI thread.
                 m_worker.ReportProgress((int)MessageLevels.PromptForDBName, string.Empty);
 
-                // An empty m_dbname means the UI thread has not answered yet, so the worker polls
+                // An empty m_pickedDbName means the UI thread has not answered yet, so the worker polls
                 // every 100 ms. The loop ends only when the dialog stores a database name or the
                 // cancel sentinel.
                 while ((dbname = GetDbName()) == string.Empty)
@@ -544,7 +544,7 @@ namespace UserConfigUI
             string dbname = string.Empty;
 
             m_dbnameLock.WaitOne();
-            dbname = m_dbname;
+            dbname = m_pickedDbName;
             m_dbnameLock.ReleaseMutex();
 
             return dbname;
@@ -719,13 +719,13 @@ namespace UserConfigUI
                         DialogResult result = fgd.ShowDialog(this);
                         if (result == DialogResult.OK)
                         {
-                            m_dbname = fgd.DatabaseName;
+                            m_pickedDbName = fgd.DatabaseName;
                         }
                         else
                         {
                             // Cancelling stores the sentinel rather than an empty string. An empty
                             // value would keep the worker polling forever.
-                            m_dbname = m_cancelled;
+                            m_pickedDbName = m_cancelled;
                         }
                     }
                 }
@@ -770,7 +770,7 @@ namespace UserConfigUI
             // Written under the mutex so it cannot interleave with the UI thread's write of the
             // picked name.
             m_dbnameLock.WaitOne();
-            m_dbname = dbname;
+            m_pickedDbName = dbname;
             m_dbnameLock.ReleaseMutex();
         }
 
