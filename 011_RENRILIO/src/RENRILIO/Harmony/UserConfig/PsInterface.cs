@@ -788,7 +788,7 @@ namespace RENRILIO.Harmony.UserConfig
 
         m_run_space.Open();
 
-        // Check the version of PowerSheel to ensure v2.0
+        // Check the version of PowerShell to ensure v2.0
         if (!IsPowerShell2orLater())
         {
           return false;
