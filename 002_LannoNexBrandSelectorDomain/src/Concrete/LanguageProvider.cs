@@ -15,7 +15,7 @@ namespace LannoNex.BrandSelector.Domain.Concrete
         {
             int lcid = Thread.CurrentThread.CurrentUICulture.LCID;
 
-            // Workaround for SG-45 
+            // Chinese (PRC) UI on a Singapore user profile reports Chinese (Singapore).
             if (lcid == 2052 && IsCurrentLanguageSingapore())
             {
                 lcid = 4100;
