@@ -9,7 +9,7 @@ namespace LannoNex.BrandSelector.Domain.Concrete
     public class CurentUserGeoIdProvider : ICurrentLocationProvider
     {
         [DllImport("kernel32.dll")]
-        static extern int GetUserGeoID(int geoId);
+        static extern int GetUserGeoID(int geoClass);
 
         public int GetLocation()
         {
