@@ -100,8 +100,7 @@ namespace ObsaVo
             if (windows != null)
             {
                 Document activeDocument = ServiceCache.ExtensibilityModel.ActiveDocument;
-                Document activeDocument1 = ServiceCache.ExtensibilityModel.ActiveDocument;
-                object obj = activeDocument1;
+                object obj = activeDocument;
                 Assembly executingAssembly = Assembly.GetExecutingAssembly();
                 try
                 {
