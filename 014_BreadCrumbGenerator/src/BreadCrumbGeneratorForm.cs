@@ -24,9 +24,9 @@ namespace BreadCrumbGenerator
         private Logger m_logger;
         private string m_appType;
 
-        public BreadCrumbGeneratorForm(Logger m_logger)
+        public BreadCrumbGeneratorForm(Logger logger)
         {
-            this.m_logger = m_logger;
+            this.m_logger = logger;
             m_logger.StartLogging();
             InitializeComponent();
             Text = Properties.Resources.strCaption;

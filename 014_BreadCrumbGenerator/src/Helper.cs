@@ -13,23 +13,23 @@ namespace BreadCrumbGenerator
         /// Returns true only when the value equals DISCOVERYINPROGRESS (1). A missing subkey, a
         /// missing value, 0, any other number or any exception all give false.
         /// </summary>
-        public static bool IsDiscoveryInProgress(Logger m_logger)
+        public static bool IsDiscoveryInProgress(Logger logger)
         {
             bool discovery_in_progress = false;
             try
             {
-                m_logger.InfoMsg("Checking if breadcrumb discovery is in progress");
+                logger.InfoMsg("Checking if breadcrumb discovery is in progress");
                 string reg_key = Properties.Resources.Breadcrumb_Discovery_Status_Registry_Path;
                 using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(reg_key, false))
                 {
                     if (key != null)
                     {
-                        m_logger.InfoMsg("Registry subkey present:" + reg_key);
+                        logger.InfoMsg("Registry subkey present:" + reg_key);
                         Object v = key.GetValue("BREADCRUMB_DISCOVERY_STATUS");
                         if (v == null)
                         {
                             discovery_in_progress = false;
-                            m_logger.InfoMsg("Discovery has not yet started");
+                            logger.InfoMsg("Discovery has not yet started");
                             return discovery_in_progress;
                         }
                         // This cast assumes a DWORD. A value of another registry kind throws, and
@@ -40,25 +40,25 @@ namespace BreadCrumbGenerator
                         {
                             if (regValueInt == (int)BreadCrumbDiscoveryStatus.DISCOVERYINPROGRESS)
                             {
-                                m_logger.InfoMsg("Breadcrumb discovery is in Progress");
+                                logger.InfoMsg("Breadcrumb discovery is in Progress");
                                 discovery_in_progress = true;
                             }
                             else
                             {
-                                m_logger.InfoMsg("Breadcrumb discovery has completed");
+                                logger.InfoMsg("Breadcrumb discovery has completed");
                             }
                         }
                     }
                     else
                     {
-                        m_logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + Properties.Resources.RegKeyNotPresent);
+                        logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + Properties.Resources.RegKeyNotPresent);
                         discovery_in_progress = false;
                     }
                 }
             }
             catch (Exception e)
             {
-                m_logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + e.Message);
+                logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + e.Message);
             }
             return discovery_in_progress;
         }
@@ -66,23 +66,23 @@ namespace BreadCrumbGenerator
         /// Returns true only when the value equals DISCOVERYCOMPLETE (2). Absent, 0, other values
         /// and exceptions give false, as in IsDiscoveryInProgress.
         /// </summary>
-        public static bool IsDiscoveryCompleted(Logger m_logger)
+        public static bool IsDiscoveryCompleted(Logger logger)
         {
             bool discovery_complete = false;
             try
             {
-                m_logger.InfoMsg("Checking if breadcrumb discovery is completed");
+                logger.InfoMsg("Checking if breadcrumb discovery is completed");
                 string reg_key = Properties.Resources.Breadcrumb_Discovery_Status_Registry_Path;
                 using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(reg_key, false))
                 {
                     if (key != null)
                     {
-                        m_logger.InfoMsg("Registry subkey present:" + reg_key);
+                        logger.InfoMsg("Registry subkey present:" + reg_key);
                         Object v = key.GetValue("BREADCRUMB_DISCOVERY_STATUS");
                         if (v == null)
                         {
                             discovery_complete = false;
-                            m_logger.InfoMsg("Discovery has not yet started");
+                            logger.InfoMsg("Discovery has not yet started");
                             return discovery_complete;
 
                         }
@@ -91,37 +91,37 @@ namespace BreadCrumbGenerator
                         {
                             if (regValueInt == (int)BreadCrumbDiscoveryStatus.DISCOVERYCOMPLETE)
                             {
-                                m_logger.InfoMsg("Breadcrumb discovery has completed");
+                                logger.InfoMsg("Breadcrumb discovery has completed");
                                 discovery_complete = true;
                             }
                             else
                             {
-                                m_logger.InfoMsg("Breadcrumb discovery is in progress");
+                                logger.InfoMsg("Breadcrumb discovery is in progress");
                             }
                         }
                     }
                     else
                     {
-                        m_logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + Properties.Resources.RegKeyNotPresent);
+                        logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + Properties.Resources.RegKeyNotPresent);
                         discovery_complete = false;
                     }
                 }
             }
             catch (Exception e)
             {
-                m_logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + e.Message);
+                logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + e.Message);
             }
             return discovery_complete;
         }
         /// <summary>
         /// Returns true only when the subkey already exists and the write does not throw.
         /// </summary>
-        public static bool setDiscoveryStatus(Logger m_logger, uint value)
+        public static bool setDiscoveryStatus(Logger logger, uint value)
         {
             bool upated = false;
             try
             {
-                m_logger.InfoMsg("Checking if breadcrumb discovery is in progress");
+                logger.InfoMsg("Checking if breadcrumb discovery is in progress");
                 string reg_key = Properties.Resources.Breadcrumb_Discovery_Status_Registry_Path;
                 // The key is opened read-only just to confirm it exists and to get its full name.
                 // Registry.SetValue opens its own handle for the write, so a missing subkey gives
@@ -130,16 +130,16 @@ namespace BreadCrumbGenerator
                 {
                     if (key != null)
                     {
-                        m_logger.InfoMsg("Registry subkey present:" + reg_key);
+                        logger.InfoMsg("Registry subkey present:" + reg_key);
                         Microsoft.Win32.Registry.SetValue(key.ToString(), "BREADCRUMB_DISCOVERY_STATUS", value, RegistryValueKind.DWord);
-                        m_logger.InfoMsg(String.Format("Registry key is updated to: {0}", value));
+                        logger.InfoMsg(String.Format("Registry key is updated to: {0}", value));
                         upated = true;
                     }
                 }
             }
             catch (Exception e)
             {
-                m_logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + e.Message);
+                logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + e.Message);
             }
             return upated;
         }
@@ -147,23 +147,23 @@ namespace BreadCrumbGenerator
         /// The subkey is opened writable. If the subkey or the value is absent, the call throws,
         /// and the method logs it and returns false.
         /// </summary>
-        public static bool deleteDiscoveryStatus(Logger m_logger)
+        public static bool deleteDiscoveryStatus(Logger logger)
         {
             bool deleted = false;
             try
             {
-                m_logger.InfoMsg("Checking if breadcrumb discovery is in progress");
+                logger.InfoMsg("Checking if breadcrumb discovery is in progress");
                 string reg_key = Properties.Resources.Breadcrumb_Discovery_Status_Registry_Path;
                 using (RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(reg_key, true))
                 {
                     key.DeleteValue("BREADCRUMB_DISCOVERY_STATUS");
-                    m_logger.InfoMsg("Registry value is deleted");
+                    logger.InfoMsg("Registry value is deleted");
                     deleted = true;
                 }
             }
             catch (Exception e)
             {
-                m_logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + e.Message);
+                logger.ErrorMsg(Properties.Resources.Error_Message_Caption + ":" + e.Message);
             }
             return deleted;
         }

@@ -115,18 +115,18 @@ namespace BreadCrumbGenerator
                 m_exeName = Process.GetCurrentProcess().ProcessName;
                 m_debugLogging = debugModeOn;
 
-                string m_logFilePath = m_exeName + ".log";
-                string logDIr = Path.Combine(programFilesPath, Properties.Resources.LogDirectory);
+                string logFilePath = m_exeName + ".log";
+                string logDir = Path.Combine(programFilesPath, Properties.Resources.LogDirectory);
                 // Without the log directory, the name stays relative and the file lands in the
                 // working directory, e.g. "BreadCrumbGenerator.log".
-                if (Directory.Exists(logDIr))
+                if (Directory.Exists(logDir))
                 {
-                    m_logFilePath = string.Format(@"{0}\{1}", logDIr, m_logFilePath);
+                    logFilePath = string.Format(@"{0}\{1}", logDir, logFilePath);
                 }
 
                 // Opens in append mode so earlier runs are kept. AutoFlush keeps lines written
                 // even if the process ends abruptly.
-                m_logFile = new StreamWriter(m_logFilePath, true);
+                m_logFile = new StreamWriter(logFilePath, true);
                 m_logFile.AutoFlush = true;
                 m_logFile.WriteLine(LOG_MSG_BORDER);
                 m_logFile.WriteLine(string.Format("----- START {0} {1} ", m_exeName, DateTime.Now));

@@ -36,18 +36,18 @@ namespace BreadCrumbGenerator
             if (File.Exists(value))
             {
                 Form Main = new Form();
-                string m_message = "Unable to run the Microsoft application agent because maintenance mode is enabled for ongoing PowerProtect Data Manager push upgrade operation. The application will automatically exit in a few seconds.";
+                string message = "Unable to run the Microsoft application agent because maintenance mode is enabled for ongoing PowerProtect Data Manager push upgrade operation. The application will automatically exit in a few seconds.";
                 Font drawFont = new System.Drawing.Font("Calibri (Body)", 12);
 
                 Rectangle screenRect = Screen.PrimaryScreen.WorkingArea;
                 int screenHeight = screenRect.Y;
-                System.Drawing.Size size = TextRenderer.MeasureText(m_message, drawFont);
+                System.Drawing.Size size = TextRenderer.MeasureText(message, drawFont);
                 int estimatedWidth = Math.Min(size.Width, screenHeight);
                 estimatedWidth = Math.Max(estimatedWidth, 400);
 
                 // Text height is capped at 64 pixels. The form then adds 60 pixels of padding on
                 // each axis.
-                int estimatedHeight = Math.Min(64, TextRenderer.MeasureText(m_message, drawFont, new System.Drawing.Size(estimatedWidth, 0),TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak).Height);
+                int estimatedHeight = Math.Min(64, TextRenderer.MeasureText(message, drawFont, new System.Drawing.Size(estimatedWidth, 0),TextFormatFlags.TextBoxControl | TextFormatFlags.WordBreak).Height);
 
                 Main.Text = "Microsoft Application Agent";
                 Main.StartPosition = FormStartPosition.CenterScreen;
@@ -60,7 +60,7 @@ namespace BreadCrumbGenerator
                 labelpopUpMessage.FlatStyle = FlatStyle.Flat;
                 labelpopUpMessage.FlatAppearance.BorderSize = 0;
                 labelpopUpMessage.TextImageRelation = TextImageRelation.ImageBeforeText;
-                labelpopUpMessage.Text = m_message;
+                labelpopUpMessage.Text = message;
                 labelpopUpMessage.Font = drawFont;
                 labelpopUpMessage.AutoSize = false;
                 labelpopUpMessage.TextAlign = ContentAlignment.MiddleCenter;
@@ -96,17 +96,17 @@ namespace BreadCrumbGenerator
                     }
                     //Entry point to check if discovery is in Progress.
                 
-                    Logger m_logger = new Logger();
+                    Logger logger = new Logger();
                     // StartLogging is not called before this check, so its messages are dropped by
                     // PrintMsg.
-                    if(Helper.IsDiscoveryInProgress(m_logger))
+                    if(Helper.IsDiscoveryInProgress(logger))
                     {
                         MessageBox.Show(Properties.Resources.Breadcrumb_Discvr_InProgress, Properties.Resources.strCaption, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         return;
                     }
                     Application.EnableVisualStyles();
                     Application.SetCompatibleTextRenderingDefault(false);
-                    Application.Run(new BreadCrumbGeneratorForm(m_logger));
+                    Application.Run(new BreadCrumbGeneratorForm(logger));
                 }
                 else
                 {
