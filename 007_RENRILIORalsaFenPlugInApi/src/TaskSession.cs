@@ -913,7 +913,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
         // By default, this function searches on IndexBrowserSession
         protected void Find(DataNode startNode, ref DataNode lastResult, String searchCriteria)
         {
-            bool stillLooking = false;    // error condition encountered
+            bool limitReached = false;    // error condition encountered
 
             String compareString = "";
             
@@ -938,8 +938,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
                             // SearchItemFound returns the running count. Once it passes
                             // SEARCH_MAXRESULTS, this node stops recursing; sibling calls still
                             // run and each adds one more hit before it returns.
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             lastResult = startNode;
                             textOutCallbackSearchPane(startNode.DisplayName);
@@ -953,8 +953,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (startNode.DisplayName == compareString)
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             lastResult = startNode;
                             textOutCallbackSearchPane(startNode.DisplayName);
@@ -969,8 +969,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (startNode.DisplayName.ToLower().StartsWith(compareString.ToLower()))
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             lastResult = startNode;
                             textOutCallbackSearchPane(startNode.DisplayName);
@@ -986,8 +986,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (startNode.DisplayName.ToLower().EndsWith(compareString.ToLower()))
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             lastResult = startNode;
                             textOutCallbackSearchPane(startNode.DisplayName);
@@ -1010,8 +1010,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (match.Success)
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             lastResult = startNode;
 
@@ -1022,8 +1022,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
                  default:
                     if (startNode.DisplayName.ToLower() == searchCriteria.ToLower())
                     {
-                        stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                        if (stillLooking)
+                        limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                        if (limitReached)
                             return;
                         lastResult = startNode;
 
@@ -1035,7 +1035,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
             // Children are fetched and searched depth first. GetChildren may load nodes from the
             // index, so a deep start path can be costly. Clearing isSearching through StopSearch
             // ends the walk at the next node.
-            if ((!stillLooking) && (isSearching))
+            if ((!limitReached) && (isSearching))
             {
                 List<DataNode> children = startNode.GetChildren();
                 if (children != null)
@@ -1054,7 +1054,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
         //*****************************************************************
         protected void FindDirect(DataNode startNode, String searchCriteria)
         {
-            bool stillLooking = false;    // error condition encountered
+            bool limitReached = false;    // error condition encountered
 
             String compareString = "";
             
@@ -1073,10 +1073,10 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (startNode.DisplayName.ToLower().Contains(compareString.ToLower()))
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
                             // Unlike Find, FindDirect tests only the given node and never
                             // recurses. A match returns at once.
-                            if (stillLooking)
+                            if (limitReached)
                                 return;
                             textOutCallbackSearchPane(startNode.DisplayName);
                             return;
@@ -1090,8 +1090,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (startNode.DisplayName == compareString)
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             textOutCallbackSearchPane(startNode.DisplayName);
                             return;
@@ -1105,8 +1105,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (startNode.DisplayName.ToLower().StartsWith(compareString.ToLower()))
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             textOutCallbackSearchPane(startNode.DisplayName);
                             return;
@@ -1120,8 +1120,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (startNode.DisplayName.ToLower().EndsWith(compareString.ToLower()))
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             textOutCallbackSearchPane(startNode.DisplayName);
                             return;
@@ -1141,8 +1141,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
 
                         if (match.Success)
                         {
-                            stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                            if (stillLooking)
+                            limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                            if (limitReached)
                                 return;
                             textOutCallbackSearchPane(startNode.DisplayName);
                             return;
@@ -1152,8 +1152,8 @@ namespace RENRILIO.RalsaFen.PlugInApi
                  default:
                     if (startNode.DisplayName.ToLower() == searchCriteria.ToLower())
                     {
-                        stillLooking = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
-                        if (stillLooking)
+                        limitReached = SearchItemFound(startNode) > SEARCH_MAXRESULTS;
+                        if (limitReached)
                             return;
                         textOutCallbackSearchPane(startNode.DisplayName);
                     }
