@@ -605,27 +605,27 @@ namespace RENRILIO.RalsaFen.PlugInApi
                 return;
 
             //Get the current marking state...
-            Constants.MarkingState priorState = Constants.MarkingState.mark;
+            Constants.MarkingState newState = Constants.MarkingState.mark;
 
             if( this.MarkingState == Constants.MarkingState.mark ||
                 this.MarkingState == Constants.MarkingState.partial_mark )
             {
-                priorState = Constants.MarkingState.unmark;
+                newState = Constants.MarkingState.unmark;
             }
             else
             {
-                priorState = Constants.MarkingState.mark;
+                newState = Constants.MarkingState.mark;
             }
 
             //Create the children visitor and request an "action" be taken...
             CompositeMarkChildrenVisitor childrenVisitor = this.Root.Session.ChildrenVisitors;
-            childrenVisitor.markingState = priorState;
+            childrenVisitor.markingState = newState;
             this.Accept( childrenVisitor );
 
             //Create the parent visitor and request an "action" be taken...
             ParentNode parentNode = this.Parent;
             CompositeMarkParentVisitor parentVisitor = this.Root.Session.ParentVisitors;
-            parentVisitor.markingState = priorState;
+            parentVisitor.markingState = newState;
             if( parentNode != null )
                 parentNode.Accept( parentVisitor );
 
