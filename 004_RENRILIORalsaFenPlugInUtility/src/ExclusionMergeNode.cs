@@ -104,13 +104,13 @@ namespace RENRILIO.RalsaFen.PlugInUtility
                         //  no need to change
                         return;
                     }
-                    NodeType p2nt = NodeType.Exclusive;
-                    ExclusionTreeNode p2 = tree1.FindClosestExplicitParent(); //need to check both trees for parent 
-                    if ((p2 != null) && (p2.TypeOfNode != NodeType.Connecting))
+                    NodeType p1nt = NodeType.Exclusive;
+                    ExclusionTreeNode p1 = tree1.FindClosestExplicitParent(); //need to check both trees for parent 
+                    if ((p1 != null) && (p1.TypeOfNode != NodeType.Connecting))
                     {
-                        p2nt = p2.TypeOfNode;
+                        p1nt = p1.TypeOfNode;
                     }
-                    MergeOverlapNodesAndProcessRemainders(tree1, p2nt, tree2, NodeType.Inclusive);
+                    MergeOverlapNodesAndProcessRemainders(tree1, p1nt, tree2, NodeType.Inclusive);
                     return;
                 }
                 else if ((tree1.TypeOfNode == NodeType.Connecting) && (tree2.TypeOfNode == NodeType.Exclusive))
