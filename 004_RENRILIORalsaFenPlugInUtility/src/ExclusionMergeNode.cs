@@ -294,18 +294,15 @@ namespace RENRILIO.RalsaFen.PlugInUtility
             n1.Children = tmpchildren;
 
             // fix the parent/child link
-            ExclusionTreeNode node = null;
             foreach (ExclusionTreeNode child in n1.Children)
             {
-                node = child;
-                node.Parent = n1;
-                node.Root = n1.Root;
+                child.Parent = n1;
+                child.Root = n1.Root;
             }
             foreach (ExclusionTreeNode child in n2.Children)
             {
-                node = child;
-                node.Parent = n2;
-                node.Root = n2.Root;
+                child.Parent = n2;
+                child.Root = n2.Root;
             }
             n1.TypeOfNode = NodeType.Connecting;
             n2.TypeOfNode = NodeType.Connecting;
