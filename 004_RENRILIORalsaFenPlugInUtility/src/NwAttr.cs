@@ -214,9 +214,9 @@ namespace RENRILIO.RalsaFen.PlugInUtility {
             NwValueList valList = new NwValueList();
             valList.Add(new NwValue(value));
             setName(name);
-            // Type 6 is the type code assigned to a simple string attribute. It must be set before
-            // the list is added so that setType does not check against values.
-            setType(6);
+            // The string type must be set before the list is added so that setType does not check
+            // against values.
+            setType(NwProtocol.TYPE_STRING);
             addValueList(valList);
         }
 
