@@ -63,8 +63,8 @@ namespace RENRILIO.RalsaFen.PlugInUtility
             //controls are not thread safe in .Net winform
             if(_owner != null && _owner.InvokeRequired)
             {
-                AddIconDelegate dent = new AddIconDelegate(AddIcon);
-                return (int) _owner.Invoke(dent, new object[]{strPath});
+                AddIconDelegate callback = new AddIconDelegate(AddIcon);
+                return (int) _owner.Invoke(callback, new object[]{strPath});
             }
 
             // Throws for a path that does not exist.
@@ -114,8 +114,8 @@ namespace RENRILIO.RalsaFen.PlugInUtility
             //the thread that created this object when accessing the controls
             if (_owner != null && _owner.InvokeRequired)
             {
-                AddIconDelegate dent = new AddIconDelegate(AddDriveIcon);
-                return (int)_owner.Invoke(dent, new object[] { strPath });
+                AddIconDelegate callback = new AddIconDelegate(AddDriveIcon);
+                return (int)_owner.Invoke(callback, new object[] { strPath });
             }
 
             using (Icon icon = ShellInterop.Win32.GetIcon(strPath, true))
