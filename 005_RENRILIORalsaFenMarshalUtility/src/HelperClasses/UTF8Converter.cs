@@ -184,8 +184,7 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
             {
                 lock (this)
                 {
-                    bool bIsDisposed = m_isDisposed;
-                    return bIsDisposed;
+                    return m_isDisposed;
                 } // end of lock(this) 
             } // end of get           
         } // end of public property IsDisposed
@@ -226,9 +225,7 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
                 // Builds and caches the UTF-8 form of the current text on first access.
                 if (m_uft8EncodedBytes == null)
                 {
-                    Encoding ascii = Encoding.Unicode;
-
-                    Byte[] encodedBytes = ascii.GetBytes(m_strUnicodeString);
+                    Byte[] encodedBytes = Encoding.Unicode.GetBytes(m_strUnicodeString);
 
                     m_uft8EncodedBytes = Encoding.Convert(Encoding.Unicode, Encoding.UTF8, encodedBytes);
                 }// EndIfm_uft8EncodedBytes
