@@ -115,7 +115,7 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 			}// EndIfIntPtr.Zero
 
 			DataTypes.errinfo errinfoData = new DataTypes.errinfo ();
-			int ptrSize = 0;
+			int errstrLength = 0;
 
 			// Convert from unmanaged pointer to managed errinfo structure
 			errinfoData = (DataTypes.errinfo) Marshal.PtrToStructure (errinfo_p, 
@@ -123,9 +123,9 @@ namespace RENRILIO.RalsaFen.MarshalUtility.HelperClasses
 			this.m_errnum = errinfoData.errnum;
 
 			// A message of length zero is reported with a fixed text instead of being decoded.
-			ptrSize = MarshaledFunctions.GetUnmanagedUtf8StringLength (errinfoData.errstr);
+			errstrLength = MarshaledFunctions.GetUnmanagedUtf8StringLength (errinfoData.errstr);
 
-			if (ptrSize < 1)
+			if (errstrLength < 1)
 			{
 				this.m_errstr = "No error message available";
 				return;
