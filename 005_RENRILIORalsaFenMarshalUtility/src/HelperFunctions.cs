@@ -28,11 +28,7 @@ namespace RENRILIO.RalsaFen.MarshalUtility
 
             // The native directory string is copied and not freed here.
             string strNsrLocaleDir = HelperFunctions.Utf8ToString(pString);
-			string strNsrLocaleDirEn;
-
-            strNsrLocaleDirEn = strNsrLocaleDir + Path.DirectorySeparatorChar + "en" + Path.DirectorySeparatorChar;
-
-			return strNsrLocaleDirEn;
+			return strNsrLocaleDir + Path.DirectorySeparatorChar + "en" + Path.DirectorySeparatorChar;
 		} // end of public static method NsrLocalePath
 
 		/// <summary>
