@@ -328,9 +328,9 @@ namespace MountService
 
             // The thread is not marked as background, so Main stops it and waits for it after the
             // loop.
-            Thread t1 = new Thread(new ThreadStart(oGarbageCollector.GCWatch));
-            t1.Name = "Mount Service GC Thread";
-            t1.Start();
+            Thread gcThread = new Thread(new ThreadStart(oGarbageCollector.GCWatch));
+            gcThread.Name = "Mount Service GC Thread";
+            gcThread.Start();
 
             LogUtil.Info("Main - Going into Message Loop");
 
