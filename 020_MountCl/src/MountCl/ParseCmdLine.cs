@@ -308,7 +308,7 @@ namespace MountCl
                 {
                     // Unlike the other lists, backup names go through Util.SplitQuotedStr rather
                     // than String.Split.
-                    ParseCmdLine.backupNamesArr = Util.SplitQuotedStr(backupNames, ',', false);
+                    ParseCmdLine.backupNamesArr = Util.SplitQuotedStr(backupNames, ParseCmdLine.delimIntChar, false);
                 }
 
                 if (ParseCmdLine.backupTimes != null)
