@@ -1927,7 +1927,7 @@ namespace RENRILIO.RalsaFen.PlugInApi
         {
             List<DataNode> RetrievedItems = new List<DataNode>();
 
-            DataNode masterParent = (DataNode)searchRootNode;
+            DataNode masterParent = searchRootNode;
 
             if (masterParent != null)
             {
