@@ -87,16 +87,15 @@ namespace RENRILIO
         /// </summary>
         public bool GetSendAsReceiveAsPermissions(string serverName)
         {
-            string strUserFQDN = String.Empty;
-            string strUserName = String.Empty;
+            string userName = String.Empty;
+            string password = String.Empty;
             bool receiveAs = false;
             bool sendAs = false;
-            // The first out value is the FQDN form of the user and is passed as -user. The second
-            // is not used here.
-            ReadUserCredentials.GetUserDetails(out strUserFQDN, out strUserName);
+            // The user name is passed as -user; the password is not used here.
+            ReadUserCredentials.GetUserDetails(out userName, out password);
             List<KeyValuePair<string, object>> inputObj = new List<KeyValuePair<string, object>>();
             inputObj.Add(new KeyValuePair<string, object>("-identity", serverName));
-            inputObj.Add(new KeyValuePair<string, object>("-user", strUserFQDN));
+            inputObj.Add(new KeyValuePair<string, object>("-user", userName));
             Collection<PSObject> results = this.RunPowershellCommand<PSObject>("Get-ADPermission", inputObj);
             if (results != null && results.Count > 0)
             {
@@ -2159,16 +2158,16 @@ namespace RENRILIO
         /// </summary>
         public string GetRPCServerGuid()
         {
-            string tmpCA_Exch = string.Empty;
-            string tmpUsrFQDN = string.Empty;
+            string userName = string.Empty;
+            string password = string.Empty;
             string cmd = "Get-MailboxStatistics";
             try
             {
-                // The first out value is the user's FQDN, which is used as the mailbox identity.
-                ReadUserCredentials.GetUserDetails(out tmpCA_Exch, out tmpUsrFQDN);
+                // The user name is used as the mailbox identity.
+                ReadUserCredentials.GetUserDetails(out userName, out password);
                 List<KeyValuePair<string, object>> arguments =
                           new List<KeyValuePair<string, object>>();
-                arguments.Add(new KeyValuePair<string, object>("Identity", tmpCA_Exch));
+                arguments.Add(new KeyValuePair<string, object>("Identity", userName));
                 Collection<PSObject> results = this.RunPowershellCommand<PSObject>(cmd, arguments);
 
                 if (results.Count > 0)
@@ -2682,13 +2681,13 @@ namespace RENRILIO
 
             try
             {
-                string tmpUsrFQDN = string.Empty;
-                string tmpUsrName = string.Empty;
-                ReadUserCredentials.GetUserDetails(out tmpUsrFQDN, out tmpUsrName);
+                string userName = string.Empty;
+                string password = string.Empty;
+                ReadUserCredentials.GetUserDetails(out userName, out password);
 
                 List<KeyValuePair<string, object>> arguments =
                                  new List<KeyValuePair<string, object>>();
-                arguments.Add(new KeyValuePair<string, object>("identity", tmpUsrFQDN));
+                arguments.Add(new KeyValuePair<string, object>("identity", userName));
 
                 Collection<PSObject> results = this.RunPowershellCommand<PSObject>(cmd, arguments);
 
