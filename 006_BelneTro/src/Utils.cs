@@ -27,7 +27,7 @@ namespace BelneTro
         public static string[] GetPSPropertyInfoStringValues(Collection<PSObject> results, string propertyReturned, List<KeyValuePair<string, object>> parameters)
         {
             string propertyToCheck = propertyReturned;
-            bool toAdd = false;
+            bool excluded = false;
             ArrayList propertiesValues = new ArrayList();
 
             if (results != null && results.Count > 0)
@@ -57,14 +57,14 @@ namespace BelneTro
                                     // check. A null parameter value would throw here.
                                     if (string.Compare(parameterProps[0].Value.ToString(), parameters[i].Value.ToString(), true) != 0)
                                     {
-                                        toAdd = true;
+                                        excluded = true;
                                         break;
                                     }
 
 
                                 }
                                 else {
-                                    toAdd = true;
+                                    excluded = true;
                                     break;
                                 }
 
@@ -77,7 +77,7 @@ namespace BelneTro
 
                         // With no parameters every result having the property is included; results
                         // whose property value is null are skipped.
-                        if (toAdd == false)
+                        if (!excluded)
                         {
                             if (currentProps[0].Value != null)
                             {
@@ -86,7 +86,7 @@ namespace BelneTro
                         }
                         // Reset for each result so one mismatch does not exclude the results after
                         // it.
-                        toAdd = false;
+                        excluded = false;
 
 
                     }
