@@ -47,15 +47,15 @@ namespace BelneTro
         {
             if (list != null && list.Count > 0)
             {
-                // Despite its name, this flag is true after the first value; values are joined as
-                // "a,b,c" under one option, and an empty or null list adds no option.
-                bool first = false;
+                // Values are joined as "a,b,c" under one option, and an empty or null list adds no
+                // option.
+                bool needsSeparator = false;
                 StringBuilder builder = new StringBuilder();
                 foreach (string value in list)
                 {
-                    if (first)
+                    if (needsSeparator)
                         builder.Append(",");
-                    first = true;
+                    needsSeparator = true;
                     builder.Append(value);
                 }
                 AddCommandOption("--" + parameterName, builder.ToString());
