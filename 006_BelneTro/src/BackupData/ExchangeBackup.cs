@@ -41,18 +41,18 @@ namespace BelneTro.BackupData
         /// </param>
         protected ExchangeBackup(SerializationInfo info, StreamingContext context)
         {
-            BackupDateTimeUTC = (DateTime)info.GetDateTime("BackupDateTime");
-            BackupID = (string)info.GetString("BackupID");
+            BackupDateTimeUTC = info.GetDateTime("BackupDateTime");
+            BackupID = info.GetString("BackupID");
 
-            BackupExpiryDateTimeUTC = (DateTime)info.GetDateTime("BackupExpiryTime");
+            BackupExpiryDateTimeUTC = info.GetDateTime("BackupExpiryTime");
 
 
-            ClientName = (string)info.GetString("ClientName");
+            ClientName = info.GetString("ClientName");
             // Previous versions of the module used to store the DD host
             // as a string
             try
             {
-                string oldDataDomainHost = (string)info.GetString("DataDomainHost");
+                string oldDataDomainHost = info.GetString("DataDomainHost");
                 DataDomainHost = new string[1] { oldDataDomainHost };
             }
             catch (SerializationException)
@@ -62,7 +62,7 @@ namespace BelneTro.BackupData
             // as a string
             try
             {
-                string oldDataDomainHostPath = (string)info.GetString("DataDomainHostPath");
+                string oldDataDomainHostPath = info.GetString("DataDomainHostPath");
                 
                 DataDomainHostPath = new string[1] { oldDataDomainHostPath };
             }
@@ -70,21 +70,20 @@ namespace BelneTro.BackupData
             {   
             }
 
-            ExchangeVersion = (string)info.GetString("ExchangeVersion");
-            Level = (string)info.GetString("Level");
-            Successful = (bool)info.GetBoolean("Successful");
+            ExchangeVersion = info.GetString("ExchangeVersion");
+            Level = info.GetString("Level");
+            Successful = info.GetBoolean("Successful");
 
             // Read in the bookmarks
             Bookmarks = new List<string>();
-            UInt64 bookmarkCount = (UInt64)info.GetUInt64("BookmarkCount");
+            UInt64 bookmarkCount = info.GetUInt64("BookmarkCount");
             for (UInt64 i = 0; i < bookmarkCount; ++i)
             {
-                string novelBookmark = (string)info.GetString("Bookmark" + i.ToString());
-                Bookmarks.Add(novelBookmark);
+                Bookmarks.Add(info.GetString("Bookmark" + i.ToString()));
             }
 
             // Read in the databases
-            UInt64 backupCount = (UInt64)info.GetUInt64("BackupCount");
+            UInt64 backupCount = info.GetUInt64("BackupCount");
             // One database entry is read per count, but the entries share the same key names. Each
             // one reads the same Identity, Guid and other values.
             BackupDatabases = new ExchangeBackupDatabase[backupCount];
@@ -97,7 +96,7 @@ namespace BelneTro.BackupData
             try
             {
             
-                UInt64 imageCount = (UInt64)info.GetUInt64("ImageCount");
+                UInt64 imageCount = info.GetUInt64("ImageCount");
                 StaticImages = new ExchangeBackupDDStaticImage[imageCount];
                 for (UInt64 i = 0; i < imageCount; i++)
                 {

@@ -56,10 +56,10 @@ namespace BelneTro.BackupData
         {
             // Every key is read without a fallback, so a stream that lacks any of the four throws
             // SerializationException.
-            Name = (string)info.GetString("Name");
-            Pool = (string)info.GetString("Pool");
-            Group = (string)info.GetString("Group");
-            Size = (ulong)info.GetUInt64("Size");
+            Name = info.GetString("Name");
+            Pool = info.GetString("Pool");
+            Group = info.GetString("Group");
+            Size = info.GetUInt64("Size");
         }
 
         /// <summary>
