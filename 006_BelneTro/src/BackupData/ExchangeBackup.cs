@@ -150,13 +150,13 @@ namespace BelneTro.BackupData
 
             // Get the number of bookmarks. It's a 64 bit integer, so we need a LINQ IEnumerable count
             info.AddValue("BookmarkCount", this.Bookmarks.LongCount());
-            UInt64 tempForBookmarkRead = 0;
+            UInt64 bookmarkIndex = 0;
             foreach (string bookmark in Bookmarks)
             {
                 // Bookmarks are stored as Bookmark0, Bookmark1 and so on, in list order, matching
                 // the reader's index loop.
-                info.AddValue("Bookmark" + tempForBookmarkRead, bookmark);
-                tempForBookmarkRead++;
+                info.AddValue("Bookmark" + bookmarkIndex, bookmark);
+                bookmarkIndex++;
             }
 
             // Get the number of backups.
