@@ -477,15 +477,15 @@ namespace BelneTro.Backup
                     parallelBaseId = remoteHosts.IndexOf(clientHost) + 1;
                 }
 
-                ProgressRecord rootRecord =
+                ProgressRecord detailRecord =
                     new ProgressRecord(
                         DetailProgressActivityID + parallelBaseId * DAGClientProgressActivityMultiplier,
                         GetProgressTitle("BackupIndexingTitleInsert", clientHost),
                         Resources.SAVEDATA_Message);
                 // Parents to the root activity id 1, not the host's own root id.
-                rootRecord.ParentActivityId = 1;
-                rootRecord.RecordType = ProgressRecordType.Completed;
-                WriteProgress(rootRecord);
+                detailRecord.ParentActivityId = RootProgressActivityID;
+                detailRecord.RecordType = ProgressRecordType.Completed;
+                WriteProgress(detailRecord);
             }
 
             string title = GetProgressTitle(type + TITLE_SUFFIX, clientHost);
