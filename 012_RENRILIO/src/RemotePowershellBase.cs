@@ -274,7 +274,7 @@ namespace RENRILIO
                 throw new ArgumentException(RENRILIO.Properties.Resources.RunPowershellCommandNull);
             }
 
-            StringBuilder error = new StringBuilder(512);
+            StringBuilder commandLine = new StringBuilder(512);
 
             // check the current runspace state, if it is not opened, close it and
             // recreate powershell
@@ -296,27 +296,27 @@ namespace RENRILIO
 
             // This string is only for tracing and diagnostics. Values are appended with their
             // ToString form, unquoted.
-            error.Append(strCommand);
+            commandLine.Append(strCommand);
 
             if (parameters != null)
             {
                 foreach (KeyValuePair<string, object> pair in parameters)
                 {
-                    error.Append(" -");
+                    commandLine.Append(" -");
                     // A null value adds the parameter with no argument, which is how switch
                     // parameters are passed. For example, a key of "Confirm" with a null value
                     // adds -Confirm on its own.
                     if (pair.Value == null)
                     {
                         command.AddParameter(pair.Key);
-                        error.Append(pair.Key);
+                        commandLine.Append(pair.Key);
                     }
                     else
                     {
                         command.AddParameter(pair.Key, pair.Value);
-                        error.Append(pair.Key);
-                        error.Append(" ");
-                        error.Append(pair.Value);
+                        commandLine.Append(pair.Key);
+                        commandLine.Append(" ");
+                        commandLine.Append(pair.Value);
                     }
                 }
             }
@@ -326,7 +326,7 @@ namespace RENRILIO
             // PSCommandOutput holds only the most recent command line and its results. Earlier
             // output is dropped here.
             ResetCommandOutput();
-            this._commandOutput.AppendLine(error.ToString());
+            this._commandOutput.AppendLine(commandLine.ToString());
 
             // Prepare to run the powershell command, wrap in the stopwatch so I can output
             // timings to the trace log also
@@ -338,7 +338,7 @@ namespace RENRILIO
             this.InvokePowershell(ref results);
             timer.Stop();
 
-            System.Diagnostics.Trace.WriteLine(string.Format(" {0,6} ms:  RunPowershellCommand: {1}", timer.ElapsedMilliseconds, error.ToString()));
+            System.Diagnostics.Trace.WriteLine(string.Format(" {0,6} ms:  RunPowershellCommand: {1}", timer.ElapsedMilliseconds, commandLine.ToString()));
             // The "as" cast gives null when T is not PSObject, so for other result types
             // DumpResults takes its null path even after a successful call.
             DumpResults(results as Collection<PSObject>);
