@@ -41,11 +41,11 @@ namespace EseUtilsHelper
 
             if (outputAttributes[EseUtil.Attributes.ReplayRequireLogs] != null)
             {
-                int startParanthesis = outputAttributes[EseUtil.Attributes.ReplayRequireLogs].IndexOf(":");
-                int endParanthesis = outputAttributes[EseUtil.Attributes.ReplayRequireLogs].IndexOf("(");
+                int colonIndex = outputAttributes[EseUtil.Attributes.ReplayRequireLogs].IndexOf(":");
+                int openParenIndex = outputAttributes[EseUtil.Attributes.ReplayRequireLogs].IndexOf("(");
                 // The text between the first ':' and the first '(' holds the range, e.g. "Log
                 // Required: 12-15 (0xC-0xF)" gives " 12-15 (" from which 12 and 15 are parsed.
-                String logRangeString = outputAttributes[EseUtil.Attributes.ReplayRequireLogs].Substring(startParanthesis + 1, (endParanthesis - startParanthesis) + 1);
+                String logRangeString = outputAttributes[EseUtil.Attributes.ReplayRequireLogs].Substring(colonIndex + 1, (openParenIndex - colonIndex) + 1);
 
 
                 // Convert.ToInt32 throws on text that is not a number, so an unexpected header
