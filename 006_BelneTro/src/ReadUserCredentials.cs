@@ -159,12 +159,12 @@ namespace BelneTro
 
             public static byte[] DecryptByte(byte[] cipheredText)
             {
-                string sPassword = string.Empty;
+                string dataDescription = string.Empty;
                 string sEntropy = string.Empty;
 
                 // Base64 decoding an empty string yields an empty array, so the entropy blob is
                 // zero length here.
-                byte[] bufferCipher = System.Convert.FromBase64String(sEntropy);
+                byte[] entropyBytes = System.Convert.FromBase64String(sEntropy);
 
                 DATA_BLOB dataIn = new DATA_BLOB();
                 DATA_BLOB dataOut = new DATA_BLOB();
@@ -186,7 +186,7 @@ namespace BelneTro
 
                     try
                     {
-                        InitializeBLOB(bufferCipher, ref entropy);
+                        InitializeBLOB(entropyBytes, ref entropy);
                     }
                     catch (Exception e)
                     {
@@ -197,7 +197,7 @@ namespace BelneTro
                     // down.
                     int flags = CRYPTPROTECT_LOCAL_MACHINE;
 
-                    bool fret = CryptUnprotectData(ref dataIn, ref sPassword, ref entropy,
+                    bool fret = CryptUnprotectData(ref dataIn, ref dataDescription, ref entropy,
                                 nullPtr, ref ps, flags, ref dataOut);
                     if (!fret)
                     {
