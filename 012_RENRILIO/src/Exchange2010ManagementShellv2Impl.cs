@@ -3188,7 +3188,7 @@ namespace RENRILIO
             arguments.Add(new KeyValuePair<string, object>("Status", null));
             Collection<PSObject> results = this.RunPowershellCommand<PSObject>("Get-MailboxDatabase", arguments);
 
-            Collection<PSObject> sresults = new Collection<PSObject>();
+            Collection<PSObject> recoveryDatabases = new Collection<PSObject>();
 
             if (results != null && results.Count > 0)
             {
@@ -3197,11 +3197,11 @@ namespace RENRILIO
                     ReadOnlyPSMemberInfoCollection<PSPropertyInfo> props = results[i].Properties.Match("Recovery");
                     if (props.Count != 0 && string.Compare(props[0].Value.ToString(), "True", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        sresults.Add(results[i]);
+                        recoveryDatabases.Add(results[i]);
                     }
                 }
             }
-            return sresults;
+            return recoveryDatabases;
         }
 
         /// <summary>

@@ -399,8 +399,8 @@ namespace RENRILIO
                 throw new ArgumentNullException("storageGroup", "GetStorageGroupFolders() : storageGroup == null");
             }
 
-            string queryStorageGG = "Get-StorageGroup -Identity " + QuoteArgument(storageGroup);
-            Collection<PSObject> psObjects = RunCommand(queryStorageGG, null, retryCount);
+            string cmd = "Get-StorageGroup -Identity " + QuoteArgument(storageGroup);
+            Collection<PSObject> psObjects = RunCommand(cmd, null, retryCount);
             if (psObjects.Count > 0)
             {
                 result = true;
@@ -427,8 +427,8 @@ namespace RENRILIO
             {
                 throw new ArgumentNullException("strServer", "GetStorageGroupsForServer() : strServer == null");
             }
-            string asCMD = "Get-StorageGroup -Server " + QuoteArgument(strServer);
-            Collection<PSObject> psObjects = RunCommand(asCMD, null, retryCount);
+            string cmd = "Get-StorageGroup -Server " + QuoteArgument(strServer);
+            Collection<PSObject> psObjects = RunCommand(cmd, null, retryCount);
             foreach (PSObject psObject in psObjects)
             {
                 // Each entry is the object's ToString text, not a chosen property value.
