@@ -63,10 +63,10 @@ namespace BelneTro.DismountBackup
 
         protected override void BeginProcessing()
         {
-            ExchangePushUpgrade pushUpgradeIter = new ExchangePushUpgrade();
+            ExchangePushUpgrade pushUpgrade = new ExchangePushUpgrade();
 
             // Checked before any input is read, so no dismount runs while maintenance mode is on.
-            if (pushUpgradeIter.CheckIsMaintancesModeEnabled())
+            if (pushUpgrade.CheckIsMaintancesModeEnabled())
             {
                  string message = String.Format("Push upgrade enabled maintenance mode. Hence not proceeding with dismount.");
                  ThrowTerminatingError(new ErrorRecord(GetTerminatingException(message), errorCategoryPrefix, ErrorCategory.ResourceUnavailable, this));

@@ -107,11 +107,11 @@ namespace BelneTro.Get
 
         protected override void BeginProcessing()
         {
-            ExchangePushUpgrade pushUpgradeIter = new ExchangePushUpgrade();
+            ExchangePushUpgrade pushUpgrade = new ExchangePushUpgrade();
 
             // Refuses to list backups while maintenance mode is on, before the executable is even
             // looked up.
-            if (pushUpgradeIter.CheckIsMaintancesModeEnabled())
+            if (pushUpgrade.CheckIsMaintancesModeEnabled())
             {
                  string message = String.Format("Push upgrade enabled maintenance mode. Hence not proceeding with GetExchangeBackup.");
                  ThrowTerminatingError(new ErrorRecord(GetTerminatingException(message), errorCategoryPrefix, ErrorCategory.ResourceUnavailable, this));

@@ -68,14 +68,14 @@ namespace BelneTro.ImportConfiguration
             private string retention;
             private int debugLevel;
             private bool isActive;
-            public StorageDetails(string su, string host, string user, string ret, int debug, bool val)
+            public StorageDetails(string su, string host, string user, string ret, int debug, bool isActive)
             {
                 this.storageUnit = su;
                 this.hostName = host;
                 this.username = user;
                 this.retention = ret;
                 this.debugLevel = debug;
-                this.isActive = val;
+                this.isActive = isActive;
             }
             public string getStorageUnit()
             {

@@ -91,13 +91,13 @@ namespace BelneTro.RemoveBackup
         {
             if (Backup != null)
             {
-                foreach (ExchangeBackup tmp in Backup)
+                foreach (ExchangeBackup backup in Backup)
                 {
                     // A backup with neither its own ID nor any databases is skipped; without the
                     // ID, the ID of its first database is used.
-                    if (!string.IsNullOrEmpty(tmp.BackupID) || (tmp.BackupDatabases != null && tmp.BackupDatabases.Length > 0))
+                    if (!string.IsNullOrEmpty(backup.BackupID) || (backup.BackupDatabases != null && backup.BackupDatabases.Length > 0))
                     {
-                        backupsToRemove.Add(string.IsNullOrEmpty(tmp.BackupID) ? tmp.BackupDatabases[0].BackupID : tmp.BackupID);
+                        backupsToRemove.Add(string.IsNullOrEmpty(backup.BackupID) ? backup.BackupDatabases[0].BackupID : backup.BackupID);
                     }
                 }
             }
