@@ -296,10 +296,10 @@ namespace NmmConstants
 		// during the restore process
 		public const string NSR_BCD_SAVETIME = "NSR_BCD_SAVETIME";
 
-		// Whether to enable Exclusion Backup (356482), from the Exchange variable
+		// Whether to enable Exclusion Backup, from the Exchange variable
 		public const string NSR_FEDERATED_BACKUP_VAR = "NSR_FEDERATED_BACKUP";
 
-		// Whether to use client resolution (357406)
+		// Whether to use client resolution
 		public const string NSR_BACKUP_CLIENT = "NSR_BACKUP_CLIENT";
 
 		// Whether to skip the E2K7 Vol check
@@ -313,7 +313,7 @@ namespace NmmConstants
 		/// </summary>
 		public const string PRE_SNAP_SIGNAL = "Pre-Snap";
 		
-		//SSR 389066 limit Parallelism to 2 for Exchange
+		// Exchange application type; parallelism is limited to 2 for it
 		public const string NSR_MSAPP_EXCH = "EXCH";
 		/// <summary>
 		/// Application type tags; the Exchange value is the one checked for the parallelism limit
@@ -336,7 +336,7 @@ namespace NmmConstants
 		// SPI and SPS
 		public const string NSR_IS_SP_INDEX_BACKUP = "NSR_IS_SP_INDEX_BACKUP";
 
-		//SSR 371212 more control in parallelism limiting
+		// More control in parallelism limiting
 		public const string NSR_EXCHANGE_LIMIT_SG = "NSR_EXCHANGE_LIMIT_SG";
 
 		// Constants Set by the Restore UI of Snapshot Management and or
