@@ -26,7 +26,7 @@ namespace BelneTro
         protected static ExchangeVersionAndId[] exchangeVersions =
         {
             new ExchangeVersionAndId ("2010", "14"),
-            new ExchangeVersionAndId ("2013 or 2016 or 2019", "15"),
+            new ExchangeVersionAndId (Exchange2013or2016or2019, "15"),
         };
 
         public class ExchangeVersionAndId
@@ -151,7 +151,7 @@ namespace BelneTro
             {
                 System.Diagnostics.Trace.WriteLine("Exception processing job: " + e.Message);
                 System.Diagnostics.Trace.WriteLine("Trace: " + e.StackTrace);
-                job.Error.Add(new ErrorRecord(e, "ExchangeOperationalException", ErrorCategory.OperationStopped, (CommonCmdlet)this));
+                job.Error.Add(new ErrorRecord(e, "ExchangeOperationalException", ErrorCategory.OperationStopped, this));
             }
         }
 
