@@ -189,9 +189,8 @@ namespace BelneTro.Restore
         }
         protected override bool HandleMessage(String message)
         {
-            // No agent message triggers a retry.
-            bool retry = false;
-            return retry;
+            // No agent message is handled here, so each one is written as verbose output.
+            return false;
             
         }
     }
