@@ -117,7 +117,7 @@ namespace BelneTro
 			WriteVerbose ( "***Job status message received" );
 			foreach ( String key in jobStatus.Keys )
 			{
-				WriteVerbose(key.ToString() + "=" + string.Join(",", jobStatus[key]));
+				WriteVerbose(key + "=" + string.Join(",", jobStatus[key]));
 			}
 		}
 

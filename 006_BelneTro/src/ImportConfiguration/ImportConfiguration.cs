@@ -494,11 +494,11 @@ namespace BelneTro.ImportConfiguration
             // Boolean settings are stored as the text of true.ToString(), so a missing key gives
             // "" and reads as false.
             importObj.BackupViaBlockBasedBackup = (GetHashBoolValue("BackupViaBlockBasedBackup") == true.ToString()) ? true : false;
-            importObj.BackupPreferred = (GetHashBoolValue("BackupPreferred").ToString() == true.ToString()) ? true : false;
+            importObj.BackupPreferred = (GetHashBoolValue("BackupPreferred") == true.ToString()) ? true : false;
             importObj.BackupPassive = (GetHashBoolValue("BackupPassive") == true.ToString()) ? true : false;
-            importObj.BackupActive = (GetHashBoolValue("BackupActive").ToString() == true.ToString()) ? true : false;
-            importObj.RestoreFromDataDomain = (GetHashBoolValue("RestoreFromDataDomain").ToString() == true.ToString()) ? true : false;
-            importObj.IncludeStandaloneDatabases = (GetHashBoolValue("IncludeStandaloneDatabases").ToString() == true.ToString()) ? true : false;
+            importObj.BackupActive = (GetHashBoolValue("BackupActive") == true.ToString()) ? true : false;
+            importObj.RestoreFromDataDomain = (GetHashBoolValue("RestoreFromDataDomain") == true.ToString()) ? true : false;
+            importObj.IncludeStandaloneDatabases = (GetHashBoolValue("IncludeStandaloneDatabases") == true.ToString()) ? true : false;
             importObj.ClientName = GetHashValue("ClientName");
             importObj.DebugLevel = GetHashValue("DebugLevel");
             importObj.LockBoxPath = GetHashValue("LockBoxPath");
