@@ -101,15 +101,15 @@ namespace NWSSMSAddinApp.ProtectPoint
 
             // Versions that match NotRenamedOrRelocated are restored in one batch. The rest are
             // restored one at a time below, because each needs its own file relocation list.
-            List<VDIBackupVersion> renameOrRelocateVersions = vdiVersions.Where(NotRenamedOrRelocated).ToList();
-            AppendVDIRestore(renameOrRelocateVersions, commands, errors);
+            List<VDIBackupVersion> notRenamedOrRelocatedVersions = vdiVersions.Where(NotRenamedOrRelocated).ToList();
+            AppendVDIRestore(notRenamedOrRelocatedVersions, commands, errors);
 
-            List<VDIBackupVersion> relocateVersions = vdiVersions.Except(renameOrRelocateVersions).ToList();
-            if (relocateVersions.Count > 0)
+            List<VDIBackupVersion> renamedOrRelocatedVersions = vdiVersions.Except(notRenamedOrRelocatedVersions).ToList();
+            if (renamedOrRelocatedVersions.Count > 0)
             {
-                if (relocateVersions.Count == 1 && Program.LaunchAppMode != AppMode.VM)
+                if (renamedOrRelocatedVersions.Count == 1 && Program.LaunchAppMode != AppMode.VM)
                 {
-                    VDIBackupVersion version = relocateVersions.Single();
+                    VDIBackupVersion version = renamedOrRelocatedVersions.Single();
                     if (version.Database.Name != DestDatabase)
                     {
                         HashSet<string> destDatabases = SQLUtil.FindExistingDatabaseNames(DestInstance);
@@ -120,7 +120,7 @@ namespace NWSSMSAddinApp.ProtectPoint
                     }
                 }
 
-                foreach (VDIBackupVersion version in relocateVersions)
+                foreach (VDIBackupVersion version in renamedOrRelocatedVersions)
                 {
                     // When several appliance restores share this builder, each version sets
                     // DestDatabase again before it is restored, so the names do not collide. Live
