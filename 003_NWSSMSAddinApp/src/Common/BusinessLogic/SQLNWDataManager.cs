@@ -245,8 +245,8 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
         private static IntPtr InitializeSIBrowserLibraryForThread(DDRInfo dataDomain, NWClientResource client, string indexSubSpace = null)
         {
             // Get library paths
-            string SIBrowseFile = DDBMAUtil.GetLBLibPath();
-            string NowInstaller = DDBMAUtil.GetLBPath();
+            string libPath = DDBMAUtil.GetLBLibPath();
+            string lockboxDir = DDBMAUtil.GetLBPath();
 
             // The previous session is torn down before the storage-index session is opened.
             NWInterop.idxbrowse_uninitialize(false);
@@ -259,8 +259,8 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
             clnt = eClnt.GetString(bytesClnt);
 
             IntPtr error = NWInterop.idxbrowse_SI_initialize(
-                                                            SIBrowseFile,
-                                                            NowInstaller,
+                                                            libPath,
+                                                            lockboxDir,
                                                             "DDBMSQL",
                                                             clnt,
                                                             dataDomain.IP,

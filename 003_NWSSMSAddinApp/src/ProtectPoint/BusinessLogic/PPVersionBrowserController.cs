@@ -176,8 +176,8 @@ namespace NWSSMSAddinApp.ProtectPoint.BusinessLogic
                                 {
                                     if (string.IsNullOrEmpty(instance.preferredName))
                                     {
-                                        string lbLibFile = DDBMAUtil.GetLBLibPath();
-                                        string lbIniFile = DDBMAUtil.GetLBPath();
+                                        string libPath = DDBMAUtil.GetLBLibPath();
+                                        string lockboxDir = DDBMAUtil.GetLBPath();
 
                                         string indexName;
 
@@ -186,7 +186,7 @@ namespace NWSSMSAddinApp.ProtectPoint.BusinessLogic
                                         // the index mapping.
                                         IntPtr pError = NWInterop.idxbrowse_get_instance_name_for_aag(instance.Name,
                                                 selectedClient.Name,
-                                                lbLibFile, lbIniFile, dataDomain.IP, dataDomain.STORAGE_UNIT, dataDomain.USER_NAME,
+                                                libPath, lockboxDir, dataDomain.IP, dataDomain.STORAGE_UNIT, dataDomain.USER_NAME,
                                                 out indexName);
 
                                         if (pError != IntPtr.Zero)
@@ -445,13 +445,13 @@ namespace NWSSMSAddinApp.ProtectPoint.BusinessLogic
             {
                 // is it in the list?
                 var instanceToFind = new NWSqlInstance() { Name = instanceName }; // temp
-                int fooindex;
+                int backslashIndex;
                 // Virtual server names are looked up by the part after the backslash. Example:
                 // "VS1\INST2" becomes "INST2".
                 if ( SQLUtil.IsSQLVirtualServerInstance(instanceToFind.Name) )
                 {
-                    fooindex = instanceToFind.Name.IndexOf('\\');
-                    instanceToFind.Name = instanceToFind.Name.Substring(fooindex + 1);
+                    backslashIndex = instanceToFind.Name.IndexOf('\\');
+                    instanceToFind.Name = instanceToFind.Name.Substring(backslashIndex + 1);
                 }
 
 
