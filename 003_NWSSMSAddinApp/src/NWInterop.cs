@@ -103,21 +103,18 @@ namespace NWSSMSAddinApp
 
         public static string msagent_find_lockboxDir()
         {
-            IntPtr ptrPodId = IntPtr.Zero;
-            ptrPodId =  msagent_find_lockbox_dir();
+            IntPtr lockboxDirPtr = msagent_find_lockbox_dir();
             int len = 0;
             // Scans for the terminating zero byte to find the length, because the native result is
             // a narrow byte string even though the import is declared Unicode. The result is never
             // checked for IntPtr.Zero, unlike idxbrowse_find_vss_attribute.
-            while (Marshal.ReadByte(ptrPodId, len) != 0) { ++len; }
-            byte[] podIdPath = new byte[len];
-            //Copy over the pod_id path
-            Marshal.Copy(ptrPodId, podIdPath, 0, len);
+            while (Marshal.ReadByte(lockboxDirPtr, len) != 0) { ++len; }
+            byte[] lockboxDirBytes = new byte[len];
+            //Copy over the lockbox folder path
+            Marshal.Copy(lockboxDirPtr, lockboxDirBytes, 0, len);
             // The bytes are decoded as UTF-8. Decoding them as ANSI or UTF-16 would garble
             // non-ASCII path characters.
-            string podIdPathSpecifiedForFCRehydration
-                                    = Encoding.UTF8.GetString(podIdPath, 0, len);
-            return podIdPathSpecifiedForFCRehydration;
+            return Encoding.UTF8.GetString(lockboxDirBytes, 0, len);
         }
 
         // This function uses a utf8 conversion function [idxbrowse_find_vss_attribute] to return
