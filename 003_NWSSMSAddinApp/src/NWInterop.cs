@@ -1156,7 +1156,7 @@ namespace NWSSMSAddinApp
 
         public static string AppAgentUrlDecode(string encoded)
         {
-            // PLUGIN-2796/PU-7693 We must manually convert '+' to the string '%2B' because HttpUtility.UrlDecode doesn't do it by default.
+            // We must manually convert '+' to the string '%2B' because HttpUtility.UrlDecode doesn't do it by default.
             encoded = encoded.Replace("+", "%2B");
             // HttpUtility.UrlDecode turns a literal '+' into a space, so each '+' is first
             // rewritten as "%2B" and then decodes back to '+'. For example "a+b%20c" becomes
