@@ -57,10 +57,10 @@ namespace NWSSMSAddinApp.Common.UI
         protected void DoOnCreating()
         {
             string applicationData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string bribelixSpecificFolder = Path.Combine(applicationData, "BRIBELIX");
+            string bribelixSpecificFolder = Path.Combine(applicationData, Constants.PATH_CACHE_FILE);
             Directory.CreateDirectory(bribelixSpecificFolder);
-            string sqliteFilename = Path.Combine(bribelixSpecificFolder, "obsavoappcache.dat");
-            this.DataManager = new NWSSMSAddinApp.Common.BusinessLogic.SqlNWDataManager(sqliteFilename);
+            string cacheFilePath = Path.Combine(bribelixSpecificFolder, Constants.DD_CACHE_FILE_NAME);
+            this.DataManager = new NWSSMSAddinApp.Common.BusinessLogic.SqlNWDataManager(cacheFilePath);
 
             this.DataManager.OnStatus((msg =>
             {
