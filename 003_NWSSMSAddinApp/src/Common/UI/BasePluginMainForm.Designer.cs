@@ -112,8 +112,8 @@ namespace NWSSMSAddinApp.Common.UI
         {
             IntPtr hMenu = NWInterop.GetSystemMenu(this.Handle, false);
 
-            uint enableFlag = (uint)(bEnabled ? ((uint)NWInterop.MF_ENABLED) : ((uint)NWInterop.MF_GRAYED));
-            NWInterop.EnableMenuItem(hMenu, (uint)NWInterop.SC_CLOSE, enableFlag);
+            uint enableFlag = bEnabled ? NWInterop.MF_ENABLED : NWInterop.MF_GRAYED;
+            NWInterop.EnableMenuItem(hMenu, NWInterop.SC_CLOSE, enableFlag);
         }
 
         private void PluginFormDDDirect_Load(object sender, EventArgs e)
