@@ -88,7 +88,7 @@ namespace NWSSMSAddinApp.ProtectPoint.MSAgentAdmin
                 }
                 else if (line.StartsWith(VOLUME))
                 {
-                    string[] volumes = line.Substring(VOLUME.Length).Split('\t').ToArray();
+                    string[] volumes = line.Substring(VOLUME.Length).Split('\t');
 
                     // The first field is the volume and the second is skipped; the rest are passed
                     // on. Fewer than one field cannot occur, since Split always returns at least
