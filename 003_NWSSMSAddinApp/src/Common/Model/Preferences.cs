@@ -22,7 +22,7 @@ namespace NWSSMSAddinApp.Common.Model
         /// <summary>
         /// Default retention of 30 for debug file cleanup; Reset sets the same value again.
         /// </summary>
-        private System.Int32 m_DeleteDebugDays = 30;
+        private System.Int32 m_DeleteDebugDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
 
         #endregion FIELDS
 
@@ -57,7 +57,7 @@ namespace NWSSMSAddinApp.Common.Model
         public override void Reset()
         {
             m_DebugLevel = 0;
-            m_DeleteDebugDays =30;
+            m_DeleteDebugDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
             base.Reset();
         }
 
@@ -111,7 +111,7 @@ namespace NWSSMSAddinApp.Common.Model
         /// <summary>
         /// Default of 30; Reset sets this value again.
         /// </summary>
-        private System.Int32 m_DeleteDebugDays = 30;
+        private System.Int32 m_DeleteDebugDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
 
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace NWSSMSAddinApp.Common.Model
             m_VerifyOnly = false;
             m_UserDDCompression = false;
             m_DebugLevel = 0;
-            m_DeleteDebugDays = 30;
+            m_DeleteDebugDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
             m_AdvancedOptions = string.Empty;
             m_TailLogBackup = true;
             base.Reset();

@@ -1,5 +1,6 @@
 using System;
 using TeltaLia;
+using NWSSMSAddinApp.Common;
 using NWSSMSAddinApp.Common.Model;
 
 namespace NWSSMSAddinApp.ProtectPoint.Model
@@ -82,7 +83,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
 		/// Age limit in days for deleting debug logs, used together with DeleteDebugLog; decimal so
 		/// it can bind straight to a numeric control.
 		/// </summary>
-		private decimal m_DeleteDebugLogDays = 30;
+		private decimal m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
         public decimal DeleteDebugLogDays
         {
             get { return m_DeleteDebugLogDays; }
@@ -102,7 +103,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
             m_createDebugLog = false;
             m_debugLevel = 0;
             m_DeleteDebugLog = false;
-            m_DeleteDebugLogDays = 30;
+            m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
             base.Reset();
         }
     }

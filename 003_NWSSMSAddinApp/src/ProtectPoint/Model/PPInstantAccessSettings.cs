@@ -32,7 +32,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
         private bool m_createDebugLog = false;
         private decimal m_debugLevel = 0;
         private bool m_DeleteDebugLog = false;
-        private decimal m_DeleteDebugLogDays = 30;
+        private decimal m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
         private int m_selectedRestoreMethodIndex = 0;
         private string m_vmaxStorageGroup = string.Empty;
         /// <summary>
@@ -169,7 +169,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
             this.m_createDebugLog = false;
             this.m_debugLevel = 0;
             this.m_DeleteDebugLog = false;
-            this.m_DeleteDebugLogDays = 30;
+            this.m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
             this.m_selectedRestoreMethodIndex = 0;
             this.m_MountTimeout=7;
 

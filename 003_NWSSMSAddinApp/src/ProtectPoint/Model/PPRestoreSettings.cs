@@ -1,5 +1,6 @@
 using System;
 using TeltaLia;
+using NWSSMSAddinApp.Common;
 using NWSSMSAddinApp.Common.Model;
 using NWSSMSAddinApp.ProtectPoint.BusinessLogic;
 using NWSSMSAddinApp.ProtectPoint.MSAgentAdmin;
@@ -110,7 +111,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
             set { m_DeleteDebugLog = value; }
         }
 		
-		private decimal m_DeleteDebugLogDays = 30;
+		private decimal m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
         public decimal DeleteDebugLogDays
         {
             get { return m_DeleteDebugLogDays; }
@@ -150,7 +151,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
             m_createDebugLog = false;
             m_debugLevel = 0;
             m_DeleteDebugLog = false;
-            m_DeleteDebugLogDays = 30;
+            m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
             m_selectedRestoreMethodIndex = 0;
             base.Reset();
         }

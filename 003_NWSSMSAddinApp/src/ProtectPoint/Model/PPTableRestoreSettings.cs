@@ -40,7 +40,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
         /// <summary>
         /// Holds the number of days used when DeleteDebugLog is set; it defaults to 30.
         /// </summary>
-        private decimal m_DeleteDebugLogDays = 30;
+        private decimal m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
         /// <summary>
         /// Table restores default to a mount timeout of 4, lower than the 7 used for instant
         /// access.

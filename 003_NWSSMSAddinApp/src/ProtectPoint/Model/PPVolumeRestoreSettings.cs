@@ -1,4 +1,5 @@
 using System;
+using NWSSMSAddinApp.Common;
 using NWSSMSAddinApp.Common.Model;
 
 namespace NWSSMSAddinApp.ProtectPoint.Model
@@ -82,7 +83,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
             set { m_DeleteDebugLog = value; }
         }
 		
-		private decimal m_DeleteDebugLogDays = 30;
+		private decimal m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
         public decimal DeleteDebugLogDays
         {
             get { return m_DeleteDebugLogDays; }
@@ -111,7 +112,7 @@ namespace NWSSMSAddinApp.ProtectPoint.Model
             m_createDebugLog = false;
             m_debugLevel = 0;
             m_DeleteDebugLog = false;
-            m_DeleteDebugLogDays = 30;
+            m_DeleteDebugLogDays = Constants.DEFAULT_DELETE_DEBUG_LOGS_DAYS;
             m_enableSRDFMetro = true;
             base.Reset();
         }
