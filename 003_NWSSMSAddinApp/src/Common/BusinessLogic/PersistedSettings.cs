@@ -123,8 +123,7 @@ namespace NWSSMSAddinApp.Common.BusinessLogic
 
 			// The boxing to object lets the T to R cast compile; it throws InvalidCastException if
 			// the shared list holds a T that is not an R.
-			var rtnValue = (from x in toUpdate select (R)(object)x).ToList();
-			return rtnValue;
+			return (from x in toUpdate select (R)(object)x).ToList();
 		}
 
 		public static void Remove(RecoverPointServer rpServer)

@@ -406,11 +406,9 @@ namespace NWSSMSAddinApp.ProtectPoint.BusinessLogic
             else
                 VersionBrowser.Databases = instance.SqlDatabases;
 
-            Task t1 = Task.Factory.StartNew(() =>
+            return Task.Factory.StartNew(() =>
             {
             }, cancelToken);
-
-            return t1;
         }
         
         /// <summary>

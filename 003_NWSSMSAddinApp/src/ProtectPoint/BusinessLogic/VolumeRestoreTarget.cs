@@ -72,9 +72,7 @@ namespace NWSSMSAddinApp.ProtectPoint.BusinessLogic
                 backupToLocal => backupToLocal.Key.File.ToString(),
                 backupToLocal => backupToLocal.Value.File.GetDirectoryName().ToString());
 
-            var result = RestoreCommandBuilder.BuildRelocationMappings(backupToDirMapping);
-
-            return result;
+            return RestoreCommandBuilder.BuildRelocationMappings(backupToDirMapping);
         }
 
 
