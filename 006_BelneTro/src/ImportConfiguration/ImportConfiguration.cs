@@ -380,10 +380,17 @@ namespace BelneTro.ImportConfiguration
          */
         protected void AddClientNameToHashTable()
         {
-            // A ClientName read from the configuration file takes precedence, so it is computed
-            // only when it is absent.
+            // A ClientName read from the configuration file takes precedence, so it is computed,
+            // and the DAG looked up for it, only when it is absent.
             if (!hash.ContainsKey("ClientName"))
             {
+                string error = "";
+                if (!GetDagDetails(ref isDag, ref isIPLess, ref dagName, ref dagFQDN, ref dagGuid, ref error))
+                {
+                    base.ThrowTerminatingError(new System.Management.Automation.ErrorRecord(GetTerminatingException(error),
+                                                                                 "ExchangeFailure-InvalidFilePath",
+                                                                                 ErrorCategory.InvalidData, this));
+                }
                 if ((this.Backup) || ((Identity != null) && (Identity.Length != 0)))
                 {
                     // A standalone server uses its own host name. A DAG without an IP address uses
@@ -672,16 +679,6 @@ namespace BelneTro.ImportConfiguration
                         }
                     }
                     // will add clientName to hashtable only if not provided by the configuration file.
-                    if (!hash.ContainsKey("ClientName"))
-                    {
-                        string error = "";
-                        if (!GetDagDetails(ref isDag, ref isIPLess, ref dagName, ref dagFQDN, ref dagGuid, ref error))
-                        {
-                            base.ThrowTerminatingError(new System.Management.Automation.ErrorRecord(GetTerminatingException(error),
-                                                                                         "ExchangeFailure-InvalidFilePath",
-                                                                                         ErrorCategory.InvalidData, this));
-                        }
-                    }
                     AddClientNameToHashTable();
                     // The Fibre Channel host is kept only when DDBOOST_FC equals "true", ignoring
                     // case. The flag itself is always removed afterwards so it never
@@ -710,13 +707,6 @@ namespace BelneTro.ImportConfiguration
                 if ((this.Backup) || ((Identity != null) && (Identity.Length != 0)))
                 {
                     hash.Add("BackupViaBlockBasedBackup", true.ToString());
-                    string error = "";
-                    if (!GetDagDetails(ref isDag, ref isIPLess, ref dagName, ref dagFQDN, ref dagGuid, ref error))
-                    {
-                        base.ThrowTerminatingError(new System.Management.Automation.ErrorRecord(GetTerminatingException(error),
-                                                                                     "ExchangeFailure-InvalidFilePath",
-                                                                                     ErrorCategory.InvalidData, this));
-                    }
                     AddClientNameToHashTable();
                     // FailIfMissing=True makes Open throw if the database file does not exist, so
                     // the backup path requires the database.
@@ -822,13 +812,6 @@ namespace BelneTro.ImportConfiguration
                 }
                 else
                 {
-                    string error = "";
-                    if (!GetDagDetails(ref isDag, ref isIPLess, ref dagName, ref dagFQDN, ref dagGuid, ref error))
-                    {
-                        base.ThrowTerminatingError(new System.Management.Automation.ErrorRecord(GetTerminatingException(error),
-                                                                                     "ExchangeFailure-InvalidFilePath",
-                                                                                     ErrorCategory.InvalidData, this));
-                    }
                     hash.Add("BackupViaBlockBasedBackup", true.ToString());
                     AddClientNameToHashTable();
                     string sqliteDB = GetDDBMSSInstallDirectory() + CONFIGFOLDER + "\\" + CONFIGDB;
