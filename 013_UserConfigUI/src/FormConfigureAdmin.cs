@@ -341,11 +341,11 @@ namespace UserConfigUI
         private bool CreateMailboxForUser()
         {
             PostProgressInfo(Properties.Resources.StatusCheckingMailbox);
-            // An existing mailbox is kept as it is, and the method reports success without asking
-            // for a database.
+            // An existing mailbox is kept as it is, without asking for a database. The method
+            // returns true only for a mailbox this run created, the one a rollback may remove.
             if (m_userCfg.DoesUserMailboxExist(m_userName))
             {
-                return true;
+                return false;
             }
 
             if (string.IsNullOrEmpty(m_dbName))
@@ -647,10 +647,9 @@ namespace UserConfigUI
                         }
                     }
 
-                    // Returns false only when the user cancels the database prompt. In that case
-                    // the run continues to registration without a mailbox.
-                    bool mailboxExisted = m_userCfg.DoesUserMailboxExist(m_userName);
-                    createMailbox = CreateMailboxForUser() && !mailboxExisted;
+                    // False for a mailbox the user already had, or when the user cancels the
+                    // database prompt; the run then continues to registration.
+                    createMailbox = CreateMailboxForUser();
                 }
 
                 PostProgressInfo(Properties.Resources.StatusRegisteringUser);
