@@ -46,21 +46,7 @@ namespace ObsaVo
         /// </summary>
         public static IObjectExplorerService GetObjectExplorer(Connect objConnect)
         {
-            IObjectExplorerService objectExplorer = null;
-            if (objConnect.SSMSVer == enSSMSVersion.SSMS2012)
-            {
-                objectExplorer = (IObjectExplorerService)ServiceCache.ServiceProvider.GetService(typeof(IObjectExplorerService));
-            }
-            else if(objConnect.SSMSVer == enSSMSVersion.SSMS2008R2)
-            {
-                objectExplorer = (IObjectExplorerService)ServiceCache.ServiceProvider.GetService(typeof(IObjectExplorerService));
-            }
-            else
-            {
-                objectExplorer = (IObjectExplorerService)ServiceCache.ServiceProvider.GetService(typeof(IObjectExplorerService));
-            }
-
-            return objectExplorer;
+            return (IObjectExplorerService)ServiceCache.ServiceProvider.GetService(typeof(IObjectExplorerService));
         }
 
         /// <summary>
