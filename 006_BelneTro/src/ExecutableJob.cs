@@ -315,10 +315,9 @@ namespace BelneTro
 			if ( msagent != null )
 			{
 				Trace.WriteLine ( "RENRILIO Cmdlet StopJob: Sending Ctrl-C+Ctrl-Break event" );
-				// The second argument is documented as a process group id, but the agent's
-				// SessionId is passed here.
-				GenerateConsoleCtrlEvent(ConsoleCtrlEvent.CTRL_C, msagent.SessionId);
-				GenerateConsoleCtrlEvent(ConsoleCtrlEvent.CTRL_BREAK, msagent.SessionId);
+				// The second argument is a process group id: the agent's own process id.
+				GenerateConsoleCtrlEvent(ConsoleCtrlEvent.CTRL_C, msagent.Id);
+				GenerateConsoleCtrlEvent(ConsoleCtrlEvent.CTRL_BREAK, msagent.Id);
 				if (waitForExit)
 				{
 					Trace.WriteLine ( "RENRILIO Cmdlet StopJob: Waiting for process" );

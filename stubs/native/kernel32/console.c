@@ -1,7 +1,7 @@
 /* Stand-in for kernel32.dll's GenerateConsoleCtrlEvent: CTRL_C (0) sends SIGINT and CTRL_BREAK
- * (1) sends SIGQUIT to the caller's child processes in the given process group or session
- * (0: those in the caller's session, its console), e.g. the agent a cmdlet started. Where the
- * session's leader is outside this PID namespace, the session reads 0: 0 is then this session. */
+ * (1) sends SIGQUIT to the caller's child processes in the given process group, a group being
+ * named by its first process's id (0: those in the caller's session, its console), e.g. the agent
+ * a cmdlet started, whose id names its group. */
 #include <dirent.h>
 #include <signal.h>
 #include <stdio.h>
@@ -26,7 +26,7 @@ int GenerateConsoleCtrlEvent(unsigned int event, unsigned int group)
             continue;
         /* pid (comm) state ppid pgrp session; comm has no ") " in the agents' names */
         if (fscanf(stat, "%*d (%*[^)]) %*c %d %d %d", &ppid, &pgrp, &sid) == 3 && ppid == getpid()
-            && (group == 0 ? sid == getsid(0) : (unsigned)pgrp == group || (unsigned)sid == group))
+            && (group == 0 ? sid == getsid(0) : (unsigned)pgrp == group || (unsigned)pid == group))
             sent += kill(pid, event == 0 ? SIGINT : SIGQUIT) == 0;
         fclose(stat);
     }
