@@ -613,8 +613,10 @@ namespace RENRILIO.RalsaFen.PlugInApi
                 // This flag is cleared only after the whole reset succeeds.
                 IsSessionResetRequired = false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The reset stopped part way, so its error is shown.
+                ShowErrorMessageBox(ex.Message, Resources.Index_Init_Failed + SessionName);
             }
             finally
             {

@@ -73,6 +73,17 @@ public class PlugInApiTests
     }
 
     [Fact]
+    public void AResetThatFailsShowsItsError()
+    {
+        var output = new StringWriter();
+        TextWriter console = Console.Out;
+        session.SessionReset += (sender, e) => { throw new IOException("index unreadable"); };
+        Console.SetOut(output);
+        try { session.ResetSession(); } finally { Console.SetOut(console); }
+        Assert.Contains("[Index initialization failed for Folder] index unreadable", output.ToString());
+    }
+
+    [Fact]
     public void MarkingALeafMakesItsAncestorsPartialAndIncludesIt()
     {
         DataNode report = Node("\\docs\\report.txt");
