@@ -173,6 +173,15 @@ public class SqlAddinUITests : IDisposable
 
         Assert.Contains("ddbmsqlsv: saved MSSQL$PROD:sales of sqlhost.example, level full", tab.StdoutDest.Text);
         Assert.Contains(File.ReadAllLines(Catalog), l => l.Contains("name=MSSQL$PROD:sales\tlevel=full") && l.Contains("attrs=NSR_DFA_SI_DD_HOST=localhost;"));
+
+        // A run started over a running one stops it; only the newer run's end is reported. It
+        // saves a second later, as two backups of one database can't share a save time.
+        Thread.Sleep(1000);
+        var ends = new List<int>();
+        tab.RunWorkerProcess(() => ends.Add(1));
+        tab.RunWorkerProcess(() => ends.Add(2));
+        PumpUntil(() => ends.Contains(2));
+        Assert.Equal(new[] { 2 }, ends);
     }
 
     // Lists the chosen database's versions on the restore tab and picks the one of that time.

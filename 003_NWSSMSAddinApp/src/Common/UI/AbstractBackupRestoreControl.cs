@@ -194,12 +194,16 @@ namespace NWSSMSAddinApp.Common.UI
 				return;
 			}
 
-			proc = new ProcessWrapper(this, exeName, arguments, stdin);
+			ProcessWrapper started = proc = new ProcessWrapper(this, exeName, arguments, stdin);
 
 			proc.Stderr = StderrDest;
 			proc.Stdout = StdoutDest;
 			proc.ExitHandler = exitCode => 
 			{
+				// A process that a later run replaced leaves the newer process and its running
+				// state alone.
+				if (proc != started)
+					return;
 				// Cleared before the message box is shown so that a Stop call during the modal
 				// dialog finds no process to stop.
 				proc = null;
