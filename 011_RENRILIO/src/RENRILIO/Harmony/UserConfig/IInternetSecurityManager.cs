@@ -63,7 +63,7 @@ namespace RENRILIO.Harmony.UserConfig {
       [return: MarshalAs(UnmanagedType.I4)]
       Int32 QueryCustomPolicy([In] [MarshalAs(UnmanagedType.LPWStr)] string pwszUrl,
             /* [in] */ ref Guid guidKey,
-            /* [out] */ ref byte ppPolicy,
+            /* [out] */ out IntPtr ppPolicy,
             /* [out] */ ref UInt32 pcbPolicy,
             /* [in] */  ref byte pContext,
             /* [in]  */ UInt32 cbContext,
