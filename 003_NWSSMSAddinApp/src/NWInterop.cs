@@ -125,9 +125,9 @@ namespace NWSSMSAddinApp
         //
         public static string idxbrowse_find_vss_attribute(IntPtr uap, string name)
         {
-            // The attribute name is passed as UTF-8 bytes instead of a string, so the Unicode
-            // CharSet on the import does not widen it. No terminating zero is appended here.
-            byte[] _name_utf8 = Encoding.UTF8.GetBytes(name);
+            // The attribute name is passed as zero-terminated UTF-8 bytes instead of a string, so
+            // the Unicode CharSet on the import does not widen it.
+            byte[] _name_utf8 = Encoding.UTF8.GetBytes(name + "\0");
             IntPtr _val_utf8 = idxbrowse_find_vss_attribute(uap, _name_utf8, IntPtr.Zero);
             // A null native result means the attribute is absent and maps to a null return, not an
             // empty string.
@@ -721,6 +721,7 @@ namespace NWSSMSAddinApp
 
             // Walks a native singly linked list through m_pNext. Each node is copied into a
             // managed BSMSQL_LfList before its next pointer is read.
+            IntPtr file_list_head = file_list;
             while (IntPtr.Zero != file_list)
             {
                 BSMSQL_LfList fileInfo = (BSMSQL_LfList)Marshal.PtrToStructure(file_list, typeof(BSMSQL_LfList));
@@ -728,9 +729,8 @@ namespace NWSSMSAddinApp
                 file_list = fileInfo.m_pNext;
             }
 
-            // The loop exits only once file_list is IntPtr.Zero, so this call always receives
-            // IntPtr.Zero and not the head of the list.
-            idxbrowse_free_mssql_Lfile_list(file_list);
+            // The whole list is freed from its head; the walk left file_list at IntPtr.Zero.
+            idxbrowse_free_mssql_Lfile_list(file_list_head);
 
             return errInfo;
         }
@@ -746,6 +746,7 @@ namespace NWSSMSAddinApp
             if (IntPtr.Zero != errInfo)
                 return errInfo;
 
+            IntPtr file_list_head = file_list;
             while (IntPtr.Zero != file_list)
             {
                 BSMSQL_LfList fileInfo = (BSMSQL_LfList)Marshal.PtrToStructure(file_list, typeof(BSMSQL_LfList));
@@ -758,9 +759,8 @@ namespace NWSSMSAddinApp
                 file_list = fileInfo.m_pNext;
             }
 
-            // As in the first list reader, the loop leaves file_list at IntPtr.Zero, so this call
-            // always receives IntPtr.Zero.
-            idxbrowse_free_mssql_Lfile_list(file_list);
+            // As in the first list reader, the whole list is freed from its head.
+            idxbrowse_free_mssql_Lfile_list(file_list_head);
 
             return errInfo;
         }
